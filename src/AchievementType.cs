@@ -3,4 +3,4 @@ using UnityEngine;
 /// <summary>
 /// Categories of achievements.
 /// </summary>
-public enum AchievementType { GameCompletion, DaySuccessRate, TowerBuilding, LastDefence, CurrentResourceRelated, MonsterKill, NatureRemoval, Level }
+public enum AchievementType { GameCompletion, DaySuccessRate, TowerBuilding, LastDefence, CurrentResourceRelated, MonsterKill, NatureRemoval, Level, SurvivorPlaythroughForever }

@@ -57,7 +57,7 @@ public class ChurchTower : MonoBehaviour
     public bool Select()
     {
         // Returns true only at night, and false during the day whether or not the toggle ran.
-        if (GameController.controller.GetTime() == Time.DAY)
+        if (GameController.controller.GetTime() == TimeOfDay.Day)
         {
             if (!cooldowned)
             {

@@ -563,7 +563,7 @@ public class GameController : MonoBehaviour
 
             if (data.levelData.level != oldLevel)
             {
-                StatisticsController.controller.UpdateAchievementProgress(AchievementType.Level, false, data.levelData.level);
+                StatisticsController.controller.UpdateAchievementProgress(AchievementType.Level, false, data.levelData.level, 0);
             }
 
             data.levelData.xpPool = 0;

@@ -493,7 +493,7 @@ public class GameControlsController : MonoBehaviour
             {
                 // Gold pickups are consumed on tap and add one gold.
                 Destroy(clickedObject);
-                ResourceController.controller.IncrementResource(Resource.Gold, 1, showText: true);
+                ResourceController.controller.IncrementResource(Resource.Gold, 1, false, clickedObject.transform.position);
             }
             else if (clickedObject.tag == "BuildSpot")
             {

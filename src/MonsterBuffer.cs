@@ -64,7 +64,7 @@ public class MonsterBuffer : MonsterEffect
 
     public override Sprite ToSprite()
     {
-        return buffType == MonsterBufferType.Speed ? PrefabController.controller.iconSpeedBuffer : PrefabController.controller.iconBufferMonsterResources;
+        return buffType == MonsterBufferType.MonsterSpeedBuff ? PrefabController.controller.iconSpeedBuffer : PrefabController.controller.iconBufferMonsterResources;
     }
 
     private void BuffMonster(Monster monster, bool add)
@@ -73,7 +73,7 @@ public class MonsterBuffer : MonsterEffect
         // lifts.
         if (!IsSilenced())
         {
-            if (buffType == MonsterBufferType.Speed)
+            if (buffType == MonsterBufferType.MonsterSpeedBuff)
             {
                 monster.AlterSpeed(true, add, effect);
             }
@@ -89,7 +89,7 @@ public class MonsterBuffer : MonsterEffect
         // Drops destroyed monsters first so the loop does not call into them.
         monsterDetector.ClearNullMonsters();
 
-        if (buffType == MonsterBufferType.Speed)
+        if (buffType == MonsterBufferType.MonsterSpeedBuff)
         {
             selfMonster.AlterSpeed(true, buff, effect);
             foreach (Monster monster in monsterDetector.MonstersInRange())

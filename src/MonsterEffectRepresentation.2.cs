@@ -4,7 +4,7 @@ using UnityEngine.UI;
 /// <summary>
 /// Silence icon and effect timer for a monster; the timer is hidden while silenced or disabled.
 /// </summary>
-public class MonsterEffectRepresentation : MonoBehaviour {
+public partial class MonsterEffectRepresentation : MonoBehaviour {
 
     public GameObject silencePanel;
     public GameObject effectTimerPanel;

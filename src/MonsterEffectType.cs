@@ -1,19 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// The numeric values are used as achievement indices, so reordering these entries changes the
-/// saved progress.
-/// </summary>
-public enum MonsterEffectType
-{
-    Explosive,
-    Destroyer,
-    Healer,
-    SubSpawner,
-    Buffer,
-    AllReference
-}
-
 static class MonsterEffectTypeMethods
 {
     /// <summary>

@@ -21,15 +21,15 @@ public class ProjectileLauncher : Damager
     private void Start()
     {
         // Each launcher enlarges the shared pool for its projectile type, and OnDestroy shrinks it
-        // again; NONE has no pool.
-        if (projectileType != ProjectileType.NONE)
+        // again; NonPooled has no pool.
+        if (projectileType != ProjectileType.NonPooled)
             AssetPoolHandler.handler.ChangeProjectilePoolSize(projectileType, true);
     }
 
     private void OnDestroy()
     {
         // Skipped while quitting, when the pool handler may already be torn down.
-        if (!GameController.controller.isQuitting && projectileType != ProjectileType.NONE)
+        if (!GameController.controller.isQuitting && projectileType != ProjectileType.NonPooled)
             AssetPoolHandler.handler.ChangeProjectilePoolSize(projectileType, false);
     }
 

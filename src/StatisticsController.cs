@@ -148,7 +148,7 @@ public class StatisticsController : MonoBehaviour
             }
         }
 
-        Difficulty current = Difficulty.Easy;
+        Difficulty current = Difficulty.Normal;
 
         /* Filthy Rich */
         foreach (Achievement achievement in achievementsDictionary[(int)AchievementType.CurrentResourceRelated])
