@@ -1,0 +1,44 @@
+using UnityEngine;
+using UnityStub;
+using Xunit;
+
+/// <summary>
+/// J1: start-up reads the save file and shows the main menu.
+/// </summary>
+public class StartUpTests : EngineTest
+{
+    [Fact]
+    public void WithoutASaveTheMenuOffersANewGameAndNoContinue()
+    {
+        StartScene.Build();
+        Engine.Run(3f);
+
+        MainMenu menu = GameController.controller.mainMenu;
+        Assert.True(menu.newGameButton.gameObject.activeInHierarchy);
+        Assert.False(menu.continuePanel.activeInHierarchy);
+        Assert.False(GameController.controller.IsDataActive());
+        Assert.Contains("newGameButton [button]", Program.Screen());
+    }
+
+    [Fact]
+    public void ASavedActiveRunIsOfferedToContinueWithItsDayAndDifficulty()
+    {
+        StartScene.Build();
+        Engine.Step();
+        PlaythroughData run = new PlaythroughData(ResourceController.controller.startResourceAmount);
+        run.active = true;
+        run.dayNumber = 5;
+        run.difficulty = Difficulty.Hard;
+        SaveDataHandler.handler.SetDataAndSave(run, StatisticsController.controller.GetSaveData(), SettingsController.controller.GetSaveData());
+
+        Engine.Clear();
+        StartScene.Build();
+        Engine.Run(3f);
+
+        MainMenu menu = GameController.controller.mainMenu;
+        Assert.True(menu.continuePanel.activeInHierarchy);
+        Assert.Equal("5", menu.dayText.text);
+        Assert.Same(PrefabController.controller.iconDifficultyHard, menu.difficultyImage.sprite);
+        Assert.Equal(Difficulty.Hard, GameController.controller.GetDifficulty());
+    }
+}
