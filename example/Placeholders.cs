@@ -33,6 +33,11 @@ public static class Placeholders
                     continue;
                 }
                 object value = field.GetValue(target);
+                // Links between objects of one kind (a land's neighbours) are made at run time.
+                if (field.FieldType.IsAssignableFrom(target.GetType()))
+                {
+                    continue;
+                }
                 if (value == null || (value is UnityEngine.Object unityObject && unityObject == null))
                 {
                     object made = Make(field.FieldType, field.Name, owner, depth);
@@ -114,6 +119,7 @@ public static class Placeholders
                 return made.transform;
             }
             Component component = made.AddComponent(type);
+            AddCompanions(made, type);
             if (component is UnityEngine.UI.Selectable selectable)
             {
                 selectable.image = made.AddComponent<UnityEngine.UI.Image>();
@@ -128,6 +134,39 @@ public static class Placeholders
             return made;
         }
         return null;
+    }
+
+    // The components that these objects find on themselves in the scene.
+    private static readonly Dictionary<Type, Type[]> companions = new Dictionary<Type, Type[]>
+    {
+        { typeof(AlphaOverTime), new[] { typeof(Renderer) } },
+        { typeof(ColorChanger), new[] { typeof(Renderer) } },
+        { typeof(TowerRange), new[] { typeof(Renderer) } },
+        { typeof(Despawner), new[] { typeof(Renderer), typeof(CanvasGroup), typeof(TMPro.TextMeshProUGUI) } },
+        { typeof(CanvasGroupAlphaOverTime), new[] { typeof(CanvasGroup) } },
+        { typeof(CircularPopulater), new[] { typeof(CanvasGroup) } },
+        { typeof(Note), new[] { typeof(CanvasGroup) } },
+        { typeof(CircularValueRepresentator), new[] { typeof(UnityEngine.UI.Image) } },
+        { typeof(TowerShopEntry), new[] { typeof(UnityEngine.UI.Image) } },
+        { typeof(TextRevealer), new[] { typeof(TMPro.TextMeshProUGUI) } },
+        { typeof(PaperWithImageAndAnimation), new[] { typeof(Animator) } },
+        { typeof(LineLinkDamager), new[] { typeof(LineRenderer) } },
+        { typeof(MonsterDetector), new[] { typeof(SphereCollider) } },
+        { typeof(TowerDetector), new[] { typeof(SphereCollider) } },
+    };
+
+    public static void AddCompanions(GameObject made, Type type)
+    {
+        foreach (KeyValuePair<Type, Type[]> entry in companions)
+        {
+            if (entry.Key.IsAssignableFrom(type))
+            {
+                foreach (Type companion in entry.Value)
+                {
+                    made.AddComponent(companion);
+                }
+            }
+        }
     }
 
     /// <summary>

@@ -16,14 +16,18 @@ public static class StartScene
         GameObject root = new GameObject("Scene");
         root.SetActive(false);
 
-        GameObject cameraObject = World(root, "Main Camera", new Vector3(0, 20, -10));
+        // The camera looks straight down on the land.
+        GameObject cameraObject = World(root, "Main Camera", new Vector3(0, 30, 8));
         cameraObject.tag = "MainCamera";
-        cameraObject.transform.eulerAngles = new Vector3(60, 0, 0);
+        cameraObject.transform.eulerAngles = new Vector3(90, 0, 0);
         cameraObject.AddComponent<Camera>().orthographicSize = 10;
         World(root, "BaseBuildings", Vector3.zero);
         GameObject portal = World(root, "Portal", new Vector3(0, 0, 30));
         portal.tag = "Portal";
         portal.AddComponent<SphereCollider>();
+        MonsterSpawner spawner = portal.AddComponent<MonsterSpawner>();
+        spawner.monsterSpawnInformationObject = TimerPrefab("SpawnTimer");
+        singletons.Add(spawner);
         World(root, "NightJitter", Vector3.zero).AddComponent<ParticleSystem>();
         new GameObject("EventSystem").AddComponent<EventSystem>().transform.SetParent(root.transform);
 
@@ -86,17 +90,43 @@ public static class StartScene
         ResourceController resources = Singleton<ResourceController>(root);
         resources.startResourceAmount = new[] { 100, 50, 50, 20, 0, 0 };
         resources.maxGold = 1000;
+        resources.extraStartResourceAmount = new ResourceAmount[5];
+        for (int i = 0; i < resources.extraStartResourceAmount.Length; i++)
+        {
+            resources.extraStartResourceAmount[i] = new ResourceAmount((Resource)i, i == 0 ? 0 : 10);
+        }
         MenuController menu = Singleton<MenuController>(canvas);
         CanvasController canvasController = canvas.AddComponent<CanvasController>();
         canvasController.orthographicWidth = 20;
         canvasController.worldWidth = 30;
-        Singleton<AudioHandler>(root);
-        Singleton<AssetPoolHandler>(root);
+        AudioHandler audio = Singleton<AudioHandler>(root);
+        audio.audioSourcePool = new MultipleAudioSourceSetup { count = 4 };
+        audio.monsterSourcePool = new MultipleAudioSourceSetup { count = 4 };
+        AssetPoolHandler pool = Singleton<AssetPoolHandler>(root);
+        pool.visualResourceDiffCount = 4;
+        pool.towerRangeCount = 2;
+        pool.buildspotAdditionCount = 2;
+        pool.towerBuffMarkerCount = 2;
+        System.Array effects = System.Enum.GetValues(typeof(ParticleSystemAssetType));
+        pool.particleSystemAssetDefinitions = new ParticleSystemAsset[effects.Length];
+        for (int i = 0; i < effects.Length; i++)
+        {
+            ParticleEffect effect = Engine.CreatePrefab(effects.GetValue(i) + "Effect", typeof(ParticleSystem)).AddComponent<ParticleEffect>();
+            effect.systems = new[] { effect.GetComponent<ParticleSystem>() };
+            singletons.Add(effect);
+            pool.particleSystemAssetDefinitions[i] = new ParticleSystemAsset { type = (ParticleSystemAssetType)effects.GetValue(i), prefab = effect, count = 2 };
+        }
         Singleton<CameraShaker>(cameraObject);
         Singleton<SocialPlatformHandler>(root);
         game.dayNightCycler = Singleton<DayNightCycle>(root);
         game.landscape = Singleton<Landscape>(root);
         game.gameControls = Singleton<GameControlsController>(cameraObject);
+        game.gameControls.layerMask = ~0;
+        game.gameControls.xBoundary = new Boundary(-30, 30);
+        game.gameControls.zBoundary = new Boundary(-30, 30);
+        game.gameControls.zoomBoundary = new Boundary(3, 20);
+        game.gameControls.xDragSpeed = 10;
+        game.gameControls.yDragSpeed = 10;
         statistics.tutorial.cameraController = game.gameControls;
         game.mainMenu = Singleton<MainMenu>(canvas);
         game.mainMenu.gameObject.AddComponent<CanvasGroup>();
@@ -134,6 +164,16 @@ public static class StartScene
 
         root.SetActive(true);
         return root;
+    }
+
+    /// <summary>
+    /// A world-space timer: an image whose first child is the filling bar.
+    /// </summary>
+    public static Image TimerPrefab(string name)
+    {
+        Image timer = Engine.CreatePrefab(name, typeof(RectTransform)).AddComponent<Image>();
+        Placeholders.Child(timer.gameObject, "Bar").AddComponent<Image>();
+        return timer;
     }
 
     private static TutorialMessage Message(string text, int triggerValue, TutorialPrompt prompt)

@@ -344,6 +344,7 @@ namespace UnityEngine
             Component component = (Component)Activator.CreateInstance(componentType, true);
             component.owner = this;
             components.Add(component);
+            Engine.version++;
             if (activeInHierarchy)
             {
                 Engine.Wake(component);
@@ -370,6 +371,7 @@ namespace UnityEngine
             }
             components[components.IndexOf(old)] = rect;
             transformComponent = rect;
+            Engine.version++;
             return rect;
         }
 

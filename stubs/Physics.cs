@@ -152,17 +152,25 @@ namespace UnityEngine
 
         private static Dictionary<long, Pair> touching = new Dictionary<long, Pair>();
 
+        private static int collidersVersion = -1;
+        private static List<Collider> colliders;
+
+        // The colliders of active objects, kept until the objects change.
         private static List<Collider> LiveColliders()
         {
-            List<Collider> colliders = new List<Collider>();
-            foreach (Component component in Engine.LiveComponents())
+            if (collidersVersion != Engine.version)
             {
-                if (component is Collider collider && collider.Live)
+                collidersVersion = Engine.version;
+                colliders = new List<Collider>();
+                foreach (Component component in Engine.LiveComponents())
                 {
-                    colliders.Add(collider);
+                    if (component is Collider collider)
+                    {
+                        colliders.Add(collider);
+                    }
                 }
             }
-            return colliders;
+            return colliders.FindAll(collider => collider.Live);
         }
 
         private static bool InMask(Collider collider, int layerMask)

@@ -1,0 +1,268 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+using UnityStub;
+
+/// <summary>
+/// The start-up scene plus what a run needs: the land, path and build spot prefabs, the five base
+/// buildings (the fifth is the observatory), castle, lighthouse, last defence, a walking monster,
+/// four days of waves and the XP table. Taps go through the touches and GameControlsController.
+/// </summary>
+public static class GameWorld
+{
+    public const int WalkerNumber = 0;
+    public const int GridSize = 5;
+
+    /// <summary>
+    /// Builds the scene with the tutorial muted (unless asked for) and runs its first frame.
+    /// </summary>
+    public static void Build(bool tutorial = false)
+    {
+        StartScene.Build();
+        PrefabController prefabs = PrefabController.controller;
+        GameController game = GameController.controller;
+
+        GameObject landNode = new GameObject("LandNode");
+        landNode.transform.position = new Vector3(0, Land.groundY, 0);
+        landNode.transform.eulerAngles = new Vector3(90, 0, 0);
+        landNode.transform.localScale = Vector3.one * 100f;
+        Landscape landscape = game.landscape;
+        landscape.landNode = landNode;
+        landscape.setupVariables = new LandscapeSetUpVariables { xDirectionMaxLand = GridSize, yDirectionMaxLand = GridSize, landModels = new GameObject[0] };
+        landscape.natureSetupVariables = new NatureSetUpVariables { naturePercent = 0f };
+        landscape.turnPrice = new[] { new ResourceAmount(Resource.Gold, 5) };
+        // Monsters come from below the start tile and leave past the end tile.
+        landscape.firstPaths = new[] { new Path(new Vector3(4, Land.groundY, -6), new Vector3(4, Land.groundY, 0)) };
+        landscape.lastPaths = new[] { new Path(new Vector3(-6, Land.groundY, 12), new Vector3(-14, Land.groundY, 12)) };
+        landscape.landPrefab = Prefab<Land>("Land", "BuildSpot", typeof(BuildSpot), typeof(Renderer), typeof(MeshFilter), typeof(Collider));
+        landscape.landPrefab.buildspot = landscape.landPrefab.GetComponent<BuildSpot>();
+        landscape.landPrefab.GetComponent<Collider>().size = Vector3.one * 0.02f;
+
+        prefabs.pathLands = new PathLands[5];
+        for (int main = 0; main < prefabs.pathLands.Length; main++)
+        {
+            prefabs.pathLands[main] = new PathLands { lands = new GameObject[Math.Max(1, main - 1)] };
+            for (int sub = 0; sub < prefabs.pathLands[main].lands.Length; sub++)
+            {
+                PathLand path = Prefab<PathLand>("Path " + main + "." + sub, "Untagged");
+                path.mainCode = main;
+                path.subCode = sub;
+                prefabs.pathLands[main].lands[sub] = path.gameObject;
+            }
+        }
+        prefabs.buildSpot = Prefab<BuildSpot>("BuildSpot", "BuildSpot", typeof(Collider));
+        prefabs.buildSpot.GetComponent<Collider>().size = Vector3.one * 0.02f;
+        prefabs.buildSpotNature = new GameObject[9];
+        for (int i = 0; i < prefabs.buildSpotNature.Length; i++)
+        {
+            prefabs.buildSpotNature[i] = Engine.CreatePrefab("Nature " + i);
+        }
+
+        prefabs.buildings = new BuildingLevels[5];
+        for (int i = 0; i < prefabs.buildings.Length; i++)
+        {
+            prefabs.buildings[i] = new BuildingLevels { levels = new[] { BaseBuilding(i, 1), BaseBuilding(i, 2) } };
+            ModelReplacingLevelHandler first = (ModelReplacingLevelHandler)prefabs.buildings[i].levels[0].levelHandler;
+            first.upgrade = prefabs.buildings[i].levels[1];
+            first.price = new[] { new ResourceAmount(Resource.Wood, 10) };
+        }
+        prefabs.castle = Tagged("Castle", new Vector3(-16, Land.groundY, 16));
+        prefabs.lighthouse = Tagged("LightHouse", new Vector3(-14, Land.groundY, 14));
+        prefabs.lastDefence = Prefab<LastDefence>("LastDefence", "LastDefence", typeof(ResourceHandler), typeof(SphereCollider));
+        prefabs.lastDefence.resource = prefabs.lastDefence.GetComponent<ResourceHandler>();
+        prefabs.lastDefence.resource.maxResources = new MonsterResourceAmount(50, 0, 0);
+        prefabs.lastDefence.resource.useResourceRepresentatorFromPool = false;
+        prefabs.lastDefence.resource.affectedByDefaultMultiplier = false;
+        prefabs.lastDefence.hpRestoreAmount = 10;
+        prefabs.lastDefence.hpIncreaseAmount = 10;
+        prefabs.lastDefence.hpPrice = new[] { new ResourceAmount(Resource.Gold, 10) };
+        prefabs.lastDefence.hpMaxPrice = new[] { new ResourceAmount(Resource.Stone, 10) };
+        prefabs.lastDefence.transform.position = new Vector3(-10, Land.groundY, 12);
+        prefabs.lastDefence.GetComponent<SphereCollider>().isTrigger = true;
+
+        prefabs.monsters[WalkerNumber] = Walker("Walker", 10f, 4f);
+        game.attackWaves = new List<AttackSpecification>();
+        for (int day = 0; day < 4; day++)
+        {
+            MonsterAmount[] monsters = day == 0 ? new MonsterAmount[0] : new[] { new MonsterAmount(0f, WalkerNumber, day, 0) };
+            game.attackWaves.Add(new AttackSpecification("Day " + day, monsters, 0, false));
+        }
+
+        FillPrefabs();
+        if (!tutorial)
+        {
+            SaveDataHandler.handler.SetDataAndSave(null, null, new SettingsData { tutorialMuted = true });
+        }
+        Engine.Step();
+    }
+
+    /// <summary>
+    /// A walking monster prefab worth gold and XP.
+    /// </summary>
+    public static Monster Walker(string name, float life, float speed)
+    {
+        Monster monster = Prefab<Monster>(name, "Untagged", typeof(Walker), typeof(ResourceHandler), typeof(SphereCollider));
+        monster.monsterNumber = WalkerNumber;
+        monster.walker = monster.GetComponent<Walker>();
+        monster.walker.speed = speed;
+        monster.resourceHandler = monster.GetComponent<ResourceHandler>();
+        monster.resourceHandler.maxResources = new MonsterResourceAmount(life, 0, 0);
+        monster.resourceHandler.affectedByDefaultMultiplier = false;
+        monster.resourceWorth = new List<ResourceAmount> { new ResourceAmount(Resource.Gold, 5) };
+        monster.experienceWorth = 60;
+        monster.spawnTime = 0.5f;
+        monster.specifications = new MonsterSpecification();
+        monster.hitPoint = monster.transform;
+        monster.GetComponent<SphereCollider>().radius = 0.5f;
+        return monster;
+    }
+
+    private static Building BaseBuilding(int number, int level)
+    {
+        bool observatory = number == 4;
+        Building building = Prefab<Building>("Base " + number + " level " + level, observatory ? "Observatory" : "Building",
+            typeof(ModelReplacingLevelHandler), typeof(ResourceIncrementer), typeof(Collider));
+        building.type = BuildingType.BaseBuilding;
+        building.buildingNumber = number;
+        building.title = "Base " + number;
+        building.transform.position = new Vector3(-6 + 3 * number, Land.groundY, 18);
+        building.levelHandler = building.GetComponent<ModelReplacingLevelHandler>();
+        ((ModelReplacingLevelHandler)building.levelHandler).purchasedByDefault = true;
+        building.levelHandler.level = level - 1;
+        ResourceIncrementer incrementer = building.GetComponent<ResourceIncrementer>();
+        incrementer.resourceType = (Resource)(number % 4);
+        incrementer.baseIncrementAmount = 5 * level;
+        incrementer.incrementAmountPerSettler = 1;
+        incrementer.maxAmount = 100 * level;
+        building.buildingEffect = incrementer;
+        if (observatory)
+        {
+            ChurchTower tower = building.gameObject.AddComponent<ChurchTower>();
+            tower.speedUpCooldownInformationObject = StartScene.TimerPrefab("SpeedUpTimer");
+            tower.speedUpCooldown = 1f;
+            unfilled.Add(tower);
+        }
+        return building;
+    }
+
+    private static GameObject Tagged(string tag, Vector3 position)
+    {
+        GameObject prefab = Engine.CreatePrefab(tag, typeof(Collider));
+        prefab.tag = tag;
+        prefab.transform.position = position;
+        return prefab;
+    }
+
+    private static readonly List<Component> unfilled = new List<Component>();
+
+    /// <summary>
+    /// A prefab with the given components; its empty inspector fields are filled by FillPrefabs.
+    /// </summary>
+    public static T Prefab<T>(string name, string tag, params Type[] others) where T : Component
+    {
+        GameObject prefab = Engine.CreatePrefab(name);
+        prefab.tag = tag;
+        foreach (Type type in others)
+        {
+            unfilled.Add(prefab.AddComponent(type));
+        }
+        T made = prefab.AddComponent<T>();
+        unfilled.Add(made);
+        return made;
+    }
+
+    /// <summary>
+    /// Fills what the made prefabs' inspectors leave empty, once their own values are set.
+    /// </summary>
+    public static void FillPrefabs()
+    {
+        foreach (Component component in unfilled)
+        {
+            Placeholders.Fill(component);
+        }
+        unfilled.Clear();
+    }
+
+    /// <summary>
+    /// A finger put down on the object and lifted again.
+    /// </summary>
+    public static void Tap(GameObject target)
+    {
+        Vector2 point = Camera.main.WorldToScreenPoint(target.GetComponent<Collider>().bounds.center);
+        Engine.SetTouches(new Touch { position = point, phase = TouchPhase.Began });
+        Engine.Step();
+        Engine.SetTouches(new Touch { position = point, phase = TouchPhase.Ended });
+        Engine.Step();
+        Engine.SetTouches();
+        Engine.Step();
+    }
+
+    /// <summary>
+    /// The New Game button, then the difficulty's card once the cards are shown.
+    /// </summary>
+    public static void NewGame(Difficulty difficulty)
+    {
+        MainMenu menu = GameController.controller.mainMenu;
+        Engine.Run(2f);
+        menu.newGameButton.onClick.Invoke();
+        Engine.Run(2f);
+        DifficultySelection card = menu.difficultySelectionNode.transform.GetChild((int)difficulty).GetComponent<DifficultySelection>();
+        Assert(card.button.interactable, "the difficulty card is not clickable");
+        card.button.onClick.Invoke();
+        Engine.Run(1f);
+    }
+
+    /// <summary>
+    /// The tile at the given tile coordinates (both layers share one checkerboard).
+    /// </summary>
+    public static Land Tile(int x, int y)
+    {
+        Transform landNode = GameController.controller.landscape.landNode.transform;
+        Vector3 local = new Vector3(x * Land.size, y * Land.size, 0f);
+        foreach (Transform child in landNode)
+        {
+            Land land = child.GetComponent<Land>();
+            if (land != null && (child.localPosition - local).sqrMagnitude < 1e-8f)
+            {
+                return land;
+            }
+        }
+        return null;
+    }
+
+    /// <summary>
+    /// The road from the start tile to the end tile, as tile coordinates: three turns.
+    /// </summary>
+    public static readonly int[,] Road = { { 2, 2 }, { 2, 3 }, { 2, 4 }, { 1, 4 }, { 0, 4 }, { 0, 5 }, { 0, 6 }, { -1, 6 }, { -2, 6 } };
+
+    /// <summary>
+    /// Taps the road tile by tile and waits for night 1.
+    /// </summary>
+    public static void LayRoad()
+    {
+        for (int i = 0; i < Road.GetLength(0); i++)
+        {
+            Tap(Tile(Road[i, 0], Road[i, 1]).gameObject);
+        }
+        Engine.Run(3f);
+    }
+
+    /// <summary>
+    /// A new game at Normal with its road laid: night 1.
+    /// </summary>
+    public static void StartRun()
+    {
+        Build();
+        NewGame(Difficulty.Normal);
+        LayRoad();
+    }
+
+    private static void Assert(bool condition, string message)
+    {
+        if (!condition)
+        {
+            throw new InvalidOperationException(message);
+        }
+    }
+}
