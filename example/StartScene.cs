@@ -102,6 +102,11 @@ public static class StartScene
         AudioHandler audio = Singleton<AudioHandler>(root);
         audio.audioSourcePool = new MultipleAudioSourceSetup { count = 4 };
         audio.monsterSourcePool = new MultipleAudioSourceSetup { count = 4 };
+        audio.monsterClips = new RepeatAudioClip[System.Enum.GetValues(typeof(MonsterSound)).Length];
+        for (int i = 0; i < audio.monsterClips.Length; i++)
+        {
+            audio.monsterClips[i] = new RepeatAudioClip { clipSetup = new LocationBasedAudioClipSetup { clip = new AudioClip(((MonsterSound)i).ToString(), 1f), volume = 1f } };
+        }
         AssetPoolHandler pool = Singleton<AssetPoolHandler>(root);
         pool.visualResourceDiffCount = 4;
         pool.towerRangeCount = 2;
