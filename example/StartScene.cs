@@ -51,7 +51,7 @@ public static class StartScene
         statistics.tutorial = Placeholders.Child(statistics.gameObject, "Tutorial").AddComponent<Tutorial>();
         statistics.tutorial.tutorial = new[]
         {
-            Message("Welcome, settler! Tap the tiles from the portal to lay the monsters' road.", 0, TutorialPrompt.None),
+            Message("Welcome, settler! Tap the tiles from the portal to lay the monsters' road.", 0, TutorialPrompt.ResourceBarShow),
             Message("Your settlement stands at the end of the road.", 0, TutorialPrompt.BaseInstantiation),
             Message("Night has fallen. Tap the observatory to start the day.", 1, TutorialPrompt.ResourceBarShow),
         };
@@ -122,6 +122,9 @@ public static class StartScene
             Placeholders.Fill(prefab);
         }
         Placeholders.Fill(canvasController);
+        Placeholders.Fill(statistics.tutorial);
+        // The bubble's tap prompt fades in once a message is fully shown.
+        statistics.tutorial.tutorialTextHandlerPrefab.clickIndicator.alpha = 0f;
         singletons.Clear();
 
         // The continue panel holds the saved run's button and status.

@@ -92,7 +92,8 @@ public class TutorialTextHandler : MonoBehaviour, IPointerDownHandler, IPointerU
 
 	public void Show(bool show)
     {
-        StopCoroutine(ShowText());
+        if (showTextRoutine != null)
+            StopCoroutine(showTextRoutine);
         gameObject.SetActive(show);
     }
 
