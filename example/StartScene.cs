@@ -83,6 +83,8 @@ public static class StartScene
         prefabs.towerFoundations = new GameObject[0];
         prefabs.buildSpotNature = new GameObject[0];
         prefabs.pathLands = new PathLands[0];
+        // One star icon for each success rate, 0 to the gold star.
+        prefabs.iconStars = new[] { new Sprite(), new Sprite(), new Sprite() };
         ResourceController resources = Singleton<ResourceController>(root);
         resources.startResourceAmount = new[] { 100, 50, 50, 20, 0, 0 };
         resources.maxGold = 1000;
@@ -93,7 +95,7 @@ public static class StartScene
         Singleton<AudioHandler>(root);
         Singleton<AssetPoolHandler>(root);
         Singleton<CameraShaker>(cameraObject);
-        Singleton<SocialPlatformHandler>(root);
+        statistics.socialPlatformHandler = Singleton<SocialPlatformHandler>(root);
         game.dayNightCycler = Singleton<DayNightCycle>(root);
         game.landscape = Singleton<Landscape>(root);
         game.gameControls = Singleton<GameControlsController>(cameraObject);
@@ -122,6 +124,10 @@ public static class StartScene
             Placeholders.Fill(prefab);
         }
         Placeholders.Fill(canvasController);
+        menu.statistcsPanel.maxResourceCount = 99999;
+        menu.statistcsPanel.maxMonsterAndTowerCount = 999;
+        canvasController.achievementPopUpHandler.achievementMultiplePopUpDelay = 0.5f;
+        canvasController.achievementPopUpHandler.clearDelay = 2f;
         Placeholders.Fill(statistics.tutorial);
         // The bubble's tap prompt fades in once a message is fully shown.
         statistics.tutorial.tutorialTextHandlerPrefab.clickIndicator.alpha = 0f;

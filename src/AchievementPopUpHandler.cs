@@ -67,11 +67,14 @@ public class AchievementPopUpHandler : MonoBehaviour {
         // The wait grows with the total count, for example a 2s clearDelay plus 3 pop-ups at 0.5s
         // gives 3.5s.
         yield return new WaitForSeconds(clearDelay + achievementPopUps.Count * achievementMultiplePopUpDelay);
+        foreach (AchievementEntry achievementPopUp in achievementPopUps) {
+            Destroy(achievementPopUp.gameObject);
+        }
         ResetAchievementPopUps();
     }
 
     /// <summary>
-    /// The list is replaced rather than cleared, and the pop-up objects are not destroyed here.
+    /// The list is replaced rather than cleared; ClearAchievementPopUps destroys the pop-ups first.
     /// </summary>
     private void ResetAchievementPopUps() {
         achievementPopUps = new List<AchievementEntry>();

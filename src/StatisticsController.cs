@@ -17,6 +17,7 @@ public class StatisticsController : MonoBehaviour
     /* Achievement Variables */
     [Header("Achievement Variables")]
     public Achievement[] achievements;
+    public SocialPlatformHandler socialPlatformHandler;
     /// <summary>
     /// Keyed by AchievementType cast to int. A type with no achievements has no key, so looking it
     /// up throws KeyNotFoundException.
@@ -55,6 +56,7 @@ public class StatisticsController : MonoBehaviour
         // saving writes to entry number, so each achievement's number must equal its array
         // position.
         GetAchievementData();
+        socialPlatformHandler.UpdateSocialPlatformAchievements(achievements);
         achievementsDictionary = new Dictionary<int, List<Achievement>>();
         foreach (Achievement achievement in achievements)
         {
@@ -92,6 +94,7 @@ public class StatisticsController : MonoBehaviour
                 /* We've earned the achievement */
                 achievement.completed = true;
                 achievementsEarned.Add(achievement);
+                socialPlatformHandler.NewAchievementCompletion(achievement);
 
                 /* Notify achievement update */
                 statisticsChange(StatisticNotificationType.Achievement, achievement.number, 0, 0);
@@ -126,6 +129,7 @@ public class StatisticsController : MonoBehaviour
                     /* We've earned the achievement */
                     achievement.completed = true;
                     achievementsEarned.Add(achievement);
+                    socialPlatformHandler.NewAchievementCompletion(achievement);
 
                 }
                 /* Notify achievement update */

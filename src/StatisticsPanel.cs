@@ -389,7 +389,7 @@ public class StatisticsPanel : Panel {
         for (int i = 0; i < achievements.Count; i++) {
             AchievementEntry achievementEntry = Instantiate(achievementEntryPrefab, achievementsContentNode.transform);
             achievementEntry.SetInformation(achievements[i], true);
-            achievementEntries[i] = achievementEntry;
+            achievementEntries[achievements[i].number] = achievementEntry;
         }
     }
 
