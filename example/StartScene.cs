@@ -140,6 +140,9 @@ public static class StartScene
             part.transform.SetParent(mainMenu.continuePanel.transform, false);
         }
         mainMenu.continuePanel.transform.SetParent(mainMenu.continueCanvasGroup.transform, false);
+        mainMenu.creditsPrefab.scrollDuration = 60f;
+        mainMenu.creditsPrefab.notes = "Made with care by the settlers' team.";
+        mainMenu.creditsPrefab.website = "settlers.example";
 
         root.SetActive(true);
         return root;
