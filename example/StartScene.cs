@@ -55,7 +55,7 @@ public static class StartScene
         statistics.tutorial = Placeholders.Child(statistics.gameObject, "Tutorial").AddComponent<Tutorial>();
         statistics.tutorial.tutorial = new[]
         {
-            Message("Welcome, settler! Tap the tiles from the portal to lay the monsters' road.", 0, TutorialPrompt.None),
+            Message("Welcome, settler! Tap the tiles from the portal to lay the monsters' road.", 0, TutorialPrompt.ResourceBarShow),
             Message("Your settlement stands at the end of the road.", 0, TutorialPrompt.BaseInstantiation),
             Message("Night has fallen. Tap the observatory to start the day.", 1, TutorialPrompt.ResourceBarShow),
         };
@@ -87,6 +87,8 @@ public static class StartScene
         prefabs.towerFoundations = new GameObject[0];
         prefabs.buildSpotNature = new GameObject[0];
         prefabs.pathLands = new PathLands[0];
+        // One star icon for each success rate, 0 to the gold star.
+        prefabs.iconStars = new[] { new Sprite(), new Sprite(), new Sprite() };
         ResourceController resources = Singleton<ResourceController>(root);
         resources.startResourceAmount = new[] { 100, 50, 50, 20, 0, 0 };
         resources.maxGold = 1000;
@@ -122,7 +124,7 @@ public static class StartScene
             pool.particleSystemAssetDefinitions[i] = new ParticleSystemAsset { type = (ParticleSystemAssetType)effects.GetValue(i), prefab = effect, count = 2 };
         }
         Singleton<CameraShaker>(cameraObject);
-        Singleton<SocialPlatformHandler>(root);
+        statistics.socialPlatformHandler = Singleton<SocialPlatformHandler>(root);
         game.dayNightCycler = Singleton<DayNightCycle>(root);
         game.landscape = Singleton<Landscape>(root);
         game.gameControls = Singleton<GameControlsController>(cameraObject);
@@ -157,6 +159,13 @@ public static class StartScene
             Placeholders.Fill(prefab);
         }
         Placeholders.Fill(canvasController);
+        menu.statistcsPanel.maxResourceCount = 99999;
+        menu.statistcsPanel.maxMonsterAndTowerCount = 999;
+        canvasController.achievementPopUpHandler.achievementMultiplePopUpDelay = 0.5f;
+        canvasController.achievementPopUpHandler.clearDelay = 2f;
+        Placeholders.Fill(statistics.tutorial);
+        // The bubble's tap prompt fades in once a message is fully shown.
+        statistics.tutorial.tutorialTextHandlerPrefab.clickIndicator.alpha = 0f;
         singletons.Clear();
 
         // The continue panel holds the saved run's button and status.
@@ -166,6 +175,9 @@ public static class StartScene
             part.transform.SetParent(mainMenu.continuePanel.transform, false);
         }
         mainMenu.continuePanel.transform.SetParent(mainMenu.continueCanvasGroup.transform, false);
+        mainMenu.creditsPrefab.scrollDuration = 60f;
+        mainMenu.creditsPrefab.notes = "Made with care by the settlers' team.";
+        mainMenu.creditsPrefab.website = "settlers.example";
 
         root.SetActive(true);
         return root;
