@@ -2,23 +2,13 @@ using UnityEngine;
 using UnityStub;
 
 /// <summary>
-/// The start-up scene run to the main menu, with the few inspector values a new game reads (a
-/// small landscape, the extra start resources, a last defence outside the monster pool).
+/// The game world, with the tutorial on, run to the main menu.
 /// </summary>
 public static class MenuWorld
 {
     public static void Start()
     {
-        StartScene.Build();
-        ResourceController.controller.extraStartResourceAmount = new[] { new ResourceAmount(Resource.Gold, 0), new ResourceAmount(Resource.Wood, 10),
-            new ResourceAmount(Resource.Stone, 10), new ResourceAmount(Resource.Metal, 5), new ResourceAmount(Resource.Magic, 5) };
-        Landscape landscape = GameController.controller.landscape;
-        landscape.setupVariables.xDirectionMaxLand = 3;
-        landscape.setupVariables.yDirectionMaxLand = 3;
-        landscape.setupVariables.landModels = new[] { Engine.CreatePrefab("Land model") };
-        landscape.landPrefab.gameObject.AddComponent<Renderer>();
-        landscape.landPrefab.gameObject.AddComponent<MeshFilter>();
-        PrefabController.controller.lastDefence.resource.useResourceRepresentatorFromPool = false;
+        GameWorld.Build(tutorial: true);
         Engine.Run(3f);
     }
 
