@@ -96,7 +96,9 @@ public static class StartScene
         Singleton<SocialPlatformHandler>(root);
         game.dayNightCycler = Singleton<DayNightCycle>(root);
         game.landscape = Singleton<Landscape>(root);
-        game.gameControls = Singleton<GameControlsController>(cameraObject);
+        // The controls move the camera's own transform, so they sit on the camera object.
+        game.gameControls = cameraObject.AddComponent<GameControlsController>();
+        singletons.Add(game.gameControls);
         statistics.tutorial.cameraController = game.gameControls;
         game.mainMenu = Singleton<MainMenu>(canvas);
         game.mainMenu.gameObject.AddComponent<CanvasGroup>();
