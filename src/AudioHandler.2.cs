@@ -285,9 +285,8 @@ public class AudioHandler : MonoBehaviour
             fadeOutRoutine = null;
         }
         // If the same clip is already playing, only restore volume after a cancelled fade, so the
-        // clip keeps its position instead of restarting. This sets volume to 1 rather than
-        // clip.volume.
-        if (buildingSoundPlayer.clip == clip.clip && buildingSoundPlayer.isPlaying) buildingSoundPlayer.volume = 1f;
+        // clip keeps its position instead of restarting.
+        if (buildingSoundPlayer.clip == clip.clip && buildingSoundPlayer.isPlaying) buildingSoundPlayer.volume = clip.volume;
         else PlaySound(buildingSoundPlayer, clip);
     }
 
@@ -561,9 +560,13 @@ public class AudioHandler : MonoBehaviour
 
     private void Reset() 
     {
-        // This also halts the laser, portal and fade routines, but their Coroutine fields are not
-        // cleared and their sources are not stopped here.
+        // This also halts the portal and fade routines, but their Coroutine fields are not cleared
+        // and their sources are not stopped here.
         base.StopAllCoroutines();
+
+        // The last defence skips its own stop while resetting, so its laser is stopped here.
+        lastDefenceSoundPlayer.Stop();
+        lastDefenceSoundRoutine = null;
 
         foreach(var clip in monsterClips)
         {

@@ -1,0 +1,137 @@
+using UnityEngine;
+using UnityStub;
+using Xunit;
+
+/// <summary>
+/// J28: ambience, monster loops, event sounds and the mute button.
+/// </summary>
+public class AudioTests : EngineTest
+{
+    [Fact]
+    public void TheForestFollowsTheTimeOfDayAndTheRainAndFadesWithDistance()
+    {
+        SceneryWorld.Start();
+        AudioHandler audio = AudioHandler.handler;
+        // The forest lies 30 past the point that the camera looks at; it is heard up to 60 away.
+        audio.forestClip.volume = 1f;
+        audio.forestClip.distance = 60f;
+        audio.forestClip.referencePoint = SceneryWorld.Camera.transform.position.z + AudioHandler.locationOffset + 30f;
+
+        audio.ChangeForestClipBasedOnTime(false);
+        Engine.Step();
+        Assert.Same(audio.forestClip.clip2, audio.forestSoundPlayer.clip);
+        Assert.True(audio.forestSoundPlayer.isPlaying);
+        Assert.Equal(0.5f, audio.forestSoundPlayer.volume, 3);
+
+        GameController.controller.dayNightCycler.SimulateThunder(true);
+        Engine.Step();
+        Assert.Same(audio.forestRainClip.clip, audio.forestSoundPlayer.clip);
+        Assert.Equal(0.99f, audio.forestSoundPlayer.volume, 3);
+
+        GameController.controller.dayNightCycler.SimulateThunder(false);
+        Engine.Step();
+        Assert.Same(audio.forestClip.clip, audio.forestSoundPlayer.clip);
+        Assert.Equal(0.5f, audio.forestSoundPlayer.volume, 3);
+    }
+
+    [Fact]
+    public void AMonsterTypesLoopPlaysWhileSuchMonstersLiveAndStopsWithTheLast()
+    {
+        SceneryWorld.Start();
+        RepeatAudioClip wings = SceneryWorld.MonsterSounds()[(int)MonsterSound.wings];
+        Monster prefab = SceneryWorld.Monster(MonsterSound.wings);
+        Monster first = Object.Instantiate(prefab);
+        Monster second = Object.Instantiate(prefab);
+        Engine.Run(0.5f);
+        Assert.True(wings.currentSource.isPlaying);
+        Assert.Same(wings.clipSetup.clip, wings.currentSource.clip);
+
+        Object.Destroy(first.gameObject);
+        Engine.Run(2f);
+        Assert.True(wings.currentSource.isPlaying);
+
+        AudioSource source = wings.currentSource;
+        Object.Destroy(second.gameObject);
+        Engine.Run(2f);
+        Assert.False(source.isPlaying);
+        Assert.Null(wings.currentSource);
+    }
+
+    [Fact]
+    public void NightlyResourcesSoundAfterTheirDelayAndTheCastleSoundsWhenTapped()
+    {
+        SceneryWorld.Start();
+        AudioHandler audio = AudioHandler.handler;
+
+        // As a resource building does at nightfall.
+        ResourceController.controller.IncrementResource(Resource.Wood, 5, false, Vector3.zero, 0.5f, false);
+        Engine.Run(0.25f);
+        Assert.False(audio.resourceChangeSoundPlayer.isPlaying);
+        Engine.Run(0.5f);
+        Assert.True(audio.resourceChangeSoundPlayer.isPlaying);
+        Assert.Same(audio.resourceChangeClip.clip, audio.resourceChangeSoundPlayer.clip);
+
+        GameObject castle = SceneryWorld.WorldObject("Castle", new Vector3(0, 0, 2));
+        castle.SetActive(true);
+        SceneryWorld.Tap(castle);
+        Assert.True(audio.buildingSoundPlayer.isPlaying);
+        Assert.Same(MenuController.controller.castleSelectionSound.clip, audio.buildingSoundPlayer.clip);
+    }
+
+    [Fact]
+    public void TheSoundButtonMutesAndUnmutes()
+    {
+        SceneryWorld.Start();
+        UnityEngine.UI.Button button = SettingsController.controller.soundMuteButtonMainMenu;
+
+        button.onClick.Invoke();
+        Assert.Equal(0f, AudioListener.volume);
+        Assert.Same(PrefabController.controller.iconSoundMute, button.image.sprite);
+
+        button.onClick.Invoke();
+        Assert.Equal(1f, AudioListener.volume);
+    }
+
+    [Fact]
+    public void ReopeningAPanelWhileItsSoundFadesOutKeepsTheSoundsVolume()
+    {
+        SceneryWorld.Start();
+        AudioHandler audio = AudioHandler.handler;
+        audio.fadeOutAudioDuration = 2f;
+        AudioClipSetup castleSound = MenuController.controller.castleSelectionSound;
+        castleSound.clip = new AudioClip("castle", 10f);
+        castleSound.volume = 0.4f;
+        GameObject castle = SceneryWorld.WorldObject("Castle", new Vector3(0, 0, 2));
+        castle.SetActive(true);
+
+        SceneryWorld.Tap(castle);
+        Engine.Run(0.5f);
+        SceneryWorld.Tap(castle);
+        Engine.Run(0.5f);
+
+        Assert.True(audio.buildingSoundPlayer.isPlaying);
+        Assert.Equal(0.4f, audio.buildingSoundPlayer.volume, 3);
+    }
+
+    [Fact]
+    public void QuittingStopsTheLaserHumAndANewWallHumsAgain()
+    {
+        // A run at night, when the last defence's lasers hum.
+        SceneryWorld.Start(1, true);
+        AudioHandler audio = AudioHandler.handler;
+        audio.lastDefenceSoundPlayer.loop = true;
+        PrefabController.controller.lastDefence.gameObject.AddComponent<DestroyOnReset>();
+        LastDefence wall = SceneryWorld.LastDefence(Vector3.zero);
+        Engine.Run(0.5f);
+        Assert.True(audio.lastDefenceSoundPlayer.isPlaying);
+
+        GameController.controller.QuitGame();
+        Engine.Run(2f);
+        Assert.True(wall == null);
+        Assert.False(audio.lastDefenceSoundPlayer.isPlaying);
+
+        SceneryWorld.LastDefence(Vector3.zero);
+        Engine.Run(0.5f);
+        Assert.True(audio.lastDefenceSoundPlayer.isPlaying);
+    }
+}
