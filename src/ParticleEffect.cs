@@ -19,7 +19,7 @@ public class ParticleEffect : MonoBehaviour{
 	public ParticleEffectColorSetup[] colorSetups;
 
 	private Coroutine unactivateRoutine;
-	private int currentColorCode;
+	private int currentColorCode = -1;
 
 	public void Play(Vector3 position){
 		// Only the first system is moved and timed; the others are assumed to be its children.
@@ -57,8 +57,8 @@ public class ParticleEffect : MonoBehaviour{
     }
 
 	void ChangeColor(int newColorCode){
-		// Colour setups are skipped when the code is unchanged; the field starts at 0, so the
-		// first request for setup 0 never applies it.
+		// Colour setups are skipped when the code is unchanged; the field starts at -1, so the
+		// first request always applies its setup.
 		if(currentColorCode != newColorCode){
 			ParticleEffectColorSetup currentColorSetup = colorSetups[newColorCode];
 			for(int i = 0; i < systems.Length; i += 1){

@@ -251,7 +251,9 @@ namespace UnityEngine
     public static class RenderSettings
     {
         // Unity's default ambient colour for a new scene.
-        public static Color ambientLight { get; set; } = new Color(0.212f, 0.227f, 0.259f, 1f);
+        internal static readonly Color defaultAmbientLight = new Color(0.212f, 0.227f, 0.259f, 1f);
+
+        public static Color ambientLight { get; set; } = defaultAmbientLight;
     }
 
     public class AudioListener : Behaviour
