@@ -22,7 +22,7 @@ public class ColorChanger : DamagerVisual
             rend.material.SetColor("_Color", Color.Lerp(idleColor, triggerColor, t));
             yield return null;
         }
-        StartCoroutine(IdleRoutine());
+        visualRoutine = StartCoroutine(IdleRoutine());
     }
 
     protected override IEnumerator IdleRoutine()
