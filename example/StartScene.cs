@@ -127,7 +127,9 @@ public static class StartScene
         statistics.socialPlatformHandler = Singleton<SocialPlatformHandler>(root);
         game.dayNightCycler = Singleton<DayNightCycle>(root);
         game.landscape = Singleton<Landscape>(root);
-        game.gameControls = Singleton<GameControlsController>(cameraObject);
+        // The controls move the camera's own transform, so they sit on the camera object.
+        game.gameControls = cameraObject.AddComponent<GameControlsController>();
+        singletons.Add(game.gameControls);
         game.gameControls.layerMask = ~0;
         game.gameControls.xBoundary = new Boundary(-30, 30);
         game.gameControls.zBoundary = new Boundary(-30, 30);
