@@ -143,6 +143,7 @@ public static class StartScene
         // The panels that both controllers hold are one and the same.
         menu.battleplanPanel = Placeholders.Child(menu.gameObject, "battleplanPanel").AddComponent<BattleplanPanel>();
         menu.battleplanPanel.numberOfDayEntries = 3;
+        Placeholders.Fill(menu.battleplanPanel);
         Placeholders.Fill(menu);
         game.battleplan = menu.battleplanPanel;
         foreach (Panel panel in new Panel[] { menu.towerBuilder, menu.natureRemovalPanel, menu.buildingPanel, menu.statistcsPanel, menu.battleplanPanel,
