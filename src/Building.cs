@@ -89,9 +89,9 @@ public class Building : MonoBehaviour
 
     public void Save()
     {
-        // Only active towers are written, so a tower being destroyed or replaced by an upgrade is
-        // left out of the save.
-        if (active && type == BuildingType.Tower)
+        // Only active base buildings are written here (towers are saved with their build spots), so
+        // a building replaced by an upgrade is left out of the save.
+        if (active && type == BuildingType.BaseBuilding)
         {
             int settlerCount = IsSettlerBuilding() ? settlerHandler.GetCurrentNumberOfSettlers() : 0;
             GameController.controller.AddBuildingData(buildingNumber, levelHandler.level, settlerCount, levelHandler.GetDayOfPurchase(), transform.localPosition);

@@ -215,9 +215,8 @@ public class MonsterSpawner : MonoBehaviour {
 
                 // Wait before spawning each monster
                 if(monsterObject.spawnTime > 0){
-                    // passedTime shortens only the first monster after a resume; if it reaches
-                    // spawnTime the step goes negative or divides by zero, and the loop ends at
-                    // once.
+                    // passedTime shortens only the first monster after a resume; it stays below
+                    // spawnTime, as passedSpawnTime is cleared after each spawn.
                     for(float t = 0;t < 1;t += Time.deltaTime/(monsterObject.spawnTime - passedTime)){
                         this.passedSpawnTime = t * (monsterObject.spawnTime - passedTime);
                         UpdateVisualTimer(t);
@@ -236,6 +235,7 @@ public class MonsterSpawner : MonoBehaviour {
                 monsterPool.monsters[monsterPool.activeIndex].spawnedCount++;
                 // The saved head start is used once, and later monsters wait their full spawnTime.
                 passedTime = 0;
+                this.passedSpawnTime = 0;
 
                 PlayMonsterPortalSpawnAnimation();
             }

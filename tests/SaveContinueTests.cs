@@ -1,0 +1,193 @@
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+using UnityStub;
+using Xunit;
+
+/// <summary>
+/// J17 and J18: the run written to settlers.dat, and a new start-up continuing it.
+/// </summary>
+public class SaveContinueTests : EngineTest
+{
+    private static int Count<T>(Transform node) where T : Component
+    {
+        int count = node.GetComponent<T>() != null ? 1 : 0;
+        foreach (Transform child in node)
+        {
+            count += Count<T>(child);
+        }
+        return count;
+    }
+
+    // The monsters on the land, found through the physics of their colliders.
+    private static List<Monster> Monsters()
+    {
+        List<Monster> monsters = new List<Monster>();
+        foreach (Collider collider in Physics.OverlapSphere(Vector3.zero, 1000f, ~0))
+        {
+            if (collider.GetComponent<Monster>() != null)
+            {
+                monsters.Add(collider.GetComponent<Monster>());
+            }
+        }
+        return monsters;
+    }
+
+    // Day 1 brings a walker, then after a wait two runners; each session builds the same world.
+    private static void BuildWorld()
+    {
+        GameWorld.Build();
+        PrefabController.controller.monsters[GameWorld.WalkerNumber].spawnTime = 1f;
+        Monster runner = GameWorld.Walker("Runner", 10f, 4f);
+        runner.monsterNumber = 1;
+        PrefabController.controller.monsters[1] = runner;
+        GameWorld.FillPrefabs();
+        GameController.controller.attackWaves[1].monsters = new[] { new MonsterAmount(0f, GameWorld.WalkerNumber, 1, 0), new MonsterAmount(2f, 1, 2, 0) };
+    }
+
+    // The save comes while the walker walks and the runners wait.
+    private static void SaveDuringTheFirstDay()
+    {
+        BuildWorld();
+        GameWorld.NewGame(Difficulty.Normal);
+        GameWorld.LayRoad();
+        GameController.controller.ChangeTime(true);
+        Engine.Run(3f);
+        Assert.Single(Monsters());
+        MenuController.controller.inGameMenuPanel.saveButton.onClick.Invoke();
+    }
+
+    [Fact]
+    public void ASavedDayContinuesWithItsBuildingsMonstersAndSpawner()
+    {
+        SaveDuringTheFirstDay();
+        int[] resources = (int[])ResourceController.controller.GetResourceCount().Clone();
+        float wallLife = GameController.controller.lastDefence.GetCurrentLife();
+
+        Continue();
+
+        Assert.Equal(1, GameController.controller.GetDayNumber());
+        Assert.Equal(TimeOfDay.Day, GameController.controller.GetTime());
+        Assert.Equal(resources, ResourceController.controller.GetResourceCount());
+        Assert.Equal(5, Count<ResourceIncrementer>(GameObject.Find("BaseBuildings").transform));
+        Assert.Equal(wallLife, GameController.controller.lastDefence.GetCurrentLife());
+        Assert.True(GameController.controller.loadNote.gameObject.activeSelf);
+        Assert.True(GameController.controller.loadNote.lastDefenceLifePanel.activeSelf);
+        Assert.Empty(Monsters());
+
+        // Closing the note lets the saved walker go on and the other two come out.
+        GameController.controller.loadNote.closeButton.onClick.Invoke();
+        Engine.Run(0.5f);
+        Assert.Single(Monsters());
+        Engine.Run(2f);
+        Assert.Equal(3, Monsters().Count);
+        KillAll();
+        Assert.Equal(TimeOfDay.Night, GameController.controller.GetTime());
+        Assert.Equal(2, GameController.controller.GetDayNumber());
+    }
+
+    // Continues the saved run from a fresh start-up.
+    private static void Continue()
+    {
+        Engine.Clear();
+        BuildWorld();
+        Engine.Run(2f);
+        GameController.controller.mainMenu.continueButton.onClick.Invoke();
+        Engine.Run(1f);
+    }
+
+    private static void KillAll()
+    {
+        foreach (Monster monster in Monsters())
+        {
+            monster.resourceHandler.TakeDamage(new DamageStats { damage = 1000f });
+        }
+        Engine.Run(1f);
+    }
+
+    // The day titles that the battleplan shows.
+    private static List<string> Battleplan()
+    {
+        List<string> days = new List<string>();
+        foreach (Transform entry in GameController.controller.battleplan.contentNode.transform)
+        {
+            if (entry.gameObject.activeSelf)
+            {
+                days.Add(entry.GetComponent<BattleplanDayEntry>().dayTitle.text);
+            }
+        }
+        return days;
+    }
+
+    [Fact]
+    public void EachSaveEntryPointWritesTheRunAndAnInactiveRunKeepsOnlyStatisticsAndSettings()
+    {
+        string file = saveFolder + "/settlers.dat";
+        GameWorld.Build();
+        Engine.Run(1f);
+        SettingsController.controller.soundMuteButtonMainMenu.onClick.Invoke();
+        Engine.SendApplicationPause(true);
+        Assert.True(File.Exists(file));
+        GameWorld.NewGame(Difficulty.Normal);
+        GameWorld.LayRoad();
+        File.Delete(file);
+        Engine.SendApplicationQuit();
+        Assert.True(File.Exists(file));
+        File.Delete(file);
+        GameController.controller.isQuitting = false;
+        Engine.SendApplicationPause(true);
+        Assert.True(File.Exists(file));
+        File.Delete(file);
+        MenuController.controller.inGameMenuPanel.saveAndQuitButton.onClick.Invoke();
+        Assert.True(File.Exists(file));
+
+        Engine.Clear();
+        GameWorld.Build();
+        Assert.True(SaveDataHandler.handler.GetPlaythroughData().active);
+        Assert.True(SaveDataHandler.handler.GetSettingsData().soundMuted);
+    }
+
+    [Fact]
+    public void AContinuedRunShowsOnlyItsOwnDaysInTheBattleplan()
+    {
+        BuildWorld();
+        GameWorld.NewGame(Difficulty.Normal);
+        GameWorld.LayRoad();
+        GameController.controller.ChangeTime(true);
+        Engine.Run(6f);
+        KillAll();
+        Assert.Equal(2, GameController.controller.GetDayNumber());
+        MenuController.controller.inGameMenuPanel.saveAndQuitButton.onClick.Invoke();
+        Engine.Run(1f);
+
+        GameController.controller.mainMenu.continueButton.onClick.Invoke();
+        Engine.Run(1f);
+
+        Assert.Equal(new[] { "Day 2", "Day 3" }, Battleplan());
+    }
+
+    [Fact]
+    public void ALoadNoteShowsTheWallsLifeAgainAfterOneForADestroyedWall()
+    {
+        GameWorld.StartRun();
+        Object.Destroy(GameController.controller.lastDefence.gameObject);
+        Engine.Step();
+        MenuController.controller.inGameMenuPanel.saveButton.onClick.Invoke();
+        Continue();
+        LoadNote note = GameController.controller.loadNote;
+        Assert.False(note.lastDefenceLifePanel.activeSelf);
+        note.closeButton.onClick.Invoke();
+        Engine.Run(1f);
+        MenuController.controller.inGameMenuPanel.saveAndQuitButton.onClick.Invoke();
+        Engine.Run(1f);
+
+        GameWorld.NewGame(Difficulty.Normal);
+        GameWorld.LayRoad();
+        MenuController.controller.inGameMenuPanel.saveAndQuitButton.onClick.Invoke();
+        Engine.Run(1f);
+        GameController.controller.mainMenu.continueButton.onClick.Invoke();
+        Engine.Run(1f);
+
+        Assert.True(note.lastDefenceLifePanel.activeSelf);
+    }
+}
