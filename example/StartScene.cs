@@ -87,6 +87,8 @@ public static class StartScene
         prefabs.towerFoundations = new GameObject[0];
         prefabs.buildSpotNature = new GameObject[0];
         prefabs.pathLands = new PathLands[0];
+        // One star icon for each success rate, 0 to the gold star.
+        prefabs.iconStars = new[] { new Sprite(), new Sprite(), new Sprite() };
         ResourceController resources = Singleton<ResourceController>(root);
         resources.startResourceAmount = new[] { 100, 50, 50, 20, 0, 0 };
         resources.maxGold = 1000;
@@ -102,6 +104,11 @@ public static class StartScene
         AudioHandler audio = Singleton<AudioHandler>(root);
         audio.audioSourcePool = new MultipleAudioSourceSetup { count = 4 };
         audio.monsterSourcePool = new MultipleAudioSourceSetup { count = 4 };
+        audio.monsterClips = new RepeatAudioClip[System.Enum.GetValues(typeof(MonsterSound)).Length];
+        for (int i = 0; i < audio.monsterClips.Length; i++)
+        {
+            audio.monsterClips[i] = new RepeatAudioClip { clipSetup = new LocationBasedAudioClipSetup { clip = new AudioClip(((MonsterSound)i).ToString(), 1f), volume = 1f } };
+        }
         AssetPoolHandler pool = Singleton<AssetPoolHandler>(root);
         pool.visualResourceDiffCount = 4;
         pool.towerRangeCount = 2;
@@ -134,6 +141,8 @@ public static class StartScene
         // The panels that both controllers hold are one and the same.
         Placeholders.Fill(menu);
         game.battleplan = menu.battleplanPanel;
+        // The battleplan shows three days ahead.
+        game.battleplan.numberOfDayEntries = 3;
         foreach (Panel panel in new Panel[] { menu.towerBuilder, menu.natureRemovalPanel, menu.buildingPanel, menu.statistcsPanel, menu.battleplanPanel,
             menu.lastDefencePanel, menu.observatoryPanel, menu.inGameMenuPanel })
         {
@@ -152,6 +161,14 @@ public static class StartScene
             Placeholders.Fill(prefab);
         }
         Placeholders.Fill(canvasController);
+        // A monster's armour and shield bars each sit in a group that is hidden when it has none.
+        MonsterResourceRepresentation bars = pool.monsterResourceRepresentationPrefab;
+        foreach (Image bar in new[] { bars.armorImage, bars.shieldImage })
+        {
+            bar.transform.SetParent(Placeholders.Child(bars.gameObject, bar.name + "Group").transform, false);
+        }
+        // The effect panel is shown only for monsters with an effect.
+        bars.monsterEffectRepresentation.gameObject.SetActive(false);
         singletons.Clear();
 
         // The continue panel holds the saved run's button and status.
