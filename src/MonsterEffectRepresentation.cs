@@ -12,7 +12,6 @@ public partial class MonsterEffectRepresentation : MonoBehaviour
 
     private void Start()
     {
-        DisableTimer(true);
         ToggleSilencePanel(false);
     }
 }
