@@ -21,9 +21,9 @@ public class MonsterBuffer : MonsterEffect
 
     private void OnDestroy()
     {
-        // On destroy, the buff is taken back from everything in range. This is skipped on quit or
-        // reset.
-        if(!GameController.controller.IsQuittingOrResetting())
+        // On destroy, the buff is taken back from everything in range, unless a silence already
+        // took it back. This is skipped on quit or reset.
+        if(!GameController.controller.IsQuittingOrResetting() && !IsSilenced())
         {
             BuffAllMonstersInRange(false);
         }   
