@@ -258,6 +258,133 @@ public static class GameWorld
         LayRoad();
     }
 
+    #region Monster effects (J13)
+
+    /// <summary>
+    /// A walking monster prefab at PrefabController.monsters[number] carrying the effect T. With a
+    /// range the effect sits on a child with a trigger sphere of that radius (and a MonsterDetector
+    /// for a MonsterBuffer), as a healer's or buffer's range does.
+    /// </summary>
+    public static T EffectMonster<T>(int number, string name, float life, float speed, float range = 0f) where T : MonsterEffect
+    {
+        Monster monster = Walker(name, life, speed);
+        monster.monsterNumber = number;
+        PrefabController.controller.monsters[number] = monster;
+        GameObject holder = monster.gameObject;
+        if (range > 0f)
+        {
+            holder = Placeholders.Child(monster.gameObject, name + " Range");
+            SphereCollider sphere = holder.AddComponent<SphereCollider>();
+            sphere.isTrigger = true;
+            sphere.radius = range;
+            if (typeof(T) == typeof(MonsterBuffer))
+            {
+                holder.AddComponent<MonsterDetector>().range = range;
+            }
+        }
+        T effect = holder.AddComponent<T>();
+        unfilled.Add(effect);
+        monster.monsterEffect = effect;
+        if (effect is MonsterBuffer buffer)
+        {
+            buffer.monsterDetector = holder.GetComponent<MonsterDetector>();
+        }
+        return effect;
+    }
+
+    /// <summary>
+    /// Night 1 of a new game at Normal whose first day brings the given groups of monsters.
+    /// </summary>
+    public static void StartRunWithWave(params MonsterAmount[] wave)
+    {
+        GameController.controller.attackWaves[1] = new AttackSpecification("Day 1", wave, 0, false);
+        FillPrefabs();
+        NewGame(Difficulty.Normal);
+        LayRoad();
+    }
+
+    /// <summary>
+    /// The observatory's change button, as pressed at night: the day starts.
+    /// </summary>
+    public static void StartDay()
+    {
+        Tap(GameObject.Find(PrefabController.controller.buildings[4].levels[0].name));
+        MenuController.controller.observatoryPanel.changeButton.onClick.Invoke();
+    }
+
+    /// <summary>
+    /// Runs frames until a monster of the prefab has come out and returns it, renamed so that the
+    /// next call finds the next one.
+    /// </summary>
+    public static Monster NextMonster(string prefabName)
+    {
+        for (int frame = 0; frame < 600; frame++)
+        {
+            GameObject found = GameObject.Find(prefabName + "(Clone)");
+            if (found != null)
+            {
+                found.name = prefabName + " " + Engine.frameCount;
+                return found.GetComponent<Monster>();
+            }
+            Engine.Step();
+        }
+        throw new InvalidOperationException("no " + prefabName + " came out");
+    }
+
+    /// <summary>
+    /// A tower to be wrecked (tag Building, layer 11, a StaticLevelHandler that cost 10 gold),
+    /// placed under the BaseBuildings node and activated as its Faller would.
+    /// </summary>
+    public static Building Tower(Vector3 position)
+    {
+        Building prefab = TowerPrefab<ResourceIncrementer>("Tower");
+        ResourceIncrementer storage = (ResourceIncrementer)prefab.buildingEffect;
+        storage.resourceType = Resource.Gold;
+        storage.maxAmount = ResourceController.controller.maxGold;
+        return PlaceTower(prefab, position);
+    }
+
+    /// <summary>
+    /// A Silencer tower of the given range and power, placed like Tower.
+    /// </summary>
+    public static Building SilencerTower(Vector3 position, float range, int power)
+    {
+        Building prefab = TowerPrefab<Silencer>("Silencer");
+        Silencer silencer = (Silencer)prefab.buildingEffect;
+        silencer.silencingPower = power;
+        silencer.detector = Placeholders.Child(prefab.gameObject, "Detector").AddComponent<MonsterDetector>();
+        silencer.detector.range = range;
+        silencer.detector.GetComponent<SphereCollider>().isTrigger = true;
+        return PlaceTower(prefab, position);
+    }
+
+    private static Building TowerPrefab<T>(string name) where T : BuildingEffect
+    {
+        // The Building itself is left unfilled: no settler handler, no information panel.
+        Building prefab = Engine.CreatePrefab(name, typeof(Collider)).AddComponent<Building>();
+        unfilled.Add(prefab.gameObject.AddComponent<StaticLevelHandler>());
+        unfilled.Add(prefab.gameObject.AddComponent<T>());
+        prefab.tag = "Building";
+        prefab.gameObject.layer = 11;
+        prefab.type = BuildingType.Tower;
+        prefab.levelHandler = prefab.GetComponent<StaticLevelHandler>();
+        ((StaticLevelHandler)prefab.levelHandler).price = new[] { new ResourceAmount(Resource.Gold, 10) };
+        prefab.buildingEffect = prefab.GetComponent<T>();
+        return prefab;
+    }
+
+    private static Building PlaceTower(Building prefab, Vector3 position)
+    {
+        FillPrefabs();
+        Building tower = UnityEngine.Object.Instantiate(prefab, position, Quaternion.identity, GameObject.Find("BaseBuildings").transform);
+        tower.ActivateBuilding(true);
+        // Bought on day 0, so the nightly note does not list it.
+        tower.levelHandler.SetDayOfPurchase(0);
+        return tower;
+    }
+
+    #endregion
+
     private static void Assert(bool condition, string message)
     {
         if (!condition)
