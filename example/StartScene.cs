@@ -120,6 +120,11 @@ public static class StartScene
         {
             ParticleEffect effect = Engine.CreatePrefab(effects.GetValue(i) + "Effect", typeof(ParticleSystem)).AddComponent<ParticleEffect>();
             effect.systems = new[] { effect.GetComponent<ParticleSystem>() };
+            effect.colorSetups = new[]
+            {
+                new ParticleEffectColorSetup { title = "White", startColor = new[] { Color.white }, colorOverLifetime = new Gradient[0] },
+                new ParticleEffectColorSetup { title = "Red", startColor = new[] { new Color(1, 0, 0, 1) }, colorOverLifetime = new Gradient[0] },
+            };
             singletons.Add(effect);
             pool.particleSystemAssetDefinitions[i] = new ParticleSystemAsset { type = (ParticleSystemAssetType)effects.GetValue(i), prefab = effect, count = 2 };
         }
@@ -141,6 +146,7 @@ public static class StartScene
         game.mainMenu.gameObject.AddComponent<CanvasGroup>();
 
         // The panels that both controllers hold are one and the same.
+        // The battleplan shows three days ahead.
         menu.battleplanPanel = Placeholders.Child(menu.gameObject, "battleplanPanel").AddComponent<BattleplanPanel>();
         menu.battleplanPanel.numberOfDayEntries = 3;
         Placeholders.Fill(menu.battleplanPanel);
@@ -171,6 +177,14 @@ public static class StartScene
         Placeholders.Fill(statistics.tutorial);
         // The bubble's tap prompt fades in once a message is fully shown.
         statistics.tutorial.tutorialTextHandlerPrefab.clickIndicator.alpha = 0f;
+        // A monster's armour and shield bars each sit in a group that is hidden when it has none.
+        MonsterResourceRepresentation bars = pool.monsterResourceRepresentationPrefab;
+        foreach (Image bar in new[] { bars.armorImage, bars.shieldImage })
+        {
+            bar.transform.SetParent(Placeholders.Child(bars.gameObject, bar.name + "Group").transform, false);
+        }
+        // The effect panel is shown only for monsters with an effect.
+        bars.monsterEffectRepresentation.gameObject.SetActive(false);
         singletons.Clear();
 
         // The continue panel holds the saved run's button and status.
