@@ -170,6 +170,8 @@ public static class StartScene
             Placeholders.Fill(prefab);
         }
         Placeholders.Fill(canvasController);
+        // The day's note shows the five resources that are counted daily, food aside.
+        System.Array.Resize(ref game.dailyNote.resourcePapers, 5);
         menu.statistcsPanel.maxResourceCount = 99999;
         menu.statistcsPanel.maxMonsterAndTowerCount = 999;
         canvasController.achievementPopUpHandler.achievementMultiplePopUpDelay = 0.5f;

@@ -90,11 +90,11 @@ public static class GameWorld
         }
 
         FillPrefabs();
-        if (!tutorial)
-        {
-            SaveDataHandler.handler.SetDataAndSave(null, null, new SettingsData { tutorialMuted = true });
-        }
         Engine.Step();
+        if (!tutorial && SettingsController.controller.TutorialEnabled())
+        {
+            SettingsController.controller.ToggleTutorial();
+        }
     }
 
     /// <summary>
