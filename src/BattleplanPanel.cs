@@ -49,6 +49,10 @@ public class BattleplanPanel : Panel
     {
         index = 0;
         activeDayEntries = 0;
+        foreach (BattleplanDayEntry entry in battleplanDayEntries)
+        {
+            entry.gameObject.SetActive(false);
+        }
     }
 
     public void Scroll(Vector2 valueChange)

@@ -39,6 +39,7 @@ public abstract class Note : MonoBehaviour
         }
         else
         {
+            lastDefenceLifePanel.SetActive(true);
             lastDefenceLifeStatus.text = (int)lastDefenceLife + "/" + (int)lastDefenceMaxLife;
             // lastDefenceMaxLife must be non-zero here; otherwise the fill becomes NaN or
             // infinite.
