@@ -48,7 +48,8 @@ public abstract class MonsterEffect : MonoBehaviour
 
     public float GetEffectCooldown()
     {
-        return effectRepresentator.GetCooldownProgress();
+        // A loaded monster that has not started yet has no panel and keeps its loaded cooldown.
+        return effectRepresentator != null ? effectRepresentator.GetCooldownProgress() : cdStartTimer;
     }
 
     public bool IsSilenced()

@@ -86,11 +86,11 @@ public class SaveContinueTests : EngineTest
         Assert.Equal(2, GameController.controller.GetDayNumber());
     }
 
-    // Continues the saved run from a fresh start-up.
-    private static void Continue()
+    // Continues the saved run from a fresh start-up of the same world.
+    private static void Continue(System.Action buildWorld = null)
     {
         Engine.Clear();
-        BuildWorld();
+        (buildWorld ?? BuildWorld)();
         Engine.Run(2f);
         GameController.controller.mainMenu.continueButton.onClick.Invoke();
         Engine.Run(1f);
@@ -189,5 +189,42 @@ public class SaveContinueTests : EngineTest
         Engine.Run(1f);
 
         Assert.True(note.lastDefenceLifePanel.activeSelf);
+    }
+
+    // The run as settlers.dat holds it.
+    private PlaythroughData SavedRun()
+    {
+        using (FileStream stream = File.OpenRead(saveFolder + "/settlers.dat"))
+        {
+            return ((SaveData)new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Deserialize(stream)).playthroughData;
+        }
+    }
+
+    // Day 1 brings a healer with a four-second cooldown.
+    private static void BuildHealerWorld()
+    {
+        GameWorld.Build();
+        GameWorld.EffectMonster<Healer>(1, "Healer", 10f, 1f, 3f).healingCooldownTime = 4f;
+        GameWorld.FillPrefabs();
+        GameController.controller.attackWaves[1] = new AttackSpecification("Day 1", new[] { new MonsterAmount(0f, 1, 1, 0) }, 0, false);
+    }
+
+    [Fact]
+    public void APauseWhileTheLoadNoteIsOpenSavesTheEffectCooldownThatWasLoaded()
+    {
+        BuildHealerWorld();
+        GameWorld.NewGame(Difficulty.Normal);
+        GameWorld.LayRoad();
+        GameWorld.StartDay();
+        GameWorld.NextMonster("Healer");
+        Engine.Run(1f);
+        MenuController.controller.inGameMenuPanel.saveButton.onClick.Invoke();
+        float cooldown = SavedRun().monsters[0].effectCooldown;
+        Assert.InRange(cooldown, 0.2f, 0.3f);
+
+        Continue(BuildHealerWorld);
+        Engine.SendApplicationPause(true);
+
+        Assert.Equal(cooldown, SavedRun().monsters[0].effectCooldown);
     }
 }
