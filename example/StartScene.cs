@@ -123,6 +123,12 @@ public static class StartScene
             singletons.Add(effect);
             pool.particleSystemAssetDefinitions[i] = new ParticleSystemAsset { type = (ParticleSystemAssetType)effects.GetValue(i), prefab = effect, count = 2 };
         }
+        // Buildings explode in a red colour setup 0 or a blue setup 1; the effect's own start colour is white.
+        pool.particleSystemAssetDefinitions[(int)ParticleSystemAssetType.Explosion].prefab.colorSetups = new[]
+        {
+            new ParticleEffectColorSetup { title = "Red", startColor = new[] { new Color(1, 0, 0, 1) }, colorOverLifetime = new Gradient[0] },
+            new ParticleEffectColorSetup { title = "Blue", startColor = new[] { new Color(0, 0, 1, 1) }, colorOverLifetime = new Gradient[0] },
+        };
         Singleton<CameraShaker>(cameraObject);
         statistics.socialPlatformHandler = Singleton<SocialPlatformHandler>(root);
         game.dayNightCycler = Singleton<DayNightCycle>(root);
@@ -130,12 +136,27 @@ public static class StartScene
         // The controls move the camera's own transform, so they sit on the camera object.
         game.gameControls = cameraObject.AddComponent<GameControlsController>();
         singletons.Add(game.gameControls);
-        game.gameControls.layerMask = ~0;
+        // Taps hit every layer but Ignore Raycast (2), where the towers' range spheres lie.
+        game.gameControls.layerMask = ~(1 << 2);
         game.gameControls.xBoundary = new Boundary(-30, 30);
         game.gameControls.zBoundary = new Boundary(-30, 30);
         game.gameControls.zoomBoundary = new Boundary(3, 20);
         game.gameControls.xDragSpeed = 10;
         game.gameControls.yDragSpeed = 10;
+        // A flick coasts on and slows down, two fingers zoom, and a press held half a second marks a tower.
+        game.gameControls.momentumMultiplier = new Vector2(60, 60);
+        game.gameControls.momentumFalloffMultiplier = new Vector2(1, 1);
+        game.gameControls.mobileZoomMultiplier = 0.05f;
+        game.gameControls.lightSelectionThreshold = 0.5f;
+        // At game over the camera glides over the base, a twentieth of a second per unit.
+        AnimationCurve linear = new AnimationCurve();
+        linear.AddKey(0f, 0f);
+        linear.AddKey(1f, 1f);
+        game.gameControls.gameOverRoutineParameters = new[] { new MoveAnimationParameters { moveToPosition = new Vector3(0, 30, 18), moveCurve = linear, duration = 0.05f } };
+        // The game-ending controller beside the controls turns the day-night cycle's light.
+        GameEndingController ending = cameraObject.GetComponent<GameEndingController>();
+        ending.lightController = game.dayNightCycler;
+        singletons.Add(ending);
         statistics.tutorial.cameraController = game.gameControls;
         game.mainMenu = Singleton<MainMenu>(canvas);
         game.mainMenu.gameObject.AddComponent<CanvasGroup>();
@@ -161,6 +182,7 @@ public static class StartScene
             Placeholders.Fill(prefab);
         }
         Placeholders.Fill(canvasController);
+        Sky(game.dayNightCycler, audio);
         menu.statistcsPanel.maxResourceCount = 99999;
         menu.statistcsPanel.maxMonsterAndTowerCount = 999;
         canvasController.achievementPopUpHandler.achievementMultiplePopUpDelay = 0.5f;
@@ -193,6 +215,26 @@ public static class StartScene
         Image timer = Engine.CreatePrefab(name, typeof(RectTransform)).AddComponent<Image>();
         Placeholders.Child(timer.gameObject, "Bar").AddComponent<Image>();
         return timer;
+    }
+
+    // The sun rises from dark to white and sets to dark, the moon to a dim blue; each change takes
+    // a second. Storm flashes reach 2 to 3 and thunder; the last defence's lasers hum on.
+    private static void Sky(DayNightCycle cycle, AudioHandler audio)
+    {
+        LightState dark = new LightState(new Vector3(0, 0, 0), new Color(0, 0, 0, 1), 1f, 0f);
+        cycle.sun.start = cycle.moon.start = cycle.sun.end = cycle.moon.end = dark;
+        cycle.sun.middle = new LightState(new Vector3(50, 0, 0), Color.white, 1f, 1f);
+        cycle.moon.middle = new LightState(new Vector3(30, 0, 0), new Color(0.2f, 0.2f, 0.5f, 1f), 1f, 0.4f);
+        cycle.stormSetup = new RandomLightNoise
+        {
+            intensityVariation = new Vector2(2f, 3f),
+            lightUpDuration = new Vector2(0.1f, 0.1f),
+            lightDownDuration = new Vector2(0.2f, 0.2f),
+            delayDuration = new Vector2(1f, 1f),
+            otherAngle = new Vector3(80, 0, 0),
+        };
+        audio.thunderClip.clips = new[] { new AudioClipSetup { clip = new AudioClip("Thunder", 2f), volume = 1f } };
+        audio.lastDefenceSoundPlayer.loop = true;
     }
 
     private static TutorialMessage Message(string text, int triggerValue, TutorialPrompt prompt)

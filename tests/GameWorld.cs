@@ -69,7 +69,8 @@ public static class GameWorld
         }
         prefabs.castle = Tagged("Castle", new Vector3(-16, Land.groundY, 16));
         prefabs.lighthouse = Tagged("LightHouse", new Vector3(-14, Land.groundY, 14));
-        prefabs.lastDefence = Prefab<LastDefence>("LastDefence", "LastDefence", typeof(ResourceHandler), typeof(SphereCollider));
+        // The last defence goes when a run is quit; its panel shows one slot for each of its one-resource prices.
+        prefabs.lastDefence = Prefab<LastDefence>("LastDefence", "LastDefence", typeof(ResourceHandler), typeof(SphereCollider), typeof(DestroyOnReset));
         prefabs.lastDefence.resource = prefabs.lastDefence.GetComponent<ResourceHandler>();
         prefabs.lastDefence.resource.maxResources = new MonsterResourceAmount(50, 0, 0);
         prefabs.lastDefence.resource.useResourceRepresentatorFromPool = false;
@@ -80,6 +81,9 @@ public static class GameWorld
         prefabs.lastDefence.hpMaxPrice = new[] { new ResourceAmount(Resource.Stone, 10) };
         prefabs.lastDefence.transform.position = new Vector3(-10, Land.groundY, 12);
         prefabs.lastDefence.GetComponent<SphereCollider>().isTrigger = true;
+        LastDefencePanel panel = MenuController.controller.lastDefencePanel;
+        panel.restoreLifePrices = new[] { panel.restoreLifePrices[0] };
+        panel.extendMaxLifePrices = new[] { panel.extendMaxLifePrices[0] };
 
         prefabs.monsters[WalkerNumber] = Walker("Walker", 10f, 4f);
         game.attackWaves = new List<AttackSpecification>();
@@ -257,6 +261,54 @@ public static class GameWorld
         NewGame(Difficulty.Normal);
         LayRoad();
     }
+
+    #region Camera, sound and light jobs (J27-J29)
+
+    /// <summary>
+    /// The run's placed object with the given tag (castle, lighthouse, observatory, ...).
+    /// </summary>
+    public static GameObject Placed(string tag)
+    {
+        foreach (Transform child in GameController.controller.buildingNode.transform)
+        {
+            if (child.gameObject.tag == tag)
+            {
+                return child.gameObject;
+            }
+        }
+        return null;
+    }
+
+    /// <summary>
+    /// The build spot that a tile off the road became, at the given tile coordinates.
+    /// </summary>
+    public static BuildSpot Spot(int x, int y)
+    {
+        Transform landNode = GameController.controller.landscape.landNode.transform;
+        Vector3 local = new Vector3(x * Land.size, y * Land.size, 0f);
+        foreach (Transform child in landNode)
+        {
+            BuildSpot spot = child.GetComponent<BuildSpot>();
+            if (spot != null && (child.localPosition - local).sqrMagnitude < 1e-8f)
+            {
+                return spot;
+            }
+        }
+        return null;
+    }
+
+    /// <summary>
+    /// Taps the observatory at night and presses its button: the day begins.
+    /// </summary>
+    public static void StartDay()
+    {
+        Tap(Placed("Observatory"));
+        Engine.Run(0.5f);
+        MenuController.controller.observatoryPanel.changeButton.onClick.Invoke();
+        Engine.Run(1f);
+    }
+
+    #endregion
 
     private static void Assert(bool condition, string message)
     {
