@@ -10,7 +10,7 @@ public class AudioTests : EngineTest
     [Fact]
     public void TheForestFollowsTheTimeOfDayAndTheRainAndFadesWithDistance()
     {
-        SceneryWorld.Start();
+        GameWorld.Build();
         AudioHandler audio = AudioHandler.handler;
         // The forest lies 30 past the point that the camera looks at; it is heard up to 60 away.
         audio.forestClip.volume = 1f;
@@ -37,8 +37,8 @@ public class AudioTests : EngineTest
     [Fact]
     public void AMonsterTypesLoopPlaysWhileSuchMonstersLiveAndStopsWithTheLast()
     {
-        SceneryWorld.Start();
-        RepeatAudioClip wings = SceneryWorld.MonsterSounds()[(int)MonsterSound.wings];
+        GameWorld.Build();
+        RepeatAudioClip wings = AudioHandler.handler.monsterClips[(int)MonsterSound.wings];
         Monster prefab = SceneryWorld.Monster(MonsterSound.wings);
         Monster first = Object.Instantiate(prefab);
         Monster second = Object.Instantiate(prefab);
@@ -60,7 +60,7 @@ public class AudioTests : EngineTest
     [Fact]
     public void NightlyResourcesSoundAfterTheirDelayAndTheCastleSoundsWhenTapped()
     {
-        SceneryWorld.Start();
+        GameWorld.StartRun();
         AudioHandler audio = AudioHandler.handler;
 
         // As a resource building does at nightfall.
@@ -71,9 +71,7 @@ public class AudioTests : EngineTest
         Assert.True(audio.resourceChangeSoundPlayer.isPlaying);
         Assert.Same(audio.resourceChangeClip.clip, audio.resourceChangeSoundPlayer.clip);
 
-        GameObject castle = SceneryWorld.WorldObject("Castle", new Vector3(0, 0, 2));
-        castle.SetActive(true);
-        SceneryWorld.Tap(castle);
+        GameWorld.Tap(GameWorld.Placed("Castle"));
         Assert.True(audio.buildingSoundPlayer.isPlaying);
         Assert.Same(MenuController.controller.castleSelectionSound.clip, audio.buildingSoundPlayer.clip);
     }
@@ -81,7 +79,7 @@ public class AudioTests : EngineTest
     [Fact]
     public void TheSoundButtonMutesAndUnmutes()
     {
-        SceneryWorld.Start();
+        GameWorld.Build();
         UnityEngine.UI.Button button = SettingsController.controller.soundMuteButtonMainMenu;
 
         button.onClick.Invoke();
@@ -95,18 +93,17 @@ public class AudioTests : EngineTest
     [Fact]
     public void ReopeningAPanelWhileItsSoundFadesOutKeepsTheSoundsVolume()
     {
-        SceneryWorld.Start();
+        GameWorld.StartRun();
         AudioHandler audio = AudioHandler.handler;
         audio.fadeOutAudioDuration = 2f;
         AudioClipSetup castleSound = MenuController.controller.castleSelectionSound;
         castleSound.clip = new AudioClip("castle", 10f);
         castleSound.volume = 0.4f;
-        GameObject castle = SceneryWorld.WorldObject("Castle", new Vector3(0, 0, 2));
-        castle.SetActive(true);
+        GameObject castle = GameWorld.Placed("Castle");
 
-        SceneryWorld.Tap(castle);
+        GameWorld.Tap(castle);
         Engine.Run(0.5f);
-        SceneryWorld.Tap(castle);
+        GameWorld.Tap(castle);
         Engine.Run(0.5f);
 
         Assert.True(audio.buildingSoundPlayer.isPlaying);
@@ -116,13 +113,11 @@ public class AudioTests : EngineTest
     [Fact]
     public void QuittingStopsTheLaserHumAndANewWallHumsAgain()
     {
-        // A run at night, when the last defence's lasers hum.
-        SceneryWorld.Start(1, true);
+        // A run by day, when the last defence's lasers hum.
+        GameWorld.StartRun();
+        GameWorld.StartDay();
         AudioHandler audio = AudioHandler.handler;
-        audio.lastDefenceSoundPlayer.loop = true;
-        PrefabController.controller.lastDefence.gameObject.AddComponent<DestroyOnReset>();
-        LastDefence wall = SceneryWorld.LastDefence(Vector3.zero);
-        Engine.Run(0.5f);
+        LastDefence wall = GameController.controller.lastDefence;
         Assert.True(audio.lastDefenceSoundPlayer.isPlaying);
 
         GameController.controller.QuitGame();
@@ -130,8 +125,10 @@ public class AudioTests : EngineTest
         Assert.True(wall == null);
         Assert.False(audio.lastDefenceSoundPlayer.isPlaying);
 
-        SceneryWorld.LastDefence(Vector3.zero);
-        Engine.Run(0.5f);
+        // A new run's wall hums on its first day.
+        GameWorld.NewGame(Difficulty.Normal);
+        GameWorld.LayRoad();
+        GameWorld.StartDay();
         Assert.True(audio.lastDefenceSoundPlayer.isPlaying);
     }
 }

@@ -10,39 +10,40 @@ public class CameraAndTouchTests : EngineTest
     [Fact]
     public void ADragPansWithinTheLimitsAndCoastsAfterRelease()
     {
-        SceneryWorld.Start();
+        GameWorld.StartRun();
         Transform camera = SceneryWorld.Camera.transform;
         Vector2 finger = new Vector2(960, 540);
         SceneryWorld.Touch(SceneryWorld.Finger(finger, TouchPhase.Began));
-        for (int i = 0; i < 5; i++)
+        for (int i = 0; i < 20; i++)
         {
-            // Left and down: the view moves right and far past the back limit.
+            // Left and down: the view moves right and past the scene's back limit at 30.
             finger += new Vector2(-100, -300);
             SceneryWorld.Touch(SceneryWorld.Finger(finger, TouchPhase.Moved));
         }
         float released = camera.position.x;
         Assert.True(released > 1f);
-        Assert.Equal(-5f, camera.position.z, 3);
+        Assert.Equal(30f, camera.position.z, 3);
 
         SceneryWorld.Touch(SceneryWorld.Finger(finger, TouchPhase.Ended));
         SceneryWorld.Touch();
         Engine.Run(1f);
 
         Assert.True(camera.position.x > released + 0.5f);
-        Assert.Equal(-5f, camera.position.z, 3);
+        Assert.Equal(30f, camera.position.z, 3);
     }
 
     [Fact]
     public void TwoFingersPinchZoomWithinTheBounds()
     {
-        SceneryWorld.Start();
+        GameWorld.StartRun();
         Camera camera = SceneryWorld.Camera;
         float normalize = CanvasController.controller.orthographicNormalizeMultiplier;
 
-        Pinch(30f, 10);
-        Assert.Equal(5f * normalize, camera.orthographicSize, 3);
-        Pinch(-30f, 10);
-        Assert.Equal(15f * normalize, camera.orthographicSize, 3);
+        // The scene's zoom limits are 3 to 20.
+        Pinch(30f, 12);
+        Assert.Equal(3f * normalize, camera.orthographicSize, 3);
+        Pinch(-30f, 12);
+        Assert.Equal(20f * normalize, camera.orthographicSize, 3);
     }
 
     [Theory]
@@ -55,49 +56,46 @@ public class CameraAndTouchTests : EngineTest
     [InlineData("Observatory")]
     public void ATapOnATaggedObjectOpensItsPanel(string tag)
     {
-        SceneryWorld.Start();
+        GameWorld.StartRun();
         MenuController menu = MenuController.controller;
-        Vector3 at = new Vector3(0, 0, 2);
-        GameObject target = tag == "Portal" ? GameObject.Find("Portal") : SceneryWorld.WorldObject(tag, at);
+        GameObject target;
         Panel panel;
         switch (tag)
         {
             case "Building":
-                Object.Destroy(target);
-                target = SceneryWorld.Tower(at).gameObject;
+                target = SceneryWorld.Tower(Above(0, 2)).gameObject;
                 panel = menu.buildingPanel;
                 break;
             case "BuildSpot":
-                BuildSpot spot = target.AddComponent<BuildSpot>();
-                spot.Activate();
+                BuildSpot spot = GameWorld.Spot(1, 2);
                 spot.PopulateWithNature(new GameObject("Tree"), 0);
+                target = spot.gameObject;
                 panel = menu.natureRemovalPanel;
                 break;
             case "Castle":
+                target = GameWorld.Placed(tag);
                 panel = menu.statistcsPanel;
                 break;
             case "Portal":
+                target = GameObject.Find("Portal");
                 panel = menu.battleplanPanel;
                 break;
             case "LastDefence":
-                Object.Destroy(target);
-                target = SceneryWorld.LastDefence(at).gameObject;
+                target = GameController.controller.lastDefence.gameObject;
                 panel = menu.lastDefencePanel;
                 break;
             case "LightHouse":
+                target = GameWorld.Placed(tag);
                 panel = menu.inGameMenuPanel;
                 break;
             default:
-                ChurchTower tower = Placeholders.Fill(target.AddComponent<ChurchTower>());
-                Placeholders.Child(tower.speedUpCooldownInformationObject.gameObject, "Timer").AddComponent<UnityEngine.UI.Image>();
+                target = GameWorld.Placed(tag);
                 panel = menu.observatoryPanel;
                 break;
         }
-        target.SetActive(true);
-        Engine.Step();
         Assert.Same(menu.hiddenNode.transform, panel.transform.parent);
 
-        SceneryWorld.Tap(target);
+        GameWorld.Tap(target);
         Engine.Run(1f);
 
         Assert.True(panel.gameObject.activeInHierarchy);
@@ -107,8 +105,8 @@ public class CameraAndTouchTests : EngineTest
     [Fact]
     public void ALongPressShowsATowersRangeUntilReleasedAndOpensNoPanel()
     {
-        SceneryWorld.Start();
-        Building tower = SceneryWorld.Tower(new Vector3(0, 0, 2));
+        GameWorld.StartRun();
+        Building tower = SceneryWorld.Tower(Above(0, 2));
         TowerRange range = AssetPoolHandler.handler.GetTowerRange(0);
         Vector2 point = SceneryWorld.ScreenPoint(tower.transform.position);
 
@@ -130,15 +128,21 @@ public class CameraAndTouchTests : EngineTest
     [Fact]
     public void ATapOnGoldRemovesItAndAddsOneGold()
     {
-        SceneryWorld.Start();
-        GameObject gold = SceneryWorld.WorldObject("Gold", new Vector3(0, 0, 2));
+        GameWorld.StartRun();
+        GameObject gold = SceneryWorld.WorldObject("Gold", Above(0, 2));
         gold.SetActive(true);
         int before = ResourceController.controller.GetResourceCount()[(int)Resource.Gold];
 
-        SceneryWorld.Tap(gold);
+        GameWorld.Tap(gold);
 
         Assert.True(gold == null);
         Assert.Equal(before + 1, ResourceController.controller.GetResourceCount()[(int)Resource.Gold]);
+    }
+
+    // A point just above the land, over which taps hit the object rather than the tile.
+    private static Vector3 Above(float x, float z)
+    {
+        return new Vector3(x, Land.groundY + 1f, z);
     }
 
     // Both fingers move apart (positive) or together (negative) by the given pixels each frame.

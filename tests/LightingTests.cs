@@ -10,7 +10,7 @@ public class LightingTests : EngineTest
     [Fact]
     public void DawnAndNightfallMoveTheLightsOverTheirDuration()
     {
-        SceneryWorld.Start();
+        GameWorld.Build();
         DayNightCycle cycle = GameController.controller.dayNightCycler;
         Light sun = cycle.sun.lightComponent;
         Light moon = cycle.moon.lightComponent;
@@ -36,7 +36,7 @@ public class LightingTests : EngineTest
     [Fact]
     public void TheStormFlashesAndThundersUntilItStops()
     {
-        SceneryWorld.Start();
+        GameWorld.Build();
         DayNightCycle cycle = GameController.controller.dayNightCycler;
         AudioHandler audio = AudioHandler.handler;
         cycle.SetTimeOfDayInstantly(TimeOfDay.Day);
@@ -63,7 +63,7 @@ public class LightingTests : EngineTest
     [Fact]
     public void GameOverTurnsTheLightAndTheAmbienceToTheGameOverState()
     {
-        SceneryWorld.Start(1, true);
+        GameWorld.StartRun();
         DayNightCycle cycle = GameController.controller.dayNightCycler;
         cycle.SetTimeOfDayInstantly(TimeOfDay.Day);
         GameEndingController ending = GameController.controller.gameControls.GetComponent<GameEndingController>();
@@ -82,13 +82,14 @@ public class LightingTests : EngineTest
     [Fact]
     public void AtGameOverTheFirstExplosionTakesColourSetupZero()
     {
-        SceneryWorld.Start(1, true);
+        GameWorld.StartRun();
         SceneryWorld.BaseBuildingThatExplodesAtGameOver();
 
         GameController.controller.TriggerGameOver();
         Engine.Run(1f);
 
-        ParticleEffect explosion = AssetPoolHandler.handler.particleSystemAssetDefinitions[0].instances[0];
+        ParticleSystemAsset explosions = System.Array.Find(AssetPoolHandler.handler.particleSystemAssetDefinitions, asset => asset.type == ParticleSystemAssetType.Explosion);
+        ParticleEffect explosion = explosions.instances[0];
         Assert.True(explosion.gameObject.activeSelf);
         Assert.Equal(new Color(1, 0, 0, 1), explosion.systems[0].main.startColor.color);
     }

@@ -10,7 +10,7 @@ public class TowerVisualTests : EngineTest
     [Fact]
     public void EachShotStopsTheLastReloadFadeAndStartsFromTheIdleColour()
     {
-        SceneryWorld.Start();
+        GameWorld.Build();
         ColorChanger glow = SceneryWorld.GlowTower(Vector3.zero, 0.3f);
         Material material = glow.GetComponent<Renderer>().material;
         Monster prefab = SceneryWorld.Monster(MonsterSound.none);
