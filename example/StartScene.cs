@@ -87,6 +87,8 @@ public static class StartScene
         prefabs.towerFoundations = new GameObject[0];
         prefabs.buildSpotNature = new GameObject[0];
         prefabs.pathLands = new PathLands[0];
+        // One star icon for each success rate, 0 to the gold star.
+        prefabs.iconStars = new[] { new Sprite(), new Sprite(), new Sprite() };
         ResourceController resources = Singleton<ResourceController>(root);
         resources.startResourceAmount = new[] { 100, 50, 50, 20, 0, 0 };
         resources.maxGold = 1000;
@@ -128,6 +130,7 @@ public static class StartScene
         game.gameControls.xDragSpeed = 10;
         game.gameControls.yDragSpeed = 10;
         statistics.tutorial.cameraController = game.gameControls;
+        Placeholders.Fill(statistics.tutorial);
         game.mainMenu = Singleton<MainMenu>(canvas);
         game.mainMenu.gameObject.AddComponent<CanvasGroup>();
 
@@ -153,6 +156,7 @@ public static class StartScene
         }
         Placeholders.Fill(canvasController);
         singletons.Clear();
+        RunValues(game, menu, audio);
 
         // The continue panel holds the saved run's button and status.
         MainMenu mainMenu = game.mainMenu;
@@ -164,6 +168,61 @@ public static class StartScene
 
         root.SetActive(true);
         return root;
+    }
+
+    /// <summary>
+    /// What a run's days, notes and ends read from the scene: the battleplan's days ahead, the
+    /// end-of-day note's papers and pace, the last defence panel's prices, the end-of-game camera
+    /// pans, the monsters' sounds and the thunder.
+    /// </summary>
+    private static void RunValues(GameController game, MenuController menu, AudioHandler audio)
+    {
+        menu.battleplanPanel.numberOfDayEntries = 3;
+        // A paper for each resource with a daily diff: all but food.
+        Trim(ref game.dailyNote.resourcePapers, 5);
+        game.dailyNote.textShowMaxSteps = 5;
+        game.dailyNote.textShowDeltaDuration = 0.05f;
+        game.dailyNote.levelBarAnimationSpeed = 1f;
+        game.dailyNote.animationSpeedMultiplier = new AnimationCurve();
+        game.dailyNote.animationSpeedMultiplier.AddKey(0f, 1f);
+        game.dailyNote.animationSpeedMultiplier.AddKey(1f, 1f);
+        game.dailyNote.seperationTime = 0.1f;
+        game.dailyNote.starWaitTime = 0.1f;
+        // The unlocked towers' slots are shown only when a level-up fills them.
+        foreach (PaperWithImageAndAnimation slot in game.dailyNote.unlockedBuildingsElements)
+        {
+            slot.gameObject.SetActive(false);
+        }
+        menu.statistcsPanel.gameOverTitleText = "Game Over";
+        menu.statistcsPanel.gameCompleteTitleText = "Game Completed";
+        // One price for each last defence purchase.
+        Trim(ref menu.lastDefencePanel.restoreLifePrices, 1);
+        Trim(ref menu.lastDefencePanel.extendMaxLifePrices, 1);
+        AnimationCurve linear = new AnimationCurve();
+        linear.AddKey(0f, 0f);
+        linear.AddKey(1f, 1f);
+        game.gameControls.gameOverRoutineParameters = new[] { new MoveAnimationParameters { moveToPosition = new Vector3(0, 30, 0), moveCurve = linear, duration = 0.02f } };
+        game.gameControls.gameCompleteRoutineParameters = new[] { new MoveAnimationParameters { moveToPosition = new Vector3(0, 30, 16), moveCurve = linear, duration = 0.02f } };
+        GameEndingController ending = game.gameControls.GetComponent<GameEndingController>();
+        ending.lightController = game.dayNightCycler;
+        Placeholders.Fill(ending);
+        ending.gameEndingImagePrefab.gameObject.AddComponent<Animator>();
+        // One repeating clip for each monster sound, in the enum's order.
+        audio.monsterClips = new RepeatAudioClip[System.Enum.GetValues(typeof(MonsterSound)).Length];
+        for (int i = 0; i < audio.monsterClips.Length; i++)
+        {
+            audio.monsterClips[i] = new RepeatAudioClip { clipSetup = new LocationBasedAudioClipSetup { clip = new AudioClip("Monster sound " + i, 1f), volume = 1f } };
+        }
+        audio.thunderClip.clips = new[] { new AudioClipSetup { clip = new AudioClip("Thunder", 2f), volume = 1f } };
+    }
+
+    private static void Trim<T>(ref T[] parts, int length) where T : Component
+    {
+        for (int i = length; i < parts.Length; i++)
+        {
+            Object.Destroy(parts[i].gameObject);
+        }
+        System.Array.Resize(ref parts, length);
     }
 
     /// <summary>

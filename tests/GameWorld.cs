@@ -19,6 +19,15 @@ public static class GameWorld
     /// </summary>
     public static void Build(bool tutorial = false)
     {
+        Prepare(tutorial);
+        Engine.Step();
+    }
+
+    /// <summary>
+    /// The scene and the run content before the first frame (Start has not run yet).
+    /// </summary>
+    public static void Prepare(bool tutorial = false)
+    {
         StartScene.Build();
         PrefabController prefabs = PrefabController.controller;
         GameController game = GameController.controller;
@@ -32,8 +41,8 @@ public static class GameWorld
         landscape.setupVariables = new LandscapeSetUpVariables { xDirectionMaxLand = GridSize, yDirectionMaxLand = GridSize, landModels = new GameObject[0] };
         landscape.natureSetupVariables = new NatureSetUpVariables { naturePercent = 0f };
         landscape.turnPrice = new[] { new ResourceAmount(Resource.Gold, 5) };
-        // Monsters come from below the start tile and leave past the end tile.
-        landscape.firstPaths = new[] { new Path(new Vector3(4, Land.groundY, -6), new Vector3(4, Land.groundY, 0)) };
+        // Monsters come from the portal below the start tile and leave past the end tile.
+        landscape.firstPaths = new[] { new Path(new Vector3(4, Land.groundY, -1), new Vector3(4, Land.groundY, 0)) };
         landscape.lastPaths = new[] { new Path(new Vector3(-6, Land.groundY, 12), new Vector3(-14, Land.groundY, 12)) };
         landscape.landPrefab = Prefab<Land>("Land", "BuildSpot", typeof(BuildSpot), typeof(Renderer), typeof(MeshFilter), typeof(Collider));
         landscape.landPrefab.buildspot = landscape.landPrefab.GetComponent<BuildSpot>();
@@ -94,7 +103,7 @@ public static class GameWorld
         {
             SaveDataHandler.handler.SetDataAndSave(null, null, new SettingsData { tutorialMuted = true });
         }
-        Engine.Step();
+        PrepareRunEnds();
     }
 
     /// <summary>
@@ -102,7 +111,7 @@ public static class GameWorld
     /// </summary>
     public static Monster Walker(string name, float life, float speed)
     {
-        Monster monster = Prefab<Monster>(name, "Untagged", typeof(Walker), typeof(ResourceHandler), typeof(SphereCollider));
+        Monster monster = Prefab<Monster>(name, "Untagged", typeof(Walker), typeof(ResourceHandler), typeof(SphereCollider), typeof(DestroyOnReset));
         monster.monsterNumber = WalkerNumber;
         monster.walker = monster.GetComponent<Walker>();
         monster.walker.speed = speed;
@@ -237,11 +246,11 @@ public static class GameWorld
     public static readonly int[,] Road = { { 2, 2 }, { 2, 3 }, { 2, 4 }, { 1, 4 }, { 0, 4 }, { 0, 5 }, { 0, 6 }, { -1, 6 }, { -2, 6 } };
 
     /// <summary>
-    /// Taps the road tile by tile and waits for night 1.
+    /// Taps the road tile by tile (from the given one on) and waits for night 1.
     /// </summary>
-    public static void LayRoad()
+    public static void LayRoad(int from = 0)
     {
-        for (int i = 0; i < Road.GetLength(0); i++)
+        for (int i = from; i < Road.GetLength(0); i++)
         {
             Tap(Tile(Road[i, 0], Road[i, 1]).gameObject);
         }
@@ -257,6 +266,119 @@ public static class GameWorld
         NewGame(Difficulty.Normal);
         LayRoad();
     }
+
+    #region Game flow: the run's ends, the day and the monsters
+
+    /// <summary>
+    /// What a run leaves in the world goes when it is quit; the castle blows up at game over; the
+    /// portal stands where the monsters' road begins, in the camera's view.
+    /// </summary>
+    private static void PrepareRunEnds()
+    {
+        PrefabController prefabs = PrefabController.controller;
+        Landscape landscape = GameController.controller.landscape;
+        List<GameObject> run = new List<GameObject> { landscape.landPrefab.gameObject, prefabs.buildSpot.gameObject, prefabs.castle, prefabs.lighthouse, prefabs.lastDefence.gameObject };
+        foreach (PathLands pathLands in prefabs.pathLands)
+        {
+            run.AddRange(pathLands.lands);
+        }
+        foreach (BuildingLevels building in prefabs.buildings)
+        {
+            run.AddRange(Array.ConvertAll(building.levels, level => level.gameObject));
+        }
+        foreach (GameObject prefab in run)
+        {
+            prefab.AddComponent<DestroyOnReset>();
+        }
+        prefabs.castle.AddComponent<ParticlesOnDestroy>().onlyTriggerOnGameOver = true;
+        // The statistics keep a record for each day of the waves.
+        StatisticsController.controller.numberOfDays = GameController.controller.attackWaves.Count;
+        GameObject.Find("Portal").transform.position = landscape.firstPaths[0].GetPathPoint(0);
+    }
+
+    /// <summary>
+    /// The observatory's change button, pressed at night after a tap on the observatory.
+    /// </summary>
+    public static void StartDay()
+    {
+        Tap(GameObject.Find(PrefabController.controller.buildings[4].levels[0].name));
+        Engine.Run(0.5f);
+        ObservatoryPanel panel = MenuController.controller.observatoryPanel;
+        Assert(panel.gameObject.activeInHierarchy && panel.changeButton.interactable, "the observatory panel is not open");
+        panel.changeButton.onClick.Invoke();
+    }
+
+    /// <summary>
+    /// Waits (at most the given seconds) for a monster with the given prefab name to come out.
+    /// </summary>
+    public static Monster AwaitMonster(string name, float seconds = 5f)
+    {
+        for (float waited = 0f; waited < seconds; waited += 0.1f)
+        {
+            GameObject found = GameObject.Find(name + "(Clone)");
+            if (found != null)
+            {
+                return found.GetComponent<Monster>();
+            }
+            Engine.Run(0.1f);
+        }
+        throw new InvalidOperationException("no " + name + " came out");
+    }
+
+    /// <summary>
+    /// Kills the monster as a tower's hit would, and runs the frame in which it dies.
+    /// </summary>
+    public static void Kill(Monster monster)
+    {
+        monster.resourceHandler.TakeDamage(new DamageStats { damage = monster.GetLife() + 1f });
+        Engine.Step();
+    }
+
+    /// <summary>
+    /// What stands at the given tile coordinates (a tile, a build spot or a piece of the path).
+    /// </summary>
+    public static GameObject At(int x, int y)
+    {
+        Vector3 local = new Vector3(x * Land.size, y * Land.size, 0f);
+        foreach (Transform child in GameController.controller.landscape.landNode.transform)
+        {
+            Vector3 offset = child.localPosition - local;
+            if (offset.x * offset.x + offset.y * offset.y < 1e-8f)
+            {
+                return child.gameObject;
+            }
+        }
+        return null;
+    }
+
+    /// <summary>
+    /// Waits for the end-of-day note's close button, presses it and waits for the note to go.
+    /// </summary>
+    public static void CloseDayNote()
+    {
+        EndOfDayNote note = GameController.controller.dailyNote;
+        for (float waited = 0f; !note.closeButton.interactable; waited += 0.25f)
+        {
+            Assert(waited < 20f, "the end-of-day note has no close button");
+            Engine.Run(0.25f);
+        }
+        note.closeButton.onClick.Invoke();
+        Engine.Run(0.5f);
+    }
+
+    /// <summary>
+    /// Starts the day and kills each of its monsters as it comes out: the night follows.
+    /// </summary>
+    public static void SurviveDay()
+    {
+        StartDay();
+        while (GameController.controller.GetTime() == TimeOfDay.Day)
+        {
+            Kill(AwaitMonster("Walker"));
+        }
+    }
+
+    #endregion
 
     private static void Assert(bool condition, string message)
     {
