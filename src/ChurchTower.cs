@@ -44,7 +44,6 @@ public class ChurchTower : MonoBehaviour
         Destroy(speedUpCooldowInformationPosition.gameObject);
         timerObject.SetActive(false);
         GameController.controller.timeChange += TimeOfDayChange;
-        // The reset handler is never unsubscribed, unlike the time change handler.
         GameController.controller.resetTrigger += Reset;
         initialSimulationSpeed = speedUpEffect.main.simulationSpeed;
     }
@@ -52,6 +51,7 @@ public class ChurchTower : MonoBehaviour
     private void OnDestroy()
     {
         GameController.controller.timeChange -= TimeOfDayChange;
+        GameController.controller.resetTrigger -= Reset;
     }
 
     public bool Select()

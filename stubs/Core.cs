@@ -221,7 +221,7 @@ namespace UnityEngine
         internal bool activeSelfFlag = true;
         internal bool wasActive;
         internal bool prefabRoot;
-        private Transform transformComponent;
+        internal Transform transformComponent;
 
         public int layer;
         public string tag = "Untagged";
@@ -247,7 +247,18 @@ namespace UnityEngine
             }
         }
 
-        public Transform transform { get { return transformComponent; } }
+        // A destroyed object can no longer be reached, as in Unity.
+        public Transform transform
+        {
+            get
+            {
+                if (destroyed)
+                {
+                    throw new MissingReferenceException("The object of type 'GameObject' has been destroyed but you are still trying to access it.");
+                }
+                return transformComponent;
+            }
+        }
         public GameObject gameObject { get { return this; } }
         public bool activeSelf { get { return activeSelfFlag; } }
 
@@ -564,6 +575,13 @@ namespace UnityEngine
         public Rect rect
         {
             get { return new Rect(-pivot.x * sizeDelta.x, -pivot.y * sizeDelta.y, sizeDelta.x, sizeDelta.y); }
+        }
+    }
+
+    public class MissingReferenceException : Exception
+    {
+        public MissingReferenceException(string message) : base(message)
+        {
         }
     }
 
