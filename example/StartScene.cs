@@ -188,6 +188,7 @@ public static class StartScene
         game.dailyNote.animationSpeedMultiplier.AddKey(1f, 1f);
         game.dailyNote.seperationTime = 0.1f;
         game.dailyNote.starWaitTime = 0.1f;
+        game.dailyNote.maxNumberOfVisibleNewBuildings = 5;
         // The unlocked towers' slots are shown only when a level-up fills them.
         foreach (PaperWithImageAndAnimation slot in game.dailyNote.unlockedBuildingsElements)
         {

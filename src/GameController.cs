@@ -571,8 +571,9 @@ public class GameController : MonoBehaviour
             return GetNewlyUnlockedBuildings(oldLevel, data.levelData.level);
         }
 
-        // At max level the pool is added to xp but never cleared, and null is returned. This is
-        // the same result as having no unlocks.
+        // At max level the pool is only added to xp, and null is returned: the same result as
+        // having no unlocks.
+        data.levelData.xpPool = 0;
         return null;
     }
 

@@ -97,6 +97,7 @@ public class Landscape : MonoBehaviour
     {
         // Set up land matrices
         numberOfTurns = 0;
+        turnsAvailable = true;
         landMatrix = new Land[setupVariables.xDirectionMaxLand, setupVariables.yDirectionMaxLand];
 
         // Set up first land layers (top and down layer will be empty, so the start layer and end layer are devoid of smaller lands to make sure the path remains equal in size)

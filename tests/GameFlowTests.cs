@@ -155,10 +155,7 @@ public class GameFlowTests : EngineTest
                 Assert.Equal(1, GameController.controller.GetDayNumber());
                 Assert.True(GameController.controller.IsDataActive());
             }
-            GameWorld.Tap(GameObject.Find("LightHouse"));
-            Engine.Run(0.5f);
-            MenuController.controller.inGameMenuPanel.saveAndQuitButton.onClick.Invoke();
-            Engine.Run(1f);
+            GameWorld.Quit();
 
             Assert.True(GameController.controller.mainMenu.newGameButton.gameObject.activeInHierarchy);
             Assert.Null(GameObject.Find("Castle"));

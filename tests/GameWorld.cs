@@ -352,6 +352,17 @@ public static class GameWorld
     }
 
     /// <summary>
+    /// Save and Quit from the lighthouse's in-game menu, and the main menu's return.
+    /// </summary>
+    public static void Quit()
+    {
+        Tap(GameObject.Find(PrefabController.controller.lighthouse.name));
+        Engine.Run(0.5f);
+        MenuController.controller.inGameMenuPanel.saveAndQuitButton.onClick.Invoke();
+        Engine.Run(1f);
+    }
+
+    /// <summary>
     /// Waits for the end-of-day note's close button, presses it and waits for the note to go.
     /// </summary>
     public static void CloseDayNote()
