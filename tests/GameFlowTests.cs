@@ -98,11 +98,7 @@ public class GameFlowTests : EngineTest
         int[] dayStart = (int[])ResourceController.controller.GetPreviousResourceCount().Clone();
 
         GameWorld.SurviveDay();
-        EndOfDayNote note = GameController.controller.dailyNote;
-        for (int waited = 0; waited < 80 && !note.closeButton.interactable; waited++)
-        {
-            Engine.Run(0.25f);
-        }
+        EndOfDayNote note = GameWorld.AwaitDayNote();
 
         Assert.Equal("Day 1 Survived!", note.titleText.text);
         for (int i = 0; i < dayStart.Length; i++)
@@ -184,6 +180,7 @@ public class GameFlowTests : EngineTest
         Assert.False(GameController.controller.IsDataActive());
         Assert.True(GameController.controller.lastDefence == null);
         Assert.Equal("Game Over", statistics.title.text);
+        Assert.Equal("1", statistics.daysSurvived.text);
         statistics.acceptButton.onClick.Invoke();
         Engine.Run(1f);
         Assert.True(GameController.controller.mainMenu.newGameButton.gameObject.activeInHierarchy);

@@ -363,9 +363,9 @@ public static class GameWorld
     }
 
     /// <summary>
-    /// Waits for the end-of-day note's close button, presses it and waits for the note to go.
+    /// Waits for the end-of-day note to finish showing: its close button turns on.
     /// </summary>
-    public static void CloseDayNote()
+    public static EndOfDayNote AwaitDayNote()
     {
         EndOfDayNote note = GameController.controller.dailyNote;
         for (float waited = 0f; !note.closeButton.interactable; waited += 0.25f)
@@ -373,7 +373,15 @@ public static class GameWorld
             Assert(waited < 20f, "the end-of-day note has no close button");
             Engine.Run(0.25f);
         }
-        note.closeButton.onClick.Invoke();
+        return note;
+    }
+
+    /// <summary>
+    /// Presses the end-of-day note's close button once it is on, and waits for the note to go.
+    /// </summary>
+    public static void CloseDayNote()
+    {
+        AwaitDayNote().closeButton.onClick.Invoke();
         Engine.Run(0.5f);
     }
 
