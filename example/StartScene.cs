@@ -128,6 +128,12 @@ public static class StartScene
             singletons.Add(effect);
             pool.particleSystemAssetDefinitions[i] = new ParticleSystemAsset { type = (ParticleSystemAssetType)effects.GetValue(i), prefab = effect, count = 2 };
         }
+        // Buildings explode in a red colour setup 0 or a blue setup 1; the effect's own start colour is white.
+        pool.particleSystemAssetDefinitions[(int)ParticleSystemAssetType.Explosion].prefab.colorSetups = new[]
+        {
+            new ParticleEffectColorSetup { title = "Red", startColor = new[] { new Color(1, 0, 0, 1) }, colorOverLifetime = new Gradient[0] },
+            new ParticleEffectColorSetup { title = "Blue", startColor = new[] { new Color(0, 0, 1, 1) }, colorOverLifetime = new Gradient[0] },
+        };
         Singleton<CameraShaker>(cameraObject);
         statistics.socialPlatformHandler = Singleton<SocialPlatformHandler>(root);
         game.dayNightCycler = Singleton<DayNightCycle>(root);
@@ -135,13 +141,29 @@ public static class StartScene
         // The controls move the camera's own transform, so they sit on the camera object.
         game.gameControls = cameraObject.AddComponent<GameControlsController>();
         singletons.Add(game.gameControls);
-        game.gameControls.layerMask = ~0;
+        // Taps hit every layer but Ignore Raycast (2), where the towers' range spheres lie.
+        game.gameControls.layerMask = ~(1 << 2);
         game.gameControls.xBoundary = new Boundary(-30, 30);
         game.gameControls.zBoundary = new Boundary(-30, 30);
         game.gameControls.zoomBoundary = new Boundary(3, 20);
         game.gameControls.xDragSpeed = 10;
         game.gameControls.yDragSpeed = 10;
+        // A flick coasts on and slows down, two fingers zoom, and a press held half a second marks a tower.
+        game.gameControls.momentumMultiplier = new Vector2(60, 60);
+        game.gameControls.momentumFalloffMultiplier = new Vector2(1, 1);
+        game.gameControls.mobileZoomMultiplier = 0.05f;
+        game.gameControls.lightSelectionThreshold = 0.5f;
+        // At game over the camera glides over the base, a twentieth of a second per unit.
+        AnimationCurve linear = new AnimationCurve();
+        linear.AddKey(0f, 0f);
+        linear.AddKey(1f, 1f);
+        game.gameControls.gameOverRoutineParameters = new[] { new MoveAnimationParameters { moveToPosition = new Vector3(0, 30, 18), moveCurve = linear, duration = 0.05f } };
+        // The game-ending controller beside the controls turns the day-night cycle's light.
+        GameEndingController ending = cameraObject.GetComponent<GameEndingController>();
+        ending.lightController = game.dayNightCycler;
+        singletons.Add(ending);
         statistics.tutorial.cameraController = game.gameControls;
+        Placeholders.Fill(statistics.tutorial);
         game.mainMenu = Singleton<MainMenu>(canvas);
         game.mainMenu.gameObject.AddComponent<CanvasGroup>();
 
@@ -172,6 +194,7 @@ public static class StartScene
         Placeholders.Fill(canvasController);
         // The day's note shows the five resources that are counted daily, food aside.
         System.Array.Resize(ref game.dailyNote.resourcePapers, 5);
+        Sky(game.dayNightCycler, audio);
         menu.statistcsPanel.maxResourceCount = 99999;
         menu.statistcsPanel.maxMonsterAndTowerCount = 999;
         canvasController.achievementPopUpHandler.achievementMultiplePopUpDelay = 0.5f;
@@ -188,6 +211,7 @@ public static class StartScene
         // The effect panel is shown only for monsters with an effect.
         bars.monsterEffectRepresentation.gameObject.SetActive(false);
         singletons.Clear();
+        RunValues(game, menu, audio);
 
         // The continue panel holds the saved run's button and status.
         MainMenu mainMenu = game.mainMenu;
@@ -205,6 +229,62 @@ public static class StartScene
     }
 
     /// <summary>
+    /// What a run's days, notes and ends read from the scene: the battleplan's days ahead, the
+    /// end-of-day note's papers and pace, the last defence panel's prices, the end-of-game camera
+    /// pans, the monsters' sounds and the thunder.
+    /// </summary>
+    private static void RunValues(GameController game, MenuController menu, AudioHandler audio)
+    {
+        menu.battleplanPanel.numberOfDayEntries = 3;
+        // A paper for each resource with a daily diff: all but food.
+        Trim(ref game.dailyNote.resourcePapers, 5);
+        game.dailyNote.textShowMaxSteps = 5;
+        game.dailyNote.textShowDeltaDuration = 0.05f;
+        game.dailyNote.levelBarAnimationSpeed = 1f;
+        game.dailyNote.animationSpeedMultiplier = new AnimationCurve();
+        game.dailyNote.animationSpeedMultiplier.AddKey(0f, 1f);
+        game.dailyNote.animationSpeedMultiplier.AddKey(1f, 1f);
+        game.dailyNote.seperationTime = 0.1f;
+        game.dailyNote.starWaitTime = 0.1f;
+        game.dailyNote.maxNumberOfVisibleNewBuildings = 5;
+        // The unlocked towers' slots are shown only when a level-up fills them.
+        foreach (PaperWithImageAndAnimation slot in game.dailyNote.unlockedBuildingsElements)
+        {
+            slot.gameObject.SetActive(false);
+        }
+        menu.statistcsPanel.gameOverTitleText = "Game Over";
+        menu.statistcsPanel.gameCompleteTitleText = "Game Completed";
+        // One price for each last defence purchase.
+        Trim(ref menu.lastDefencePanel.restoreLifePrices, 1);
+        Trim(ref menu.lastDefencePanel.extendMaxLifePrices, 1);
+        AnimationCurve linear = new AnimationCurve();
+        linear.AddKey(0f, 0f);
+        linear.AddKey(1f, 1f);
+        game.gameControls.gameOverRoutineParameters = new[] { new MoveAnimationParameters { moveToPosition = new Vector3(0, 30, 0), moveCurve = linear, duration = 0.02f } };
+        game.gameControls.gameCompleteRoutineParameters = new[] { new MoveAnimationParameters { moveToPosition = new Vector3(0, 30, 16), moveCurve = linear, duration = 0.02f } };
+        GameEndingController ending = game.gameControls.GetComponent<GameEndingController>();
+        ending.lightController = game.dayNightCycler;
+        Placeholders.Fill(ending);
+        ending.gameEndingImagePrefab.gameObject.AddComponent<Animator>();
+        // One repeating clip for each monster sound, in the enum's order.
+        audio.monsterClips = new RepeatAudioClip[System.Enum.GetValues(typeof(MonsterSound)).Length];
+        for (int i = 0; i < audio.monsterClips.Length; i++)
+        {
+            audio.monsterClips[i] = new RepeatAudioClip { clipSetup = new LocationBasedAudioClipSetup { clip = new AudioClip("Monster sound " + i, 1f), volume = 1f } };
+        }
+        audio.thunderClip.clips = new[] { new AudioClipSetup { clip = new AudioClip("Thunder", 2f), volume = 1f } };
+    }
+
+    private static void Trim<T>(ref T[] parts, int length) where T : Component
+    {
+        for (int i = length; i < parts.Length; i++)
+        {
+            Object.Destroy(parts[i].gameObject);
+        }
+        System.Array.Resize(ref parts, length);
+    }
+
+    /// <summary>
     /// A world-space timer: an image whose first child is the filling bar.
     /// </summary>
     public static Image TimerPrefab(string name)
@@ -212,6 +292,26 @@ public static class StartScene
         Image timer = Engine.CreatePrefab(name, typeof(RectTransform)).AddComponent<Image>();
         Placeholders.Child(timer.gameObject, "Bar").AddComponent<Image>();
         return timer;
+    }
+
+    // The sun rises from dark to white and sets to dark, the moon to a dim blue; each change takes
+    // a second. Storm flashes reach 2 to 3 and thunder; the last defence's lasers hum on.
+    private static void Sky(DayNightCycle cycle, AudioHandler audio)
+    {
+        LightState dark = new LightState(new Vector3(0, 0, 0), new Color(0, 0, 0, 1), 1f, 0f);
+        cycle.sun.start = cycle.moon.start = cycle.sun.end = cycle.moon.end = dark;
+        cycle.sun.middle = new LightState(new Vector3(50, 0, 0), Color.white, 1f, 1f);
+        cycle.moon.middle = new LightState(new Vector3(30, 0, 0), new Color(0.2f, 0.2f, 0.5f, 1f), 1f, 0.4f);
+        cycle.stormSetup = new RandomLightNoise
+        {
+            intensityVariation = new Vector2(2f, 3f),
+            lightUpDuration = new Vector2(0.1f, 0.1f),
+            lightDownDuration = new Vector2(0.2f, 0.2f),
+            delayDuration = new Vector2(1f, 1f),
+            otherAngle = new Vector3(80, 0, 0),
+        };
+        audio.thunderClip.clips = new[] { new AudioClipSetup { clip = new AudioClip("Thunder", 2f), volume = 1f } };
+        audio.lastDefenceSoundPlayer.loop = true;
     }
 
     private static TutorialMessage Message(string text, int triggerValue, TutorialPrompt prompt)

@@ -19,6 +19,19 @@ public static class GameWorld
     /// </summary>
     public static void Build(bool tutorial = false)
     {
+        Prepare();
+        Engine.Step();
+        if (!tutorial)
+        {
+            MuteTutorial();
+        }
+    }
+
+    /// <summary>
+    /// The scene and the run content before the first frame (Start has not run yet).
+    /// </summary>
+    public static void Prepare()
+    {
         StartScene.Build();
         PrefabController prefabs = PrefabController.controller;
         GameController game = GameController.controller;
@@ -32,7 +45,7 @@ public static class GameWorld
         landscape.setupVariables = new LandscapeSetUpVariables { xDirectionMaxLand = GridSize, yDirectionMaxLand = GridSize, landModels = new GameObject[0] };
         landscape.natureSetupVariables = new NatureSetUpVariables { naturePercent = 0f };
         landscape.turnPrice = new[] { new ResourceAmount(Resource.Gold, 5) };
-        // Monsters come from below the start tile and leave past the end tile.
+        // Monsters come from the portal below the start tile and leave past the end tile.
         landscape.firstPaths = new[] { new Path(new Vector3(4, Land.groundY, -6), new Vector3(4, Land.groundY, 0)) };
         landscape.lastPaths = new[] { new Path(new Vector3(-6, Land.groundY, 12), new Vector3(-14, Land.groundY, 12)) };
         landscape.landPrefab = Prefab<Land>("Land", "BuildSpot", typeof(BuildSpot), typeof(Renderer), typeof(MeshFilter), typeof(Collider));
@@ -69,6 +82,7 @@ public static class GameWorld
         }
         prefabs.castle = Tagged("Castle", new Vector3(-16, Land.groundY, 16));
         prefabs.lighthouse = Tagged("LightHouse", new Vector3(-14, Land.groundY, 14));
+        // The last defence goes when a run is quit; its panel shows one slot for each of its one-resource prices.
         prefabs.lastDefence = Prefab<LastDefence>("LastDefence", "LastDefence", typeof(ResourceHandler), typeof(SphereCollider));
         prefabs.lastDefence.resource = prefabs.lastDefence.GetComponent<ResourceHandler>();
         prefabs.lastDefence.resource.maxResources = new MonsterResourceAmount(50, 0, 0);
@@ -80,6 +94,9 @@ public static class GameWorld
         prefabs.lastDefence.hpMaxPrice = new[] { new ResourceAmount(Resource.Stone, 10) };
         prefabs.lastDefence.transform.position = new Vector3(-10, Land.groundY, 12);
         prefabs.lastDefence.GetComponent<SphereCollider>().isTrigger = true;
+        LastDefencePanel panel = MenuController.controller.lastDefencePanel;
+        panel.restoreLifePrices = new[] { panel.restoreLifePrices[0] };
+        panel.extendMaxLifePrices = new[] { panel.extendMaxLifePrices[0] };
 
         prefabs.monsters[WalkerNumber] = Walker("Walker", 10f, 4f);
         game.attackWaves = new List<AttackSpecification>();
@@ -90,8 +107,15 @@ public static class GameWorld
         }
 
         FillPrefabs();
-        Engine.Step();
-        if (!tutorial && SettingsController.controller.TutorialEnabled())
+        PrepareRunEnds();
+    }
+
+    /// <summary>
+    /// Turns the tutorial off with its button, once the settings are loaded.
+    /// </summary>
+    public static void MuteTutorial()
+    {
+        if (SettingsController.controller.TutorialEnabled())
         {
             SettingsController.controller.ToggleTutorial();
         }
@@ -102,7 +126,7 @@ public static class GameWorld
     /// </summary>
     public static Monster Walker(string name, float life, float speed)
     {
-        Monster monster = Prefab<Monster>(name, "Untagged", typeof(Walker), typeof(ResourceHandler), typeof(SphereCollider));
+        Monster monster = Prefab<Monster>(name, "Untagged", typeof(Walker), typeof(ResourceHandler), typeof(SphereCollider), typeof(DestroyOnReset));
         monster.monsterNumber = WalkerNumber;
         monster.walker = monster.GetComponent<Walker>();
         monster.walker.speed = speed;
@@ -237,11 +261,11 @@ public static class GameWorld
     public static readonly int[,] Road = { { 2, 2 }, { 2, 3 }, { 2, 4 }, { 1, 4 }, { 0, 4 }, { 0, 5 }, { 0, 6 }, { -1, 6 }, { -2, 6 } };
 
     /// <summary>
-    /// Taps the road tile by tile and waits for night 1.
+    /// Taps the road tile by tile (from the given one on) and waits for night 1.
     /// </summary>
-    public static void LayRoad()
+    public static void LayRoad(int from = 0)
     {
-        for (int i = 0; i < Road.GetLength(0); i++)
+        for (int i = from; i < Road.GetLength(0); i++)
         {
             Tap(Tile(Road[i, 0], Road[i, 1]).gameObject);
         }
@@ -257,6 +281,138 @@ public static class GameWorld
         NewGame(Difficulty.Normal);
         LayRoad();
     }
+
+    #region Game flow: the run's ends, the day and the monsters
+
+    /// <summary>
+    /// What a run leaves in the world goes when it is quit; the castle blows up at game over; the
+    /// portal stands where the monsters' road begins.
+    /// </summary>
+    private static void PrepareRunEnds()
+    {
+        PrefabController prefabs = PrefabController.controller;
+        Landscape landscape = GameController.controller.landscape;
+        List<GameObject> run = new List<GameObject> { landscape.landPrefab.gameObject, prefabs.buildSpot.gameObject, prefabs.castle, prefabs.lighthouse, prefabs.lastDefence.gameObject };
+        foreach (PathLands pathLands in prefabs.pathLands)
+        {
+            run.AddRange(pathLands.lands);
+        }
+        foreach (BuildingLevels building in prefabs.buildings)
+        {
+            run.AddRange(Array.ConvertAll(building.levels, level => level.gameObject));
+        }
+        foreach (GameObject prefab in run)
+        {
+            prefab.AddComponent<DestroyOnReset>();
+        }
+        prefabs.castle.AddComponent<ParticlesOnDestroy>().onlyTriggerOnGameOver = true;
+        // The statistics keep a record for each day of the waves.
+        StatisticsController.controller.numberOfDays = GameController.controller.attackWaves.Count;
+        GameObject.Find("Portal").transform.position = landscape.firstPaths[0].GetPathPoint(0);
+    }
+
+    /// <summary>
+    /// The observatory's change button, pressed at night after a tap on the observatory.
+    /// </summary>
+    public static void StartDay()
+    {
+        Tap(GameObject.Find(PrefabController.controller.buildings[4].levels[0].name));
+        Engine.Run(0.5f);
+        ObservatoryPanel panel = MenuController.controller.observatoryPanel;
+        Assert(panel.gameObject.activeInHierarchy && panel.changeButton.interactable, "the observatory panel is not open");
+        panel.changeButton.onClick.Invoke();
+    }
+
+    /// <summary>
+    /// Waits (at most the given seconds) for a monster with the given prefab name to come out.
+    /// </summary>
+    public static Monster AwaitMonster(string name, float seconds = 5f)
+    {
+        for (float waited = 0f; waited < seconds; waited += 0.1f)
+        {
+            GameObject found = GameObject.Find(name + "(Clone)");
+            if (found != null)
+            {
+                return found.GetComponent<Monster>();
+            }
+            Engine.Run(0.1f);
+        }
+        throw new InvalidOperationException("no " + name + " came out");
+    }
+
+    /// <summary>
+    /// Kills the monster as a tower's hit would, and runs the frame in which it dies.
+    /// </summary>
+    public static void Kill(Monster monster)
+    {
+        monster.resourceHandler.TakeDamage(new DamageStats { damage = monster.GetLife() + 1f });
+        Engine.Step();
+    }
+
+    /// <summary>
+    /// What stands at the given tile coordinates (a tile, a build spot or a piece of the path).
+    /// </summary>
+    public static GameObject At(int x, int y)
+    {
+        Vector3 local = new Vector3(x * Land.size, y * Land.size, 0f);
+        foreach (Transform child in GameController.controller.landscape.landNode.transform)
+        {
+            Vector3 offset = child.localPosition - local;
+            if (offset.x * offset.x + offset.y * offset.y < 1e-8f)
+            {
+                return child.gameObject;
+            }
+        }
+        return null;
+    }
+
+    /// <summary>
+    /// Save and Quit from the lighthouse's in-game menu, and the main menu's return.
+    /// </summary>
+    public static void Quit()
+    {
+        Tap(GameObject.Find(PrefabController.controller.lighthouse.name));
+        Engine.Run(0.5f);
+        MenuController.controller.inGameMenuPanel.saveAndQuitButton.onClick.Invoke();
+        Engine.Run(1f);
+    }
+
+    /// <summary>
+    /// Waits for the end-of-day note to finish showing: its close button turns on.
+    /// </summary>
+    public static EndOfDayNote AwaitDayNote()
+    {
+        EndOfDayNote note = GameController.controller.dailyNote;
+        for (float waited = 0f; !note.closeButton.interactable; waited += 0.25f)
+        {
+            Assert(waited < 20f, "the end-of-day note has no close button");
+            Engine.Run(0.25f);
+        }
+        return note;
+    }
+
+    /// <summary>
+    /// Presses the end-of-day note's close button once it is on, and waits for the note to go.
+    /// </summary>
+    public static void CloseDayNote()
+    {
+        AwaitDayNote().closeButton.onClick.Invoke();
+        Engine.Run(0.5f);
+    }
+
+    /// <summary>
+    /// Starts the day and kills each of its monsters as it comes out: the night follows.
+    /// </summary>
+    public static void SurviveDay()
+    {
+        StartDay();
+        while (GameController.controller.GetTime() == TimeOfDay.Day)
+        {
+            Kill(AwaitMonster("Walker"));
+        }
+    }
+
+    #endregion
 
     #region Monster effects (J13)
 
@@ -301,15 +457,6 @@ public static class GameWorld
         FillPrefabs();
         NewGame(Difficulty.Normal);
         LayRoad();
-    }
-
-    /// <summary>
-    /// The observatory's change button, as pressed at night: the day starts.
-    /// </summary>
-    public static void StartDay()
-    {
-        Tap(GameObject.Find(PrefabController.controller.buildings[4].levels[0].name));
-        MenuController.controller.observatoryPanel.changeButton.onClick.Invoke();
     }
 
     /// <summary>
@@ -381,6 +528,43 @@ public static class GameWorld
         // Bought on day 0, so the nightly note does not list it.
         tower.levelHandler.SetDayOfPurchase(0);
         return tower;
+    }
+
+    #endregion
+
+    #region Camera, sound and light jobs (J27-J29)
+
+    /// <summary>
+    /// The run's placed object with the given tag (castle, lighthouse, observatory, ...).
+    /// </summary>
+    public static GameObject Placed(string tag)
+    {
+        foreach (Transform child in GameController.controller.buildingNode.transform)
+        {
+            if (child.gameObject.tag == tag)
+            {
+                return child.gameObject;
+            }
+        }
+        return null;
+    }
+
+    /// <summary>
+    /// The build spot that a tile off the road became, at the given tile coordinates.
+    /// </summary>
+    public static BuildSpot Spot(int x, int y)
+    {
+        Transform landNode = GameController.controller.landscape.landNode.transform;
+        Vector3 local = new Vector3(x * Land.size, y * Land.size, 0f);
+        foreach (Transform child in landNode)
+        {
+            BuildSpot spot = child.GetComponent<BuildSpot>();
+            if (spot != null && (child.localPosition - local).sqrMagnitude < 1e-8f)
+            {
+                return spot;
+            }
+        }
+        return null;
     }
 
     #endregion
