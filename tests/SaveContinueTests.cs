@@ -100,7 +100,7 @@ public class SaveContinueTests : EngineTest
     {
         foreach (Monster monster in Monsters())
         {
-            monster.resourceHandler.TakeDamage(new DamageStats { damage = 1000f });
+            GameWorld.Kill(monster);
         }
         Engine.Run(1f);
     }
