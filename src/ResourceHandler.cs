@@ -251,15 +251,15 @@ public class ResourceHandler : MonoBehaviour {
     }
     
     /// <summary>
-    /// Each tick removes numberOfAccumelations × max life × deltaTime, capped by what is left. The
-    /// stack count resets only when the queue is empty.
+    /// Each tick removes numberOfAccumelations × max life × overTimeDamageTimeInterval, capped by
+    /// what is left. The stack count resets only when the queue is empty.
     /// </summary>
     private IEnumerator TakeDamageOverTime(){
         takingDamageOverTime = true;
         while(accumulatedDamage > 0){
             yield return new WaitForSeconds(overTimeDamageTimeInterval);
             
-            float tickDamage = numberOfAccumelations * maxResources.life * Time.deltaTime;
+            float tickDamage = numberOfAccumelations * maxResources.life * overTimeDamageTimeInterval;
             float lifeDecrase = Mathf.Min(accumulatedDamage, tickDamage);
             resources.life -= lifeDecrase;
             accumulatedDamage -= lifeDecrase;
