@@ -22,9 +22,8 @@ public class UpAndDownMover : DamagerVisual
         // Scale is divided by scaleNormalizer, so a scale of 0.05 gives an effect scale of 2.
         var normalizedScale = scale / scaleNormalizer;
         impactEffect.transform.localScale = new Vector3(normalizedScale, normalizedScale, normalizedScale);
-        // Loops over this object's child count but rescales the impact effect's children to match
-        // the effect.
-        for (var i = 0; i < transform.childCount; i++) impactEffect.transform.GetChild(i).transform.localScale = impactEffect.transform.localScale;
+        // Rescales the impact effect's children to match the effect.
+        for (var i = 0; i < impactEffect.transform.childCount; i++) impactEffect.transform.GetChild(i).transform.localScale = impactEffect.transform.localScale;
     }
 
     protected override IEnumerator TriggerVisualRoutine()
