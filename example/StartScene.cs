@@ -53,6 +53,7 @@ public static class StartScene
             statistics.achievements[i] = new Achievement { title = type.ToString(), description = "Earn " + type + ".", id = "achievement." + type, number = i, type = type, valueForCompletion = 1, image = new Sprite(), imageBlack = new Sprite() };
         }
         statistics.tutorial = Placeholders.Child(statistics.gameObject, "Tutorial").AddComponent<Tutorial>();
+        singletons.Add(statistics.tutorial);
         statistics.tutorial.tutorial = new[]
         {
             Message("Welcome, settler! Tap the tiles from the portal to lay the monsters' road.", 0, TutorialPrompt.None),
@@ -134,6 +135,7 @@ public static class StartScene
         // The panels that both controllers hold are one and the same.
         Placeholders.Fill(menu);
         game.battleplan = menu.battleplanPanel;
+        game.battleplan.numberOfDayEntries = 3;
         foreach (Panel panel in new Panel[] { menu.towerBuilder, menu.natureRemovalPanel, menu.buildingPanel, menu.statistcsPanel, menu.battleplanPanel,
             menu.lastDefencePanel, menu.observatoryPanel, menu.inGameMenuPanel })
         {
@@ -153,6 +155,10 @@ public static class StartScene
         }
         Placeholders.Fill(canvasController);
         singletons.Clear();
+        // The end-of-day note counts the five resources other than food and shows up to five new
+        // buildings.
+        game.dailyNote.resourcePapers = new List<PaperWithImage>(game.dailyNote.resourcePapers).GetRange(0, 5).ToArray();
+        game.dailyNote.maxNumberOfVisibleNewBuildings = 5;
 
         // The continue panel holds the saved run's button and status.
         MainMenu mainMenu = game.mainMenu;

@@ -15,9 +15,10 @@ public static class GameWorld
     public const int GridSize = 5;
 
     /// <summary>
-    /// Builds the scene with the tutorial muted (unless asked for) and runs its first frame.
+    /// Builds the scene with the tutorial muted (unless asked for) and runs its first frame; content
+    /// adds what a test needs to the scene before that frame (e.g. towers, see Tower).
     /// </summary>
-    public static void Build(bool tutorial = false)
+    public static void Build(bool tutorial = false, Action content = null)
     {
         StartScene.Build();
         PrefabController prefabs = PrefabController.controller;
@@ -80,6 +81,10 @@ public static class GameWorld
         prefabs.lastDefence.hpMaxPrice = new[] { new ResourceAmount(Resource.Stone, 10) };
         prefabs.lastDefence.transform.position = new Vector3(-10, Land.groundY, 12);
         prefabs.lastDefence.GetComponent<SphereCollider>().isTrigger = true;
+        // Its panel shows one slot for each price entry.
+        LastDefencePanel wallPanel = MenuController.controller.lastDefencePanel;
+        wallPanel.restoreLifePrices = new[] { wallPanel.restoreLifePrices[0] };
+        wallPanel.extendMaxLifePrices = new[] { wallPanel.extendMaxLifePrices[0] };
 
         prefabs.monsters[WalkerNumber] = Walker("Walker", 10f, 4f);
         game.attackWaves = new List<AttackSpecification>();
@@ -89,6 +94,7 @@ public static class GameWorld
             game.attackWaves.Add(new AttackSpecification("Day " + day, monsters, 0, false));
         }
 
+        content?.Invoke();
         FillPrefabs();
         if (!tutorial)
         {
@@ -106,6 +112,7 @@ public static class GameWorld
         monster.monsterNumber = WalkerNumber;
         monster.walker = monster.GetComponent<Walker>();
         monster.walker.speed = speed;
+        monster.soundType = MonsterSound.none;
         monster.resourceHandler = monster.GetComponent<ResourceHandler>();
         monster.resourceHandler.maxResources = new MonsterResourceAmount(life, 0, 0);
         monster.resourceHandler.affectedByDefaultMultiplier = false;
@@ -251,12 +258,319 @@ public static class GameWorld
     /// <summary>
     /// A new game at Normal with its road laid: night 1.
     /// </summary>
-    public static void StartRun()
+    public static void StartRun(Action content = null)
     {
-        Build();
+        Build(false, content);
         NewGame(Difficulty.Normal);
         LayRoad();
     }
+
+    #region Buildings and towers (J6-J12, J14)
+
+    /// <summary>
+    /// The layer of the towers' range triggers, which taps pass through.
+    /// </summary>
+    public const int RangeLayer = 2;
+
+    /// <summary>
+    /// A tower prefab put at PrefabController.towers[number] and on the tower shop's entry of that
+    /// number (call it from Build's content): Building, StaticLevelHandler (3 levels, each step
+    /// gives +5 damage and a settler slot), Faller, SettlerHandler (2 slots) and the effect T with
+    /// its range child (a MonsterDetector or, for the buffers, a TowerDetector) of radius 3; a
+    /// ProjectileLauncher fires pooled arrows. Set the effect's numbers before the first frame.
+    /// </summary>
+    public static T Tower<T>(int number, int gold, int levelRequirement = 0) where T : BuildingEffect
+    {
+        PrefabController prefabs = PrefabController.controller;
+        T effect = Prefab<T>("Tower " + number, "Building", typeof(Building), typeof(StaticLevelHandler), typeof(Faller), typeof(SettlerHandler), typeof(Collider));
+        GameObject tower = effect.gameObject;
+        // A build spot's scale is 100, so the tower stands at scale 1 on it.
+        tower.transform.localScale = Vector3.one * 0.01f;
+        tower.GetComponent<Collider>().size = new Vector3(1, 4, 1);
+
+        Building building = tower.GetComponent<Building>();
+        building.type = BuildingType.Tower;
+        building.buildingNumber = number;
+        building.title = "Tower " + number;
+        building.buildingEffect = effect;
+        building.settlerHandler = tower.GetComponent<SettlerHandler>();
+        building.settlerHandler.maxNumberOfSettlers = 2;
+        StaticLevelHandler levels = tower.GetComponent<StaticLevelHandler>();
+        building.levelHandler = levels;
+        levels.price = new[] { new ResourceAmount(Resource.Gold, gold) };
+        levels.maxLevel = 3;
+        levels.perLevelPriceIncrease = 1.5f;
+        levels.upgradeLevelRequirements = new[] { levelRequirement, 1, 1 };
+        levels.upgradePerks = new UpgradePerks[2];
+        for (int i = 0; i < levels.upgradePerks.Length; i++)
+        {
+            levels.upgradePerks[i] = new UpgradePerks { perks = new List<Perk> { new Perk(PerkType.DamagePerk, 5), new Perk(PerkType.SettlerSlotPerk, 1) } };
+        }
+        Faller faller = tower.GetComponent<Faller>();
+        faller.fallAtInstantiation = true;
+        faller.gravityMultiplier = 4f;
+        faller.bounceCoefficient = 0.2f;
+        faller.maxBounces = 2;
+        faller.fallSmokeScale = Vector3.one;
+
+        switch (effect)
+        {
+            case StaticDamager damager:
+                damager.detector = Range<MonsterDetector>(tower);
+                break;
+            case ProjectileLauncher launcher:
+                launcher.detector = Range<MonsterDetector>(tower);
+                launcher.projectileType = ProjectileType.Arrow;
+                SingleProjectileSpawnHandler muzzle = Part<SingleProjectileSpawnHandler>(tower, "Muzzle");
+                muzzle.spawnTransform = muzzle.transform;
+                launcher.spawnCalculator = muzzle;
+                if (Array.Find(AssetPoolHandler.handler.projectileAssetDefinitions, asset => asset.type == ProjectileType.Arrow) == null)
+                {
+                    Projectile<Projectile>(ProjectileType.Arrow);
+                }
+                break;
+            case AreaDamager area:
+                area.detector = Range<MonsterDetector>(tower);
+                // The barrel's impact effect has a smoke and a sparks part.
+                UpAndDownMover barrel = Part<UpAndDownMover>(tower, "Barrel");
+                barrel.impactEffect = Part<ParticleSystem>(barrel.gameObject, "Impact");
+                Part<ParticleSystem>(barrel.impactEffect.gameObject, "Smoke");
+                Part<ParticleSystem>(barrel.impactEffect.gameObject, "Sparks");
+                area.visuals = barrel;
+                break;
+            case Silencer silencer:
+                silencer.detector = Range<MonsterDetector>(tower);
+                silencer.silencingPower = 1;
+                break;
+            case ResourceGainBuffer gain:
+                gain.detector = Range<MonsterDetector>(tower);
+                gain.baseEffect = 2f;
+                break;
+            case TowerFireModuleBuffer fire:
+                fire.detector = Range<TowerDetector>(tower);
+                fire.detector.onlyDetectOffensiveTowers = true;
+                fire.baseEffect = 0.5f;
+                break;
+            case SettlerHandlerBuffer slots:
+                slots.detector = Range<TowerDetector>(tower);
+                slots.detector.onlyDetectOffensiveTowers = true;
+                slots.settlerSlotIncrease = 1;
+                break;
+        }
+        if (effect is Damager hitter)
+        {
+            hitter.damageStats = new DamageStats { damage = 4 };
+            hitter.fireRate = 1f;
+            hitter.damagePercentIncreasePerSettler = 0.5f;
+        }
+
+        prefabs.towers[number] = building;
+        TowerShop shop = MenuController.controller.towerBuilder;
+        TowerShopEntry entry = shop.entries[number];
+        entry.building = building;
+        // The entry's button, wired in the scene's inspector, picks the entry.
+        Button pick = entry.GetComponent<Button>() ?? entry.gameObject.AddComponent<Button>();
+        pick.onClick.AddListener(() => shop.PopulateWithTowerShopEntry(entry));
+
+        TowerScene();
+        return effect;
+    }
+
+    /// <summary>
+    /// What towers need of the scene: foundations for upgrades, level icons, settler rows, the
+    /// end of day's stars, and taps that pass through the range triggers.
+    /// </summary>
+    private static void TowerScene()
+    {
+        PrefabController prefabs = PrefabController.controller;
+        if (prefabs.towerFoundations.Length == 0)
+        {
+            prefabs.towerFoundations = new GameObject[9];
+            for (int i = 0; i < prefabs.towerFoundations.Length; i++)
+            {
+                prefabs.towerFoundations[i] = Engine.CreatePrefab("Foundation " + i);
+            }
+        }
+        prefabs.iconBuildingLevels = Sprites(prefabs.iconBuildingLevels, 9);
+        // The end of day's success rate shows 0 to 3 stars.
+        prefabs.iconStars = Sprites(prefabs.iconStars, 4);
+        if (!(prefabs.buildingInformation.transform is RectTransform))
+        {
+            prefabs.buildingInformation = Engine.CreatePrefab("BuildingInformation", typeof(RectTransform)).AddComponent<BuildingInformation>();
+            unfilled.Add(prefabs.buildingInformation);
+        }
+        GameController.controller.gameControls.layerMask = ~(1 << RangeLayer);
+    }
+
+    /// <summary>
+    /// A pooled projectile prefab for the given type (call it from Build's content).
+    /// </summary>
+    public static P Projectile<P>(ProjectileType type) where P : Projectile
+    {
+        P projectile = Prefab<P>(type.ToString(), "Untagged");
+        projectile.speed = 20f;
+        AssetPoolHandler pool = AssetPoolHandler.handler;
+        List<ProjectileAsset> assets = new List<ProjectileAsset>(pool.projectileAssetDefinitions);
+        assets.Add(new ProjectileAsset { title = type.ToString(), type = type, prefab = projectile, extenderMultiplier = 2, maxCount = 8 });
+        pool.projectileAssetDefinitions = assets.ToArray();
+        return projectile;
+    }
+
+    private static Sprite[] Sprites(Sprite[] sprites, int count)
+    {
+        if (sprites.Length == 0)
+        {
+            sprites = new Sprite[count];
+            for (int i = 0; i < count; i++)
+            {
+                sprites[i] = new Sprite();
+            }
+        }
+        return sprites;
+    }
+
+    private static D Range<D>(GameObject tower) where D : Component
+    {
+        D detector = Part<D>(tower, "Range");
+        detector.gameObject.layer = RangeLayer;
+        // The detectors require their sphere, which comes with them.
+        detector.GetComponent<SphereCollider>().isTrigger = true;
+        if (detector is MonsterDetector monsters)
+        {
+            monsters.range = 3f;
+        }
+        else if (detector is TowerDetector towers)
+        {
+            towers.radius = 3f;
+        }
+        return detector;
+    }
+
+    private static C Part<C>(GameObject parent, string name) where C : Component
+    {
+        GameObject part = new GameObject(name);
+        part.transform.SetParent(parent.transform, false);
+        C made = part.AddComponent<C>();
+        unfilled.Add(made);
+        return made;
+    }
+
+    /// <summary>
+    /// The build spot on the tile at the given tile coordinates (see Tile).
+    /// </summary>
+    public static BuildSpot Spot(int x, int y)
+    {
+        Transform landNode = GameController.controller.landscape.landNode.transform;
+        Vector3 local = new Vector3(x * Land.size, y * Land.size, 0f);
+        foreach (Transform child in landNode)
+        {
+            BuildSpot spot = child.GetComponent<BuildSpot>();
+            if (spot != null && spot.active && (child.localPosition - local).sqrMagnitude < 1e-8f)
+            {
+                return spot;
+            }
+        }
+        return null;
+    }
+
+    /// <summary>
+    /// A click as the event system gives it: only on an active, interactable button.
+    /// </summary>
+    public static bool Press(Button button)
+    {
+        if (!button.interactable || !button.gameObject.activeInHierarchy)
+        {
+            return false;
+        }
+        button.onClick.Invoke();
+        return true;
+    }
+
+    /// <summary>
+    /// Taps the build spot, picks the shop's entry, presses buy and waits for the tower to land.
+    /// </summary>
+    public static Building BuyTower(BuildSpot spot, int number)
+    {
+        Tap(spot.gameObject);
+        Engine.Run(0.6f);
+        TowerShop shop = MenuController.controller.towerBuilder;
+        Press(shop.entries[number].GetComponent<Button>());
+        Engine.Run(0.6f);
+        Press(shop.buyButton);
+        Engine.Run(2.5f);
+        return spot.tower;
+    }
+
+    /// <summary>
+    /// Taps the building and waits for its panel.
+    /// </summary>
+    public static BuildingPanel Open(Building building)
+    {
+        Tap(building.gameObject);
+        Engine.Run(0.6f);
+        return MenuController.controller.buildingPanel;
+    }
+
+    /// <summary>
+    /// Taps the observatory, presses its change button and waits for the monsters to start.
+    /// </summary>
+    public static void StartDay()
+    {
+        foreach (Transform building in GameController.controller.buildingNode.transform)
+        {
+            if (building.tag == "Observatory")
+            {
+                Tap(building.gameObject);
+            }
+        }
+        Engine.Run(0.6f);
+        Press(MenuController.controller.observatoryPanel.changeButton);
+        Engine.Run(GameController.controller.monsterSpawnStartDelay + 0.2f);
+    }
+
+    /// <summary>
+    /// Runs frames until the condition holds or the seconds have passed.
+    /// </summary>
+    public static void RunUntil(Func<bool> done, float seconds, float frameLength = 1f / 60f)
+    {
+        for (float passed = 0f; passed < seconds && !done(); passed += frameLength)
+        {
+            Engine.Step(frameLength);
+        }
+    }
+
+    /// <summary>
+    /// Waits for the end-of-day note's close button and presses it.
+    /// </summary>
+    public static void CloseDailyNote()
+    {
+        Button close = GameController.controller.dailyNote.closeButton;
+        RunUntil(() => close.interactable, 30f);
+        Press(close);
+        Engine.Run(1f);
+    }
+
+    /// <summary>
+    /// The living instance of the monster prefab with the given name, or null.
+    /// </summary>
+    public static Monster Living(string name)
+    {
+        GameObject monster = GameObject.Find(name + "(Clone)");
+        return monster == null ? null : monster.GetComponent<Monster>();
+    }
+
+    /// <summary>
+    /// Day 1's wave: the given number of the monster prefab put at PrefabController.monsters[number]
+    /// (call it from Build's content).
+    /// </summary>
+    public static void FirstWave(Monster monster, int number, int count)
+    {
+        monster.monsterNumber = number;
+        PrefabController.controller.monsters[number] = monster;
+        GameController.controller.attackWaves[1] = new AttackSpecification("Day 1", new[] { new MonsterAmount(0f, number, count, 0) }, 0, false);
+    }
+
+    #endregion
 
     private static void Assert(bool condition, string message)
     {
