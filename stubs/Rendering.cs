@@ -176,6 +176,9 @@ namespace UnityEngine
         // Host-settable: a non-looping system stops by itself after duration plus the longest lifetime.
         public bool looping = true;
 
+        // Host-settable (Unity's main.playOnAwake): the system starts playing whenever its object becomes active.
+        public bool playOnAwake;
+
         public bool isPlaying { get { return m_IsPlaying; } }
 
         public MainModule main { get { return new MainModule(this); } }
