@@ -129,6 +129,8 @@ public class TowerDetector : MonoBehaviour
 
     public List<Building> GetBuffedTowers()
     {
+        // Sold or destroyed towers never raise an exit, so they are pruned first.
+        RemoveNullTowers();
         return buffedTowers;
     }
 
