@@ -22,8 +22,11 @@ public class LastDefence : MonoBehaviour
 
     void Start()
     {
-        // Restoring heals up to the current maximum, while extending raises the maximum; each
-        // button charges its own price array.
+        // The panel is shared, so a previous wall's listeners are removed first. Restoring heals
+        // up to the current maximum, while extending raises the maximum; each button charges its
+        // own price array.
+        panel.restoreHpButton.onClick.RemoveAllListeners();
+        panel.extendHpButton.onClick.RemoveAllListeners();
         panel.restoreHpButton.onClick.AddListener(delegate { ExecutePurchase(true, hpPrice, hpRestoreAmount); });
         panel.extendHpButton.onClick.AddListener(delegate { ExecutePurchase(false, hpMaxPrice, hpIncreaseAmount); });
 
@@ -31,9 +34,9 @@ public class LastDefence : MonoBehaviour
         panel.SetAmounts(hpRestoreAmount, hpIncreaseAmount);
 
         bool laserSoundActive = true;
-        // Lasers run only at night while game data is active, so outside that case they are
+        // Lasers run only by day while game data is active, so outside that case they are
         // stopped at start and the laser sound begins in the off state.
-        if (GameController.controller.GetTime() != TimeOfDay.Night || !GameController.controller.IsDataActive())
+        if (GameController.controller.GetTime() != TimeOfDay.Day || !GameController.controller.IsDataActive())
         {
             panel.ShowSubPanel(GameController.controller.IsDataActive());
             foreach (ParticleSystem particleSystem in lasers)
