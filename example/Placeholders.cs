@@ -109,7 +109,7 @@ public static class Placeholders
             }
             bool prefab = name.ToLower().Contains("prefab") || owner.GetComponent<PrefabController>() != null
                 || typeof(Building).IsAssignableFrom(type) || typeof(Monster).IsAssignableFrom(type);
-            GameObject made = prefab ? Engine.CreatePrefab(name) : Child(owner, name);
+            GameObject made = prefab ? Engine.CreatePrefab(name, typeof(RectTransform)) : Child(owner, name);
             if (type == typeof(GameObject))
             {
                 return made;

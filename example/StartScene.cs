@@ -155,10 +155,17 @@ public static class StartScene
         }
         Placeholders.Fill(canvasController);
         singletons.Clear();
-        // The end-of-day note counts the five resources other than food and shows up to five new
-        // buildings.
+        // The end-of-day note counts the five resources other than food, fills the XP bar at an even
+        // two levels a second and shows up to five new buildings.
         game.dailyNote.resourcePapers = new List<PaperWithImage>(game.dailyNote.resourcePapers).GetRange(0, 5).ToArray();
+        game.dailyNote.levelBarAnimationSpeed = 2f;
+        game.dailyNote.animationSpeedMultiplier = new AnimationCurve();
+        game.dailyNote.animationSpeedMultiplier.AddKey(0f, 1f);
+        game.dailyNote.animationSpeedMultiplier.AddKey(1f, 1f);
         game.dailyNote.maxNumberOfVisibleNewBuildings = 5;
+        // Icons of the building levels (extra upgrades, then levels 1 to 5) and of 0 to 3 stars.
+        prefabs.iconBuildingLevels = Sprites(9);
+        prefabs.iconStars = Sprites(4);
 
         // The continue panel holds the saved run's button and status.
         MainMenu mainMenu = game.mainMenu;
@@ -180,6 +187,16 @@ public static class StartScene
         Image timer = Engine.CreatePrefab(name, typeof(RectTransform)).AddComponent<Image>();
         Placeholders.Child(timer.gameObject, "Bar").AddComponent<Image>();
         return timer;
+    }
+
+    private static Sprite[] Sprites(int count)
+    {
+        Sprite[] sprites = new Sprite[count];
+        for (int i = 0; i < count; i++)
+        {
+            sprites[i] = new Sprite();
+        }
+        return sprites;
     }
 
     private static TutorialMessage Message(string text, int triggerValue, TutorialPrompt prompt)

@@ -149,6 +149,257 @@ public class BuildingTests : EngineTest
         Assert.False(healer.monsterEffect.IsSilenced());
     }
 
+    [Fact]
+    public void UpgradingTakesTheStepPriceAndRaisesLevelAndPerks()
+    {
+        GameWorld.StartRun(() =>
+        {
+            GameWorld.Tower<ProjectileLauncher>(0, 20);
+            // The wood store's upgrade is open from level 1.
+            ((ModelReplacingLevelHandler)PrefabController.controller.buildings[1].levels[0].levelHandler).levelRequirementMultiplier = 1;
+        });
+        Building tower = GameWorld.BuyTower(GameWorld.Spot(1, 3), 0);
+        int gold = Count(Resource.Gold);
+
+        Assert.True(GameWorld.Press(GameWorld.Open(tower).levelUpButton));
+        Engine.Run(0.6f);
+
+        // 20 x 1.5 - 20 for the step from level 1 to 2; +5 damage and a settler slot.
+        Assert.Equal(gold - 10, Count(Resource.Gold));
+        Assert.Equal(2, tower.GetLevel());
+        Assert.Equal(9f, ((Damager)tower.buildingEffect).damageStats.damage);
+        Assert.Equal(3, tower.settlerHandler.maxNumberOfSettlers);
+
+        Building store = GameWorld.Base(1);
+        int wood = Count(Resource.Wood);
+        Assert.True(GameWorld.Press(GameWorld.Open(store).levelUpButton));
+        Engine.Run(0.6f);
+
+        Building upgraded = GameWorld.Base(1);
+        Assert.Equal(wood - 10, Count(Resource.Wood));
+        Assert.True(store == null);
+        Assert.Equal(PrefabController.controller.buildings[1].levels[1].name + "(Clone)", upgraded.name);
+        Assert.Equal(2, upgraded.GetLevel());
+        Assert.Equal(200, ResourceController.controller.GetResourceMax()[(int)Resource.Wood]);
+    }
+
+    [Fact]
+    public void SellingByDayRefundsTheInvestmentLessTheDailyDropAndFreesTheSpot()
+    {
+        GameWorld.StartRun(() => GameWorld.Tower<ProjectileLauncher>(0, 20).damageStats.damage = 10);
+        BuildSpot spot = GameWorld.Spot(1, 3);
+        Building tower = GameWorld.BuyTower(spot, 0);
+        GameWorld.StartDay();
+        GameWorld.RunUntil(() => GameController.controller.GetTime() == TimeOfDay.Night, 10f);
+        GameWorld.CloseDailyNote();
+        GameWorld.StartDay();
+        int gold = Count(Resource.Gold);
+
+        Assert.True(GameWorld.Press(GameWorld.Open(tower).destroyButton));
+        Engine.Run(1f);
+
+        // Owned for one day: 20 x 0.9.
+        Assert.Equal(gold + 18, Count(Resource.Gold));
+        Assert.True(tower == null);
+        Assert.False(spot.IsOccupiedByTower());
+    }
+
+    [Fact]
+    public void SettlersMoveTheFoodCounterAndTheEffectAndLeaveAtNightfall()
+    {
+        GameWorld.StartRun(() =>
+        {
+            GameWorld.Tower<ProjectileLauncher>(0, 20);
+            // The metal store holds food instead.
+            ResourceIncrementer store = PrefabController.controller.buildings[3].levels[0].GetComponent<ResourceIncrementer>();
+            store.resourceType = Resource.Food;
+            store.incrementAmountPerSettler = 0;
+        });
+        Building tower = GameWorld.BuyTower(GameWorld.Spot(1, 3), 0);
+        Damager damager = (Damager)tower.buildingEffect;
+        BuildingPanel panel = GameWorld.Open(tower);
+
+        Assert.True(GameWorld.Press(panel.addSettlerButton));
+        Assert.Equal(1, Count(Resource.Food));
+        Assert.Equal(6f, damager.damageStats.damage);
+        Assert.True(GameWorld.Press(panel.removeSettlerButton));
+        Assert.Equal(0, Count(Resource.Food));
+        Assert.Equal(4f, damager.damageStats.damage);
+        Assert.True(GameWorld.Press(panel.addSettlerButton));
+
+        GameWorld.StartDay();
+        GameWorld.RunUntil(() => GameController.controller.GetTime() == TimeOfDay.Night, 15f);
+
+        Assert.Equal(0, tower.settlerHandler.currentNumberOfSettlers);
+        Assert.Equal(0, Count(Resource.Food));
+        Assert.Equal(4f, damager.damageStats.damage);
+    }
+
+    [Fact]
+    public void RemovingNatureTakesTheDaysPriceGivesItsResourceAndFreesTheSpot()
+    {
+        GameWorld.StartRun(() =>
+        {
+            GameController.controller.landscape.natureSetupVariables.naturePercent = 1f;
+            // One kind of nature, trees (wood).
+            PrefabController.controller.buildSpotNature = new[] { Engine.CreatePrefab("Tree", typeof(Renderer)) };
+            NatureRemovalPanel removal = MenuController.controller.natureRemovalPanel;
+            removal.startPrice = 10;
+            removal.startGain = 20;
+            removal.priceMultiplierPerDay = 0.5f;
+            removal.gainMultiplierPerDay = 0.5f;
+            GameWorld.Tower<ProjectileLauncher>(0, 20);
+        });
+        BuildSpot spot = GameWorld.Spot(1, 3);
+        int gold = Count(Resource.Gold);
+        int wood = Count(Resource.Wood);
+        Assert.True(spot.IsOccupiedByNature());
+
+        GameWorld.Tap(spot.gameObject);
+        Engine.Run(0.6f);
+        Assert.True(GameWorld.Press(MenuController.controller.natureRemovalPanel.removeNatureButton));
+        Engine.Run(1f);
+
+        // Day 1: (0.5 + 1) x 10 gold for (0.5 + 1) x 20 wood.
+        Assert.Equal(gold - 15, Count(Resource.Gold));
+        Assert.Equal(wood + 30, Count(Resource.Wood));
+        Assert.False(spot.IsOccupiedByNature());
+        Assert.NotNull(GameWorld.BuyTower(spot, 0));
+    }
+
+    [Fact]
+    public void SupportTowersBuffTheTowersInTheirRangeUntilTheyLeave()
+    {
+        GameWorld.StartRun(() =>
+        {
+            GameWorld.Tower<ProjectileLauncher>(0, 20);
+            GameWorld.Tower<TowerFireModuleBuffer>(1, 20).baseEffect = 0.5f;
+            TowerFireModuleBuffer range = GameWorld.Tower<TowerFireModuleBuffer>(2, 20);
+            range.buffType = TowerBuffType.Range;
+            range.baseEffect = 1f;
+            GameWorld.Tower<SettlerHandlerBuffer>(3, 20).settlerSlotIncrease = 1;
+        });
+        Building tower = GameWorld.BuyTower(GameWorld.Spot(1, 3), 0);
+        Damager damager = (Damager)tower.buildingEffect;
+        Building damageBuffer = GameWorld.BuyTower(GameWorld.Spot(1, 2), 1);
+        GameWorld.BuyTower(GameWorld.Spot(0, 3), 2);
+        GameWorld.BuyTower(GameWorld.Spot(0, 2), 3);
+
+        Assert.Equal(6f, damager.damageStats.damage);
+        Assert.Equal(4f, damager.detector.range);
+        Assert.Equal(3, tower.settlerHandler.maxNumberOfSettlers);
+
+        GameWorld.StartDay();
+        Assert.True(GameWorld.Press(GameWorld.Open(damageBuffer).destroyButton));
+        Engine.Run(1f);
+        Assert.Equal(4f, damager.damageStats.damage);
+    }
+
+    [Fact]
+    public void AResourceGainBufferRaisesTheRewardOfMonstersInItsRange()
+    {
+        GameWorld.StartRun(() =>
+        {
+            GameWorld.Tower<ProjectileLauncher>(0, 20).damageStats.damage = 10;
+            GameWorld.Tower<ResourceGainBuffer>(1, 20).baseEffect = 2f;
+        });
+        GameWorld.BuyTower(GameWorld.Spot(1, 3), 0);
+        GameWorld.BuyTower(GameWorld.Spot(1, 2), 1);
+        int gold = Count(Resource.Gold);
+
+        GameWorld.StartDay();
+        GameWorld.RunUntil(() => GameController.controller.GetTime() == TimeOfDay.Night, 10f);
+
+        Assert.Equal(gold + 10, Count(Resource.Gold));
+    }
+
+    [Fact]
+    public void TheLastDefenceStopsAMonsterAtTheCostOfLifeAndIsRestoredAndExtendedForItsPrice()
+    {
+        GameWorld.StartRun();
+        LastDefence wall = GameController.controller.lastDefence;
+
+        GameWorld.StartDay();
+        GameWorld.RunUntil(() => GameController.controller.GetTime() == TimeOfDay.Night, 15f);
+
+        Assert.Equal(40f, wall.GetCurrentLife());
+        Assert.Null(GameWorld.Living("Walker"));
+        Assert.Equal(0, GameController.controller.GetCurrentXP());
+        GameWorld.CloseDailyNote();
+        GameWorld.Tap(wall.gameObject);
+        Engine.Run(0.6f);
+        LastDefencePanel panel = MenuController.controller.lastDefencePanel;
+        int gold = Count(Resource.Gold);
+        int stone = Count(Resource.Stone);
+
+        Assert.True(GameWorld.Press(panel.restoreHpButton));
+        Assert.True(GameWorld.Press(panel.extendHpButton));
+
+        Assert.Equal(gold - 10, Count(Resource.Gold));
+        Assert.Equal(stone - 10, Count(Resource.Stone));
+        Assert.Equal(50f, wall.GetCurrentLife());
+        Assert.Equal(60f, wall.GetMaxLife());
+    }
+
+    [Fact]
+    public void ASoldTowerLeavesTheListOfTheBufferThatBuffedIt()
+    {
+        GameWorld.StartRun(() =>
+        {
+            GameWorld.Tower<ProjectileLauncher>(0, 20);
+            GameWorld.Tower<TowerFireModuleBuffer>(1, 20);
+        });
+        Building tower = GameWorld.BuyTower(GameWorld.Spot(1, 3), 0);
+        TowerDetector detector = ((TowerFireModuleBuffer)GameWorld.BuyTower(GameWorld.Spot(1, 2), 1).buildingEffect).detector;
+        GameWorld.StartDay();
+
+        GameWorld.Press(GameWorld.Open(tower).destroyButton);
+        Engine.Run(1f);
+
+        Assert.True(tower == null);
+        Assert.DoesNotContain(detector.GetBuffedTowers(), building => building == null);
+    }
+
+    [Fact]
+    public void AfterQuittingTheLastDefencePanelChargesOnlyTheNewWall()
+    {
+        GameWorld.StartRun(GameWorld.ClearedOnQuit);
+        GameWorld.SaveAndQuit();
+        GameWorld.NewGame(Difficulty.Normal);
+        GameWorld.LayRoad();
+        LastDefence wall = GameController.controller.lastDefence;
+        GameWorld.Tap(wall.gameObject);
+        Engine.Run(0.6f);
+        int stone = Count(Resource.Stone);
+
+        Assert.True(GameWorld.Press(MenuController.controller.lastDefencePanel.extendHpButton));
+
+        Assert.Equal(stone - 10, Count(Resource.Stone));
+        Assert.Equal(60f, wall.GetMaxLife());
+    }
+
+    [Fact]
+    public void AfterContinuingAtNightTheLastDefenceLasersAreOff()
+    {
+        GameWorld.StartRun(() =>
+        {
+            GameWorld.ClearedOnQuit();
+            GameWorld.FillPrefabs();
+            // The lasers play from the start, as particle systems do by default.
+            foreach (ParticleSystem laser in PrefabController.controller.lastDefence.lasers)
+            {
+                laser.playOnAwake = true;
+            }
+        });
+        Assert.False(GameController.controller.lastDefence.lasers[0].isPlaying);
+        GameWorld.SaveAndQuit();
+
+        GameWorld.ContinueRun();
+
+        Assert.Equal(TimeOfDay.Night, GameController.controller.GetTime());
+        Assert.All(GameController.controller.lastDefence.lasers, laser => Assert.False(laser.isPlaying));
+    }
+
     // The monsters on the splash layer.
     private static Monster[] Monsters(string name)
     {

@@ -96,6 +96,11 @@ public static class GameWorld
 
         content?.Invoke();
         FillPrefabs();
+        foreach (BuildingLevels building in prefabs.buildings)
+        {
+            // The top level upgrades no further.
+            ((ModelReplacingLevelHandler)building.levels[1].levelHandler).upgrade = null;
+        }
         if (!tutorial)
         {
             SaveDataHandler.handler.SetDataAndSave(null, null, new SettingsData { tutorialMuted = true });
@@ -377,8 +382,8 @@ public static class GameWorld
     }
 
     /// <summary>
-    /// What towers need of the scene: foundations for upgrades, level icons, settler rows, the
-    /// end of day's stars, and taps that pass through the range triggers.
+    /// What towers need of the scene: foundations for upgrades, a short implosion, and taps that
+    /// pass through the range triggers.
     /// </summary>
     private static void TowerScene()
     {
@@ -391,13 +396,14 @@ public static class GameWorld
                 prefabs.towerFoundations[i] = Engine.CreatePrefab("Foundation " + i);
             }
         }
-        prefabs.iconBuildingLevels = Sprites(prefabs.iconBuildingLevels, 9);
-        // The end of day's success rate shows 0 to 3 stars.
-        prefabs.iconStars = Sprites(prefabs.iconStars, 4);
-        if (!(prefabs.buildingInformation.transform is RectTransform))
+        // Sold towers and removed nature implode in half a second.
+        foreach (ParticleSystemAsset effect in AssetPoolHandler.handler.particleSystemAssetDefinitions)
         {
-            prefabs.buildingInformation = Engine.CreatePrefab("BuildingInformation", typeof(RectTransform)).AddComponent<BuildingInformation>();
-            unfilled.Add(prefabs.buildingInformation);
+            if (effect.type == ParticleSystemAssetType.Implosion)
+            {
+                ParticleSystem.MainModule main = effect.prefab.systems[0].main;
+                main.startLifetime = 0.5f;
+            }
         }
         GameController.controller.gameControls.layerMask = ~(1 << RangeLayer);
     }
@@ -414,19 +420,6 @@ public static class GameWorld
         assets.Add(new ProjectileAsset { title = type.ToString(), type = type, prefab = projectile, extenderMultiplier = 2, maxCount = 8 });
         pool.projectileAssetDefinitions = assets.ToArray();
         return projectile;
-    }
-
-    private static Sprite[] Sprites(Sprite[] sprites, int count)
-    {
-        if (sprites.Length == 0)
-        {
-            sprites = new Sprite[count];
-            for (int i = 0; i < count; i++)
-            {
-                sprites[i] = new Sprite();
-            }
-        }
-        return sprites;
     }
 
     private static D Range<D>(GameObject tower) where D : Component
@@ -529,6 +522,22 @@ public static class GameWorld
     }
 
     /// <summary>
+    /// The base building of the given number standing in the base, at its current level.
+    /// </summary>
+    public static Building Base(int number)
+    {
+        foreach (Transform child in GameController.controller.buildingNode.transform)
+        {
+            Building building = child.GetComponent<Building>();
+            if (building != null && building.type == BuildingType.BaseBuilding && building.buildingNumber == number)
+            {
+                return building;
+            }
+        }
+        return null;
+    }
+
+    /// <summary>
     /// Runs frames until the condition holds or the seconds have passed.
     /// </summary>
     public static void RunUntil(Func<bool> done, float seconds, float frameLength = 1f / 60f)
@@ -568,6 +577,55 @@ public static class GameWorld
         monster.monsterNumber = number;
         PrefabController.controller.monsters[number] = monster;
         GameController.controller.attackWaves[1] = new AttackSpecification("Day 1", new[] { new MonsterAmount(0f, number, count, 0) }, 0, false);
+    }
+
+    /// <summary>
+    /// Gives the run's prefabs (land, path, build spots, base buildings, castle, lighthouse and last
+    /// defence) the DestroyOnReset that clears them when the run is quit (call it from Build's
+    /// content).
+    /// </summary>
+    public static void ClearedOnQuit()
+    {
+        PrefabController prefabs = PrefabController.controller;
+        List<GameObject> run = new List<GameObject> { GameController.controller.landscape.landPrefab.gameObject, prefabs.buildSpot.gameObject, prefabs.castle, prefabs.lighthouse, prefabs.lastDefence.gameObject };
+        foreach (PathLands lands in prefabs.pathLands)
+        {
+            run.AddRange(lands.lands);
+        }
+        foreach (BuildingLevels building in prefabs.buildings)
+        {
+            run.AddRange(Array.ConvertAll(building.levels, level => level.gameObject));
+        }
+        foreach (GameObject prefab in run)
+        {
+            if (prefab.GetComponent<DestroyOnReset>() == null)
+            {
+                prefab.AddComponent<DestroyOnReset>();
+            }
+        }
+    }
+
+    /// <summary>
+    /// Taps the lighthouse and presses Save & Quit: back at the main menu.
+    /// </summary>
+    public static void SaveAndQuit()
+    {
+        Tap(GameObject.Find(PrefabController.controller.lighthouse.name));
+        Engine.Run(0.6f);
+        Press(MenuController.controller.inGameMenuPanel.saveAndQuitButton);
+        Engine.Run(3f);
+    }
+
+    /// <summary>
+    /// Presses the main menu's Continue and closes the load note.
+    /// </summary>
+    public static void ContinueRun()
+    {
+        Press(GameController.controller.mainMenu.continueButton);
+        Button close = GameController.controller.loadNote.closeButton;
+        RunUntil(() => close.interactable, 10f);
+        Press(close);
+        Engine.Run(1f);
     }
 
     #endregion
