@@ -79,7 +79,7 @@ public class BuildingTests : EngineTest
         GameWorld.RunUntil(() => GameWorld.Living("Pair") != null && GameWorld.Living("Pair").GetLife() < 10f, 6f);
         Engine.Step();
 
-        Assert.Equal(new[] { 6f, 6f }, System.Array.ConvertAll(Monsters("Pair"), monster => monster.GetLife()));
+        Assert.Equal(new[] { 6f, 6f }, System.Array.ConvertAll(SplashLayerMonsters(), monster => monster.GetLife()));
     }
 
     [Fact]
@@ -117,6 +117,7 @@ public class BuildingTests : EngineTest
         });
         GameWorld.BuyTower(GameWorld.Spot(1, 3), 0);
 
+        // At 30 frames a second the life part (6) drains at the walker's max life (10) a second.
         GameWorld.StartDay();
         GameWorld.RunUntil(() => GameWorld.Living("Walker") != null && GameWorld.Living("Walker").GetLife() < 10f, 6f, 1f / 30f);
         Monster walker = GameWorld.Living("Walker");
@@ -401,7 +402,7 @@ public class BuildingTests : EngineTest
     }
 
     // The monsters on the splash layer.
-    private static Monster[] Monsters(string name)
+    private static Monster[] SplashLayerMonsters()
     {
         return System.Array.ConvertAll(Physics.OverlapSphere(Vector3.zero, 100f, 1 << 12), collider => collider.GetComponent<Monster>());
     }
