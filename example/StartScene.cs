@@ -53,6 +53,7 @@ public static class StartScene
             statistics.achievements[i] = new Achievement { title = type.ToString(), description = "Earn " + type + ".", id = "achievement." + type, number = i, type = type, valueForCompletion = 1, image = new Sprite(), imageBlack = new Sprite() };
         }
         statistics.tutorial = Placeholders.Child(statistics.gameObject, "Tutorial").AddComponent<Tutorial>();
+        singletons.Add(statistics.tutorial);
         statistics.tutorial.tutorial = new[]
         {
             Message("Welcome, settler! Tap the tiles from the portal to lay the monsters' road.", 0, TutorialPrompt.ResourceBarShow),
@@ -87,8 +88,9 @@ public static class StartScene
         prefabs.towerFoundations = new GameObject[0];
         prefabs.buildSpotNature = new GameObject[0];
         prefabs.pathLands = new PathLands[0];
-        // One star icon for each success rate, 0 to the gold star.
-        prefabs.iconStars = new[] { new Sprite(), new Sprite(), new Sprite() };
+        // Icons of the building levels (extra upgrades, then levels 1 to 5) and of 0 to 3 stars.
+        prefabs.iconBuildingLevels = Sprites(9);
+        prefabs.iconStars = Sprites(4);
         ResourceController resources = Singleton<ResourceController>(root);
         resources.startResourceAmount = new[] { 100, 50, 50, 20, 0, 0 };
         resources.maxGold = 1000;
@@ -104,11 +106,6 @@ public static class StartScene
         AudioHandler audio = Singleton<AudioHandler>(root);
         audio.audioSourcePool = new MultipleAudioSourceSetup { count = 4 };
         audio.monsterSourcePool = new MultipleAudioSourceSetup { count = 4 };
-        audio.monsterClips = new RepeatAudioClip[System.Enum.GetValues(typeof(MonsterSound)).Length];
-        for (int i = 0; i < audio.monsterClips.Length; i++)
-        {
-            audio.monsterClips[i] = new RepeatAudioClip { clipSetup = new LocationBasedAudioClipSetup { clip = new AudioClip(((MonsterSound)i).ToString(), 1f), volume = 1f } };
-        }
         AssetPoolHandler pool = Singleton<AssetPoolHandler>(root);
         pool.visualResourceDiffCount = 4;
         pool.towerRangeCount = 2;
@@ -153,15 +150,6 @@ public static class StartScene
         game.gameControls.momentumFalloffMultiplier = new Vector2(1, 1);
         game.gameControls.mobileZoomMultiplier = 0.05f;
         game.gameControls.lightSelectionThreshold = 0.5f;
-        // At game over the camera glides over the base, a twentieth of a second per unit.
-        AnimationCurve linear = new AnimationCurve();
-        linear.AddKey(0f, 0f);
-        linear.AddKey(1f, 1f);
-        game.gameControls.gameOverRoutineParameters = new[] { new MoveAnimationParameters { moveToPosition = new Vector3(0, 30, 18), moveCurve = linear, duration = 0.05f } };
-        // The game-ending controller beside the controls turns the day-night cycle's light.
-        GameEndingController ending = cameraObject.GetComponent<GameEndingController>();
-        ending.lightController = game.dayNightCycler;
-        singletons.Add(ending);
         statistics.tutorial.cameraController = game.gameControls;
         Placeholders.Fill(statistics.tutorial);
         game.mainMenu = Singleton<MainMenu>(canvas);
@@ -192,14 +180,11 @@ public static class StartScene
             Placeholders.Fill(prefab);
         }
         Placeholders.Fill(canvasController);
-        // The day's note shows the five resources that are counted daily, food aside.
-        System.Array.Resize(ref game.dailyNote.resourcePapers, 5);
         Sky(game.dayNightCycler, audio);
         menu.statistcsPanel.maxResourceCount = 99999;
         menu.statistcsPanel.maxMonsterAndTowerCount = 999;
         canvasController.achievementPopUpHandler.achievementMultiplePopUpDelay = 0.5f;
         canvasController.achievementPopUpHandler.clearDelay = 2f;
-        Placeholders.Fill(statistics.tutorial);
         // The bubble's tap prompt fades in once a message is fully shown.
         statistics.tutorial.tutorialTextHandlerPrefab.clickIndicator.alpha = 0f;
         // A monster's armour and shield bars each sit in a group that is hidden when it has none.
@@ -235,7 +220,6 @@ public static class StartScene
     /// </summary>
     private static void RunValues(GameController game, MenuController menu, AudioHandler audio)
     {
-        menu.battleplanPanel.numberOfDayEntries = 3;
         // A paper for each resource with a daily diff: all but food.
         Trim(ref game.dailyNote.resourcePapers, 5);
         game.dailyNote.textShowMaxSteps = 5;
@@ -272,7 +256,6 @@ public static class StartScene
         {
             audio.monsterClips[i] = new RepeatAudioClip { clipSetup = new LocationBasedAudioClipSetup { clip = new AudioClip("Monster sound " + i, 1f), volume = 1f } };
         }
-        audio.thunderClip.clips = new[] { new AudioClipSetup { clip = new AudioClip("Thunder", 2f), volume = 1f } };
     }
 
     private static void Trim<T>(ref T[] parts, int length) where T : Component
@@ -312,6 +295,16 @@ public static class StartScene
         };
         audio.thunderClip.clips = new[] { new AudioClipSetup { clip = new AudioClip("Thunder", 2f), volume = 1f } };
         audio.lastDefenceSoundPlayer.loop = true;
+    }
+
+    private static Sprite[] Sprites(int count)
+    {
+        Sprite[] sprites = new Sprite[count];
+        for (int i = 0; i < count; i++)
+        {
+            sprites[i] = new Sprite();
+        }
+        return sprites;
     }
 
     private static TutorialMessage Message(string text, int triggerValue, TutorialPrompt prompt)

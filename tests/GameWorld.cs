@@ -17,9 +17,9 @@ public static class GameWorld
     /// <summary>
     /// Builds the scene with the tutorial muted (unless asked for) and runs its first frame.
     /// </summary>
-    public static void Build(bool tutorial = false)
+    public static void Build(bool tutorial = false, Action content = null)
     {
-        Prepare();
+        Prepare(content);
         Engine.Step();
         if (!tutorial)
         {
@@ -28,9 +28,10 @@ public static class GameWorld
     }
 
     /// <summary>
-    /// The scene and the run content before the first frame (Start has not run yet).
+    /// The scene and the run content before the first frame (Start has not run yet); content adds
+    /// what a test needs to the scene before that frame (e.g. towers, see Tower).
     /// </summary>
-    public static void Prepare()
+    public static void Prepare(Action content = null)
     {
         StartScene.Build();
         PrefabController prefabs = PrefabController.controller;
@@ -106,7 +107,13 @@ public static class GameWorld
             game.attackWaves.Add(new AttackSpecification("Day " + day, monsters, 0, false));
         }
 
+        content?.Invoke();
         FillPrefabs();
+        foreach (BuildingLevels building in prefabs.buildings)
+        {
+            // The top level upgrades no further.
+            ((ModelReplacingLevelHandler)building.levels[1].levelHandler).upgrade = null;
+        }
         PrepareRunEnds();
     }
 
@@ -275,9 +282,9 @@ public static class GameWorld
     /// <summary>
     /// A new game at Normal with its road laid: night 1.
     /// </summary>
-    public static void StartRun()
+    public static void StartRun(Action content = null)
     {
-        Build();
+        Build(false, content);
         NewGame(Difficulty.Normal);
         LayRoad();
     }
@@ -312,15 +319,20 @@ public static class GameWorld
     }
 
     /// <summary>
-    /// The observatory's change button, pressed at night after a tap on the observatory.
+    /// The observatory's change button, pressed at night after a tap on the observatory; then, if
+    /// asked, the wait until the monsters start to come.
     /// </summary>
-    public static void StartDay()
+    public static void StartDay(bool awaitSpawns = false)
     {
         Tap(GameObject.Find(PrefabController.controller.buildings[4].levels[0].name));
         Engine.Run(0.5f);
         ObservatoryPanel panel = MenuController.controller.observatoryPanel;
         Assert(panel.gameObject.activeInHierarchy && panel.changeButton.interactable, "the observatory panel is not open");
         panel.changeButton.onClick.Invoke();
+        if (awaitSpawns)
+        {
+            Engine.Run(GameController.controller.monsterSpawnStartDelay + 0.2f);
+        }
     }
 
     /// <summary>
@@ -410,6 +422,301 @@ public static class GameWorld
         {
             Kill(AwaitMonster("Walker"));
         }
+    }
+
+    #endregion
+
+    #region Buildings and towers (J6-J12, J14)
+
+    /// <summary>
+    /// The layer of the towers' range triggers, which taps pass through.
+    /// </summary>
+    public const int RangeLayer = 2;
+
+    /// <summary>
+    /// A tower prefab put at PrefabController.towers[number] and on the tower shop's entry of that
+    /// number (call it from Build's content): Building, StaticLevelHandler (3 levels, each step
+    /// gives +5 damage and a settler slot), Faller, SettlerHandler (2 slots) and the effect T with
+    /// its range child (a MonsterDetector or, for the buffers, a TowerDetector) of radius 3; a
+    /// ProjectileLauncher fires pooled arrows. Set the effect's numbers before the first frame.
+    /// </summary>
+    public static T Tower<T>(int number, int gold, int levelRequirement = 0) where T : BuildingEffect
+    {
+        PrefabController prefabs = PrefabController.controller;
+        T effect = Prefab<T>("Tower " + number, "Building", typeof(Building), typeof(StaticLevelHandler), typeof(Faller), typeof(SettlerHandler), typeof(Collider));
+        GameObject tower = effect.gameObject;
+        // A build spot's scale is 100, so the tower stands at scale 1 on it.
+        tower.transform.localScale = Vector3.one * 0.01f;
+        tower.GetComponent<Collider>().size = new Vector3(1, 4, 1);
+
+        Building building = tower.GetComponent<Building>();
+        building.type = BuildingType.Tower;
+        building.buildingNumber = number;
+        building.title = "Tower " + number;
+        building.buildingEffect = effect;
+        building.settlerHandler = tower.GetComponent<SettlerHandler>();
+        building.settlerHandler.maxNumberOfSettlers = 2;
+        StaticLevelHandler levels = tower.GetComponent<StaticLevelHandler>();
+        building.levelHandler = levels;
+        levels.price = new[] { new ResourceAmount(Resource.Gold, gold) };
+        levels.maxLevel = 3;
+        levels.perLevelPriceIncrease = 1.5f;
+        levels.upgradeLevelRequirements = new[] { levelRequirement, 1, 1 };
+        levels.upgradePerks = new UpgradePerks[2];
+        for (int i = 0; i < levels.upgradePerks.Length; i++)
+        {
+            levels.upgradePerks[i] = new UpgradePerks { perks = new List<Perk> { new Perk(PerkType.DamagePerk, 5), new Perk(PerkType.SettlerSlotPerk, 1) } };
+        }
+        Faller faller = tower.GetComponent<Faller>();
+        faller.fallAtInstantiation = true;
+        faller.gravityMultiplier = 4f;
+        faller.bounceCoefficient = 0.2f;
+        faller.maxBounces = 2;
+        faller.fallSmokeScale = Vector3.one;
+
+        switch (effect)
+        {
+            case StaticDamager damager:
+                damager.detector = Range<MonsterDetector>(tower);
+                break;
+            case ProjectileLauncher launcher:
+                launcher.detector = Range<MonsterDetector>(tower);
+                launcher.projectileType = ProjectileType.Arrow;
+                SingleProjectileSpawnHandler muzzle = Part<SingleProjectileSpawnHandler>(tower, "Muzzle");
+                muzzle.spawnTransform = muzzle.transform;
+                launcher.spawnCalculator = muzzle;
+                if (Array.Find(AssetPoolHandler.handler.projectileAssetDefinitions, asset => asset.type == ProjectileType.Arrow) == null)
+                {
+                    Projectile<Projectile>(ProjectileType.Arrow);
+                }
+                break;
+            case AreaDamager area:
+                area.detector = Range<MonsterDetector>(tower);
+                // The barrel's impact effect has a smoke and a sparks part.
+                UpAndDownMover barrel = Part<UpAndDownMover>(tower, "Barrel");
+                barrel.impactEffect = Part<ParticleSystem>(barrel.gameObject, "Impact");
+                Part<ParticleSystem>(barrel.impactEffect.gameObject, "Smoke");
+                Part<ParticleSystem>(barrel.impactEffect.gameObject, "Sparks");
+                area.visuals = barrel;
+                break;
+            case Silencer silencer:
+                silencer.detector = Range<MonsterDetector>(tower);
+                silencer.silencingPower = 1;
+                break;
+            case ResourceGainBuffer gain:
+                gain.detector = Range<MonsterDetector>(tower);
+                gain.baseEffect = 2f;
+                break;
+            case TowerFireModuleBuffer fire:
+                fire.detector = Range<TowerDetector>(tower);
+                fire.detector.onlyDetectOffensiveTowers = true;
+                fire.baseEffect = 0.5f;
+                break;
+            case SettlerHandlerBuffer slots:
+                slots.detector = Range<TowerDetector>(tower);
+                slots.detector.onlyDetectOffensiveTowers = true;
+                slots.settlerSlotIncrease = 1;
+                break;
+        }
+        if (effect is Damager hitter)
+        {
+            hitter.damageStats = new DamageStats { damage = 4 };
+            hitter.fireRate = 1f;
+            hitter.damagePercentIncreasePerSettler = 0.5f;
+        }
+
+        prefabs.towers[number] = building;
+        TowerShop shop = MenuController.controller.towerBuilder;
+        TowerShopEntry entry = shop.entries[number];
+        entry.building = building;
+        // The entry's button, wired in the scene's inspector, picks the entry.
+        Button pick = entry.GetComponent<Button>() ?? entry.gameObject.AddComponent<Button>();
+        pick.onClick.AddListener(() => shop.PopulateWithTowerShopEntry(entry));
+
+        TowerScene();
+        return effect;
+    }
+
+    /// <summary>
+    /// What towers need of the scene: foundations for upgrades, a short implosion, and taps that
+    /// pass through the range triggers.
+    /// </summary>
+    private static void TowerScene()
+    {
+        PrefabController prefabs = PrefabController.controller;
+        if (prefabs.towerFoundations.Length == 0)
+        {
+            prefabs.towerFoundations = new GameObject[9];
+            for (int i = 0; i < prefabs.towerFoundations.Length; i++)
+            {
+                prefabs.towerFoundations[i] = Engine.CreatePrefab("Foundation " + i);
+            }
+        }
+        // Sold towers and removed nature implode in half a second.
+        foreach (ParticleSystemAsset effect in AssetPoolHandler.handler.particleSystemAssetDefinitions)
+        {
+            if (effect.type == ParticleSystemAssetType.Implosion)
+            {
+                ParticleSystem.MainModule main = effect.prefab.systems[0].main;
+                main.startLifetime = 0.5f;
+            }
+        }
+        GameController.controller.gameControls.layerMask = ~(1 << RangeLayer);
+    }
+
+    /// <summary>
+    /// A pooled projectile prefab for the given type (call it from Build's content).
+    /// </summary>
+    public static P Projectile<P>(ProjectileType type) where P : Projectile
+    {
+        P projectile = Prefab<P>(type.ToString(), "Untagged");
+        projectile.speed = 20f;
+        AssetPoolHandler pool = AssetPoolHandler.handler;
+        List<ProjectileAsset> assets = new List<ProjectileAsset>(pool.projectileAssetDefinitions);
+        assets.Add(new ProjectileAsset { title = type.ToString(), type = type, prefab = projectile, extenderMultiplier = 2, maxCount = 8 });
+        pool.projectileAssetDefinitions = assets.ToArray();
+        return projectile;
+    }
+
+    private static D Range<D>(GameObject tower) where D : Component
+    {
+        D detector = Part<D>(tower, "Range");
+        detector.gameObject.layer = RangeLayer;
+        // The detectors require their sphere, which comes with them.
+        detector.GetComponent<SphereCollider>().isTrigger = true;
+        if (detector is MonsterDetector monsters)
+        {
+            monsters.range = 3f;
+        }
+        else if (detector is TowerDetector towers)
+        {
+            towers.radius = 3f;
+        }
+        return detector;
+    }
+
+    private static C Part<C>(GameObject parent, string name) where C : Component
+    {
+        GameObject part = new GameObject(name);
+        part.transform.SetParent(parent.transform, false);
+        C made = part.AddComponent<C>();
+        unfilled.Add(made);
+        return made;
+    }
+
+    /// <summary>
+    /// The build spot on the tile at the given tile coordinates (see Tile).
+    /// </summary>
+    public static BuildSpot Spot(int x, int y)
+    {
+        Transform landNode = GameController.controller.landscape.landNode.transform;
+        Vector3 local = new Vector3(x * Land.size, y * Land.size, 0f);
+        foreach (Transform child in landNode)
+        {
+            BuildSpot spot = child.GetComponent<BuildSpot>();
+            if (spot != null && spot.active && (child.localPosition - local).sqrMagnitude < 1e-8f)
+            {
+                return spot;
+            }
+        }
+        return null;
+    }
+
+    /// <summary>
+    /// A click as the event system gives it: only on an active, interactable button.
+    /// </summary>
+    public static bool Press(Button button)
+    {
+        if (!button.interactable || !button.gameObject.activeInHierarchy)
+        {
+            return false;
+        }
+        button.onClick.Invoke();
+        return true;
+    }
+
+    /// <summary>
+    /// Taps the build spot, picks the shop's entry, presses buy and waits for the tower to land.
+    /// </summary>
+    public static Building BuyTower(BuildSpot spot, int number)
+    {
+        Tap(spot.gameObject);
+        Engine.Run(0.6f);
+        TowerShop shop = MenuController.controller.towerBuilder;
+        Press(shop.entries[number].GetComponent<Button>());
+        Engine.Run(0.6f);
+        Press(shop.buyButton);
+        Engine.Run(2.5f);
+        return spot.tower;
+    }
+
+    /// <summary>
+    /// Taps the building and waits for its panel.
+    /// </summary>
+    public static BuildingPanel Open(Building building)
+    {
+        Tap(building.gameObject);
+        Engine.Run(0.6f);
+        return MenuController.controller.buildingPanel;
+    }
+
+    /// <summary>
+    /// The base building of the given number standing in the base, at its current level.
+    /// </summary>
+    public static Building Base(int number)
+    {
+        foreach (Transform child in GameController.controller.buildingNode.transform)
+        {
+            Building building = child.GetComponent<Building>();
+            if (building != null && building.type == BuildingType.BaseBuilding && building.buildingNumber == number)
+            {
+                return building;
+            }
+        }
+        return null;
+    }
+
+    /// <summary>
+    /// Runs frames until the condition holds or the seconds have passed.
+    /// </summary>
+    public static void RunUntil(Func<bool> done, float seconds, float frameLength = 1f / 60f)
+    {
+        for (float passed = 0f; passed < seconds && !done(); passed += frameLength)
+        {
+            Engine.Step(frameLength);
+        }
+    }
+
+    /// <summary>
+    /// The living instance of the monster prefab with the given name, or null.
+    /// </summary>
+    public static Monster Living(string name)
+    {
+        GameObject monster = GameObject.Find(name + "(Clone)");
+        return monster == null ? null : monster.GetComponent<Monster>();
+    }
+
+    /// <summary>
+    /// Day 1's wave: the given number of the monster prefab put at PrefabController.monsters[number]
+    /// (call it from Build's content).
+    /// </summary>
+    public static void FirstWave(Monster monster, int number, int count)
+    {
+        monster.monsterNumber = number;
+        PrefabController.controller.monsters[number] = monster;
+        GameController.controller.attackWaves[1] = new AttackSpecification("Day 1", new[] { new MonsterAmount(0f, number, count, 0) }, 0, false);
+    }
+
+    /// <summary>
+    /// Presses the main menu's Continue and closes the load note.
+    /// </summary>
+    public static void ContinueRun()
+    {
+        Press(GameController.controller.mainMenu.continueButton);
+        Button close = GameController.controller.loadNote.closeButton;
+        RunUntil(() => close.interactable, 10f);
+        Press(close);
+        Engine.Run(1f);
     }
 
     #endregion
@@ -544,24 +851,6 @@ public static class GameWorld
             if (child.gameObject.tag == tag)
             {
                 return child.gameObject;
-            }
-        }
-        return null;
-    }
-
-    /// <summary>
-    /// The build spot that a tile off the road became, at the given tile coordinates.
-    /// </summary>
-    public static BuildSpot Spot(int x, int y)
-    {
-        Transform landNode = GameController.controller.landscape.landNode.transform;
-        Vector3 local = new Vector3(x * Land.size, y * Land.size, 0f);
-        foreach (Transform child in landNode)
-        {
-            BuildSpot spot = child.GetComponent<BuildSpot>();
-            if (spot != null && (child.localPosition - local).sqrMagnitude < 1e-8f)
-            {
-                return spot;
             }
         }
         return null;
