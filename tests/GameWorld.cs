@@ -162,7 +162,7 @@ public static class GameWorld
         ((ModelReplacingLevelHandler)building.levelHandler).purchasedByDefault = true;
         building.levelHandler.level = level - 1;
         ResourceIncrementer incrementer = building.GetComponent<ResourceIncrementer>();
-        incrementer.resourceType = (Resource)(number % 4);
+        incrementer.resourceType = (Resource)number;
         incrementer.baseIncrementAmount = 5 * level;
         incrementer.incrementAmountPerSettler = 1;
         incrementer.maxAmount = 100 * level;

@@ -227,4 +227,51 @@ public class SaveContinueTests : EngineTest
 
         Assert.Equal(cooldown, SavedRun().monsters[0].effectCooldown);
     }
+
+    // Nature on every spot off the road, a tower to buy, a wood store open to upgrade and food for
+    // settlers in place of the gold store (gold keeps its own cap).
+    private static void TowerWorld()
+    {
+        ResourceIncrementer food = PrefabController.controller.buildings[0].levels[0].GetComponent<ResourceIncrementer>();
+        food.resourceType = Resource.Food;
+        food.incrementAmountPerSettler = 0;
+        GameController.controller.landscape.natureSetupVariables.naturePercent = 1f;
+        PrefabController.controller.buildSpotNature = new[] { Engine.CreatePrefab("Tree", typeof(Renderer)) };
+        MenuController.controller.natureRemovalPanel.startPrice = 10;
+        GameWorld.Tower<ProjectileLauncher>(0, 20);
+        ((ModelReplacingLevelHandler)PrefabController.controller.buildings[1].levels[0].levelHandler).levelRequirementMultiplier = 1;
+    }
+
+    [Fact]
+    public void AContinuedRunRebuildsTowersWithLevelsAndSettlersNatureAndUpgradedBaseBuildings()
+    {
+        GameWorld.StartRun(TowerWorld);
+        BuildSpot spot = GameWorld.Spot(1, 3);
+        GameWorld.Tap(spot.gameObject);
+        Engine.Run(0.6f);
+        Assert.True(GameWorld.Press(MenuController.controller.natureRemovalPanel.removeNatureButton));
+        Engine.Run(1f);
+        Building tower = GameWorld.BuyTower(spot, 0);
+        BuildingPanel panel = GameWorld.Open(tower);
+        Assert.True(GameWorld.Press(panel.addSettlerButton));
+        Assert.True(GameWorld.Press(panel.levelUpButton));
+        Engine.Run(0.6f);
+        Assert.True(GameWorld.Press(GameWorld.Open(GameWorld.Base(1)).levelUpButton));
+        Engine.Run(0.6f);
+        int[] resources = (int[])ResourceController.controller.GetResourceCount().Clone();
+        int[] caps = (int[])ResourceController.controller.GetResourceMax().Clone();
+        MenuController.controller.inGameMenuPanel.saveButton.onClick.Invoke();
+
+        Continue(() => GameWorld.Build(false, TowerWorld));
+        GameController.controller.loadNote.closeButton.onClick.Invoke();
+        Engine.Run(1f);
+
+        Building loaded = GameWorld.Spot(1, 3).tower;
+        Assert.Equal(2, loaded.GetLevel());
+        Assert.Equal(1, loaded.settlerHandler.currentNumberOfSettlers);
+        Assert.True(GameWorld.Spot(0, 3).IsOccupiedByNature());
+        Assert.Equal(2, GameWorld.Base(1).GetLevel());
+        Assert.Equal(resources, ResourceController.controller.GetResourceCount());
+        Assert.Equal(caps, ResourceController.controller.GetResourceMax());
+    }
 }
