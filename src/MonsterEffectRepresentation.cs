@@ -2,8 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// UI panel for one monster's effect. The timer bar's X scale is both the display and the saved
-/// cooldown progress.
+/// UI panel for one monster's effect.
 /// </summary>
 public partial class MonsterEffectRepresentation : MonoBehaviour
 {

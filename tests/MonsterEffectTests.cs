@@ -13,11 +13,6 @@ public class MonsterEffectTests : EngineTest
         return new Vector3(x, Land.groundY, z);
     }
 
-    private static void Kill(Monster monster)
-    {
-        monster.TakeDamage(new DamageStats { damage = monster.GetLife() });
-    }
-
     /// <summary>
     /// Distance walked along the route per second, over the next 30 frames.
     /// </summary>
@@ -50,7 +45,7 @@ public class MonsterEffectTests : EngineTest
 
         Monster first = GameWorld.NextMonster("Exploder");
         int gold = ResourceController.controller.GetResourceCount()[0];
-        Kill(first);
+        GameWorld.Kill(first);
         Engine.Run(0.5f);
         Assert.True(near == null);
         Assert.False(far == null);
@@ -60,7 +55,7 @@ public class MonsterEffectTests : EngineTest
         // It walks into the silencer's range, beside the third tower.
         Engine.Run(2f);
         Assert.True(second.monsterEffect.IsSilenced());
-        Kill(second);
+        GameWorld.Kill(second);
         Engine.Run(0.5f);
         Assert.False(beside == null);
     }
@@ -106,17 +101,17 @@ public class MonsterEffectTests : EngineTest
         Engine.Run(0.5f);
 
         Vector3 place = parent.transform.position;
-        Kill(parent);
+        GameWorld.Kill(parent);
         Monster first = GameWorld.NextMonster("Walker");
         Monster second = GameWorld.NextMonster("Walker");
         Assert.InRange(Vector3.Distance(place, first.transform.position), 0f, 2f);
         Assert.InRange(Vector3.Distance(place, second.transform.position), 0f, 2f);
         Assert.True(Pace(first) > 0f);
 
-        Kill(first);
+        GameWorld.Kill(first);
         Engine.Run(0.5f);
         Assert.Equal(TimeOfDay.Day, GameController.controller.GetTime());
-        Kill(second);
+        GameWorld.Kill(second);
         Engine.Run(0.5f);
         Assert.Equal(TimeOfDay.Night, GameController.controller.GetTime());
         Assert.Equal(2, GameController.controller.GetDayNumber());
@@ -144,8 +139,8 @@ public class MonsterEffectTests : EngineTest
         Assert.Equal(20f, walker.GetMaxLife());
         Assert.Equal(15f, walker.GetLife());
 
-        Kill(speedBuffer);
-        Kill(resourceBuffer);
+        GameWorld.Kill(speedBuffer);
+        GameWorld.Kill(resourceBuffer);
         Engine.Step();
         Assert.Equal(4f, Pace(walker), 2);
         Assert.Equal(10f, walker.GetMaxLife());
@@ -220,7 +215,7 @@ public class MonsterEffectTests : EngineTest
         Assert.True(silenced.monsterEffect.IsSilenced());
 
         // The silence already took the first buffer's buff back; its death must not take the second's.
-        Kill(silenced);
+        GameWorld.Kill(silenced);
         Engine.Step();
         Assert.Equal(6f, Pace(walker), 2);
     }
