@@ -67,7 +67,7 @@ public static class StartScene
             TutorialMessage[] messages = type == NonLinearTutorialType.None ? new TutorialMessage[0] : new[] { Message("About " + type + ".", type == NonLinearTutorialType.LevelBased ? 2 : 0, TutorialPrompt.None) };
             statistics.tutorial.nonLinearTutorial[i] = new TutorialMessageChain { title = type.ToString(), messages = messages };
         }
-        Singleton<SettingsController>(root);
+        SettingsController settings = Singleton<SettingsController>(root);
         PrefabController prefabs = Singleton<PrefabController>(root);
         // Placeholder prefabs for every tower and monster number that the game counts.
         prefabs.towers = new Building[PrefabController.differentTowersCount];
@@ -167,6 +167,15 @@ public static class StartScene
         {
             panel.transform.SetParent(menu.hiddenNode.transform, false);
         }
+        // The sound and tutorial buttons sit in the main menu and in the in-game menu.
+        Placeholders.Fill(settings);
+        settings.soundMuteButtonMainMenu.transform.SetParent(game.mainMenu.transform, false);
+        settings.tutorialMuteButtonMainMenu.transform.SetParent(game.mainMenu.transform, false);
+        game.mainMenu.tutorialButton = settings.tutorialMuteButtonMainMenu.gameObject;
+        settings.soundMuteButtonInGameMenu.transform.SetParent(menu.inGameMenuPanel.transform, false);
+        settings.tutorialMuteButtonInGameMenu.transform.SetParent(menu.inGameMenuPanel.transform, false);
+        menu.inGameMenuPanel.soundButton = settings.soundMuteButtonInGameMenu;
+        menu.inGameMenuPanel.soundButtonImage = settings.soundMuteButtonInGameMenu.image;
         foreach (MonoBehaviour behaviour in singletons)
         {
             Placeholders.Fill(behaviour);
@@ -205,6 +214,7 @@ public static class StartScene
             part.transform.SetParent(mainMenu.continuePanel.transform, false);
         }
         mainMenu.continuePanel.transform.SetParent(mainMenu.continueCanvasGroup.transform, false);
+        mainMenu.newGameButtonText.text = "New Game";
         mainMenu.creditsPrefab.scrollDuration = 60f;
         mainMenu.creditsPrefab.notes = "Made with care by the settlers' team.";
         mainMenu.creditsPrefab.website = "settlers.example";

@@ -17,7 +17,7 @@ public class StartUpTests : EngineTest
         Assert.True(menu.newGameButton.gameObject.activeInHierarchy);
         Assert.False(menu.continuePanel.activeInHierarchy);
         Assert.False(GameController.controller.IsDataActive());
-        Assert.Contains("newGameButton [button]", Program.Screen());
+        Assert.Contains("newGameButtonText: New Game", Program.Screen());
     }
 
     [Fact]
