@@ -227,7 +227,7 @@ namespace UnityEngine
                 }
                 foreach (Collider other in colliders)
                 {
-                    if (other == trigger || other.gameObject == trigger.gameObject || (other.isTrigger && Id(other) < Id(trigger)))
+                    if (Related(other, trigger) || (other.isTrigger && Id(other) < Id(trigger)))
                     {
                         continue;
                     }
@@ -253,6 +253,27 @@ namespace UnityEngine
                     Send(entry.Value, "OnTriggerExit");
                 }
             }
+        }
+
+        // Colliders of one object or of an object and its parts make one body, which never
+        // triggers itself.
+        private static bool Related(Collider a, Collider b)
+        {
+            for (Transform t = a.transform; t != null; t = t.parent)
+            {
+                if (t == b.transform)
+                {
+                    return true;
+                }
+            }
+            for (Transform t = b.transform.parent; t != null; t = t.parent)
+            {
+                if (t == a.transform)
+                {
+                    return true;
+                }
+            }
+            return false;
         }
 
         private static void Send(Pair pair, string message)
