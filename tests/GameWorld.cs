@@ -249,17 +249,7 @@ public static class GameWorld
     /// </summary>
     public static Land Tile(int x, int y)
     {
-        Transform landNode = GameController.controller.landscape.landNode.transform;
-        Vector3 local = new Vector3(x * Land.size, y * Land.size, 0f);
-        foreach (Transform child in landNode)
-        {
-            Land land = child.GetComponent<Land>();
-            if (land != null && (child.localPosition - local).sqrMagnitude < 1e-8f)
-            {
-                return land;
-            }
-        }
-        return null;
+        return At<Land>(x, y);
     }
 
     /// <summary>
@@ -366,13 +356,23 @@ public static class GameWorld
     /// </summary>
     public static GameObject At(int x, int y)
     {
+        Transform found = At<Transform>(x, y);
+        return found == null ? null : found.gameObject;
+    }
+
+    /// <summary>
+    /// The first component T (that is wanted) on the land at the given tile coordinates.
+    /// </summary>
+    private static T At<T>(int x, int y, Func<T, bool> wanted = null) where T : Component
+    {
         Vector3 local = new Vector3(x * Land.size, y * Land.size, 0f);
         foreach (Transform child in GameController.controller.landscape.landNode.transform)
         {
             Vector3 offset = child.localPosition - local;
-            if (offset.x * offset.x + offset.y * offset.y < 1e-8f)
+            T part = child.GetComponent<T>();
+            if (part != null && (wanted == null || wanted(part)) && offset.x * offset.x + offset.y * offset.y < 1e-8f)
             {
-                return child.gameObject;
+                return part;
             }
         }
         return null;
@@ -609,17 +609,7 @@ public static class GameWorld
     /// </summary>
     public static BuildSpot Spot(int x, int y)
     {
-        Transform landNode = GameController.controller.landscape.landNode.transform;
-        Vector3 local = new Vector3(x * Land.size, y * Land.size, 0f);
-        foreach (Transform child in landNode)
-        {
-            BuildSpot spot = child.GetComponent<BuildSpot>();
-            if (spot != null && spot.active && (child.localPosition - local).sqrMagnitude < 1e-8f)
-            {
-                return spot;
-            }
-        }
-        return null;
+        return At<BuildSpot>(x, y, spot => spot.active);
     }
 
     /// <summary>
