@@ -44,13 +44,20 @@ public static class StartScene
         Singleton<SaveDataHandler>(root);
         StatisticsController statistics = Singleton<StatisticsController>(root);
         statistics.numberOfDays = 3;
-        statistics.successRateThresholds = new[] { 0.5f, 0.8f, 1f };
+        // The rating is the last threshold at or above the share of monsters that reached the wall.
+        statistics.successRateThresholds = new[] { 1f, 0.8f, 0.5f };
         System.Array types = System.Enum.GetValues(typeof(AchievementType));
         statistics.achievements = new Achievement[types.Length];
         for (int i = 0; i < types.Length; i++)
         {
             AchievementType type = (AchievementType)types.GetValue(i);
             statistics.achievements[i] = new Achievement { title = type.ToString(), description = "Earn " + type + ".", id = "achievement." + type, number = i, type = type, valueForCompletion = 1, image = new Sprite(), imageBlack = new Sprite() };
+            // A completed run's last defence flag is 0 for a wall that took no damage.
+            if (type == AchievementType.LastDefence)
+            {
+                statistics.achievements[i].valueForCompletion = 0;
+                statistics.achievements[i].exactValueForCompletion = true;
+            }
         }
         statistics.tutorial = Placeholders.Child(statistics.gameObject, "Tutorial").AddComponent<Tutorial>();
         singletons.Add(statistics.tutorial);
@@ -69,6 +76,7 @@ public static class StartScene
         }
         SettingsController settings = Singleton<SettingsController>(root);
         PrefabController prefabs = Singleton<PrefabController>(root);
+        prefabs.rangeAsTextMultiplier = 1f;
         // Placeholder prefabs for every tower and monster number that the game counts.
         prefabs.towers = new Building[PrefabController.differentTowersCount];
         for (int i = 0; i < prefabs.towers.Length; i++)
@@ -161,6 +169,7 @@ public static class StartScene
         menu.battleplanPanel.numberOfDayEntries = 3;
         Placeholders.Fill(menu.battleplanPanel);
         Placeholders.Fill(menu);
+        Shop(menu.towerBuilder);
         game.battleplan = menu.battleplanPanel;
         foreach (Panel panel in new Panel[] { menu.towerBuilder, menu.natureRemovalPanel, menu.buildingPanel, menu.statistcsPanel, menu.battleplanPanel,
             menu.lastDefencePanel, menu.observatoryPanel, menu.inGameMenuPanel })
@@ -194,8 +203,16 @@ public static class StartScene
         menu.statistcsPanel.maxMonsterAndTowerCount = 999;
         canvasController.achievementPopUpHandler.achievementMultiplePopUpDelay = 0.5f;
         canvasController.achievementPopUpHandler.clearDelay = 2f;
-        // The bubble's tap prompt fades in once a message is fully shown.
+        // The bubble's tap prompt fades in once a message is fully shown; the bubble shows only when asked.
         statistics.tutorial.tutorialTextHandlerPrefab.clickIndicator.alpha = 0f;
+        statistics.tutorial.tutorialTextHandlerPrefab.gameObject.SetActive(false);
+        // The range ring pulses while shown and fades out when released.
+        AlphaOverTime ring = pool.towerRangePrefab.GetComponent<AlphaOverTime>();
+        ring.minAlpha = 0.2f;
+        ring.maxAlpha = 0.5f;
+        ring.alphaChangeSpeed = 1f;
+        // A battleplan entry shows its wait badge only for a group that waits.
+        menu.battleplanPanel.battleplanDayEntryPrefab.battleplanEntry.waitTimeNode.SetActive(false);
         // A monster's armour and shield bars each sit in a group that is hidden when it has none.
         MonsterResourceRepresentation bars = pool.monsterResourceRepresentationPrefab;
         foreach (Image bar in new[] { bars.armorImage, bars.shieldImage })
@@ -206,6 +223,11 @@ public static class StartScene
         bars.monsterEffectRepresentation.gameObject.SetActive(false);
         singletons.Clear();
         RunValues(game, menu, audio);
+        // A star for each success rate threshold.
+        Trim(ref game.dailyNote.successRateImages, statistics.successRateThresholds.Length);
+        // The buildings shown again at a completed game's end go with the run.
+        prefabs.farmHouseBuildingPrefab.AddComponent<DestroyOnReset>();
+        prefabs.foodStorageBuildingPrefab.AddComponent<DestroyOnReset>();
 
         // The continue panel holds the saved run's button and status.
         MainMenu mainMenu = game.mainMenu;
@@ -241,6 +263,7 @@ public static class StartScene
         game.dailyNote.seperationTime = 0.1f;
         game.dailyNote.starWaitTime = 0.1f;
         game.dailyNote.maxNumberOfVisibleNewBuildings = 5;
+        game.loadNote.maxNumberOfShownSpawnedMonsters = 8;
         // The unlocked towers' slots are shown only when a level-up fills them.
         foreach (PaperWithImageAndAnimation slot in game.dailyNote.unlockedBuildingsElements)
         {
@@ -305,6 +328,54 @@ public static class StartScene
         };
         audio.thunderClip.clips = new[] { new AudioClipSetup { clip = new AudioClip("Thunder", 2f), volume = 1f } };
         audio.lastDefenceSoundPlayer.loop = true;
+        // The ambience loops; the camera looks at z 30, the seaside lies at 0, the forest at 60 and
+        // the mountains at 80. The seaside and the mountains play from the start, the forest's clip
+        // follows the time of day.
+        Ambience(audio.forestSoundPlayer, audio.forestClip, 60f);
+        Ambience(audio.seasideSoundPlayer, audio.seasideClip, 0f).clip = audio.seasideClip.clip;
+        Ambience(audio.mountainSoundPlayer, audio.mountainClip, 80f).clip = audio.mountainClip.clip;
+    }
+
+    // A looping player, heard at full volume at the reference point and up to 60 away.
+    private static AudioSource Ambience(AudioSource player, LocationBasedAudioClipSetup setup, float referencePoint)
+    {
+        player.loop = true;
+        setup.volume = 1f;
+        setup.referencePoint = referencePoint;
+        setup.distance = 60f;
+        return player;
+    }
+
+    // The shop's main menu holds an image for each tower menu, which opens it; each tower menu holds
+    // three entries, whose buttons turn the entry to the top and pick it.
+    private static void Shop(TowerShop shop)
+    {
+        Trim(ref shop.towerMenues, shop.entries.Length / 3);
+        Trim(ref shop.mainMenu.subImages, shop.towerMenues.Length);
+        shop.mainMenu.radius = 100f;
+        for (int i = 0; i < shop.towerMenues.Length; i++)
+        {
+            CircularPopulater menu = shop.towerMenues[i];
+            menu.radius = 100f;
+            menu.radiusMultiplier = 0.5f;
+            Trim(ref menu.subImages, 3);
+            Button open = shop.mainMenu.subImages[i].gameObject.AddComponent<Button>();
+            open.image = shop.mainMenu.subImages[i];
+            open.onClick.AddListener(() => shop.ShowMenu(menu));
+        }
+        for (int i = 0; i < shop.entries.Length; i++)
+        {
+            TowerShopEntry entry = shop.entries[i];
+            CircularPopulater menu = shop.towerMenues[i / 3];
+            entry.transform.SetParent(menu.subImages[i % 3].transform, false);
+            Button pick = entry.gameObject.AddComponent<Button>();
+            pick.image = entry.GetComponent<Image>();
+            pick.onClick.AddListener(() =>
+            {
+                menu.SelectImage(pick.image);
+                shop.PopulateWithTowerShopEntry(entry);
+            });
+        }
     }
 
     private static Sprite[] Sprites(int count)

@@ -26,6 +26,7 @@ namespace UnityEngine
         public AudioClip clip { get; set; }
         public bool loop { get; set; }
         public float pitch { get; set; } = 1f;
+        // As in Unity, a source with a clip starts playing whenever its object becomes active.
         public bool playOnAwake { get; set; } = true;
 
         public float volume

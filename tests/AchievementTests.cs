@@ -15,8 +15,8 @@ public class AchievementTests : EngineTest
         Engine.Run(1f);
         AchievementPopUpHandler popUps = CanvasController.controller.achievementPopUpHandler;
 
-        StatisticsController.controller.TriggerAchievement(AchievementType.LastDefence, 1);
-        StatisticsController.controller.TriggerAchievement(AchievementType.LastDefence, 1);
+        StatisticsController.controller.TriggerAchievement(AchievementType.LastDefence, 0);
+        StatisticsController.controller.TriggerAchievement(AchievementType.LastDefence, 0);
         Engine.Run(1f);
 
         Assert.True(popUps.gameObject.activeInHierarchy);
@@ -33,7 +33,7 @@ public class AchievementTests : EngineTest
         StartScene.Build();
         Engine.Run(1f);
         AchievementPopUpHandler popUps = CanvasController.controller.achievementPopUpHandler;
-        StatisticsController.controller.TriggerAchievement(AchievementType.LastDefence, 1);
+        StatisticsController.controller.TriggerAchievement(AchievementType.LastDefence, 0);
         Engine.Run(4f);
         Assert.False(popUps.gameObject.activeInHierarchy);
 
@@ -68,7 +68,7 @@ public class AchievementTests : EngineTest
         StatisticsController.controller.achievements[0].type = AchievementType.Level;
         Engine.Run(1f);
 
-        StatisticsController.controller.TriggerAchievement(AchievementType.LastDefence, 1);
+        StatisticsController.controller.TriggerAchievement(AchievementType.LastDefence, 0);
 
         Achievement lastDefence = StatisticsController.controller.achievements[(int)AchievementType.LastDefence];
         AchievementEntry lastDefenceRow = null;

@@ -26,9 +26,12 @@ public class BuildingTests : EngineTest
         GameWorld.Tap(spot.gameObject);
         Engine.Run(0.6f);
         Assert.True(shop.gameObject.activeInHierarchy);
-        GameWorld.Press(shop.entries[1].GetComponent<Button>());
-        Engine.Run(0.6f);
+        GameWorld.PickEntry(1);
+        // The picked entry is turned to the top of its menu.
+        Transform slot = shop.entries[1].transform.parent;
+        Assert.True(Vector3.Distance(new Vector3(0f, 100f, 0f), slot.localPosition) < 1e-3f);
         Assert.True(shop.levelRequirementPanel.activeSelf);
+        Assert.False(shop.descriptionPanel.activeSelf);
         Assert.Equal(shop.entries[1].building.buildingCircleImageBlack, shop.entries[1].GetComponent<Image>().sprite);
         Assert.False(GameWorld.Press(shop.buyButton));
 
@@ -53,7 +56,8 @@ public class BuildingTests : EngineTest
         GameWorld.RunUntil(() => GameController.controller.GetTime() == TimeOfDay.Night, 10f);
 
         Assert.Equal(50, GameController.controller.lastDefence.GetCurrentLife());
-        Assert.Equal(gold + 5, Count(Resource.Gold));
+        // Its worth, and the gold store's 5 at nightfall.
+        Assert.Equal(gold + 5 + 5, Count(Resource.Gold));
         Assert.Equal(60, GameController.controller.GetCurrentXP());
     }
 
@@ -162,7 +166,9 @@ public class BuildingTests : EngineTest
         Building tower = GameWorld.BuyTower(GameWorld.Spot(1, 3), 0);
         int gold = Count(Resource.Gold);
 
-        Assert.True(GameWorld.Press(GameWorld.Open(tower).levelUpButton));
+        BuildingPanel panel = GameWorld.Open(tower);
+        Assert.Equal("3.00m", panel.visualRange.textElement.text);
+        Assert.True(GameWorld.Press(panel.levelUpButton));
         Engine.Run(0.6f);
 
         // 20 x 1.5 - 20 for the step from level 1 to 2; +5 damage and a settler slot.
@@ -174,7 +180,7 @@ public class BuildingTests : EngineTest
         Building store = GameWorld.Base(1);
         int wood = Count(Resource.Wood);
         Assert.True(GameWorld.Press(GameWorld.Open(store).levelUpButton));
-        Engine.Run(0.6f);
+        Engine.Run(2.5f);
 
         Building upgraded = GameWorld.Base(1);
         Assert.Equal(wood - 10, Count(Resource.Wood));
@@ -311,7 +317,8 @@ public class BuildingTests : EngineTest
         GameWorld.StartDay(true);
         GameWorld.RunUntil(() => GameController.controller.GetTime() == TimeOfDay.Night, 10f);
 
-        Assert.Equal(gold + 10, Count(Resource.Gold));
+        // Twice its worth, and the gold store's 5 at nightfall.
+        Assert.Equal(gold + 10 + 5, Count(Resource.Gold));
     }
 
     [Fact]

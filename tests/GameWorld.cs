@@ -153,7 +153,7 @@ public static class GameWorld
     {
         bool observatory = number == 4;
         Building building = Prefab<Building>("Base " + number + " level " + level, observatory ? "Observatory" : "Building",
-            typeof(ModelReplacingLevelHandler), typeof(ResourceIncrementer), typeof(Collider));
+            typeof(ModelReplacingLevelHandler), typeof(ResourceIncrementer), typeof(Collider), typeof(Faller));
         building.type = BuildingType.BaseBuilding;
         building.buildingNumber = number;
         building.title = "Base " + number;
@@ -167,14 +167,33 @@ public static class GameWorld
         incrementer.incrementAmountPerSettler = 1;
         incrementer.maxAmount = 100 * level;
         building.buildingEffect = incrementer;
+        // It drops in and starts working when it lands.
+        Drop(building.GetComponent<Faller>());
         if (observatory)
         {
             ChurchTower tower = building.gameObject.AddComponent<ChurchTower>();
             tower.speedUpCooldownInformationObject = StartScene.TimerPrefab("SpeedUpTimer");
             tower.speedUpCooldown = 1f;
+            // At dawn the bell swings 30 degrees and back in half a second, each swing 0.8 of the
+            // last, and rings three times.
+            tower.rotation = new Vector3(0, 0, 30);
+            tower.speed = 0.5f;
+            tower.fallOffConstant = 0.8f;
+            tower.endConditionValue = 1f;
+            tower.maxBellRings = 3;
             unfilled.Add(tower);
         }
         return building;
+    }
+
+    // A drop from high above at instantiation, with two short bounces.
+    private static void Drop(Faller faller)
+    {
+        faller.fallAtInstantiation = true;
+        faller.gravityMultiplier = 4f;
+        faller.bounceCoefficient = 0.2f;
+        faller.maxBounces = 2;
+        faller.fallSmokeScale = Vector3.one;
     }
 
     private static GameObject Tagged(string tag, Vector3 position)
@@ -445,6 +464,8 @@ public static class GameWorld
         PrefabController prefabs = PrefabController.controller;
         T effect = Prefab<T>("Tower " + number, "Building", typeof(Building), typeof(StaticLevelHandler), typeof(Faller), typeof(SettlerHandler), typeof(Collider));
         GameObject tower = effect.gameObject;
+        // Towers lie on the layer that wrecking monsters look at.
+        tower.layer = 11;
         // A build spot's scale is 100, so the tower stands at scale 1 on it.
         tower.transform.localScale = Vector3.one * 0.01f;
         tower.GetComponent<Collider>().size = new Vector3(1, 4, 1);
@@ -467,12 +488,7 @@ public static class GameWorld
         {
             levels.upgradePerks[i] = new UpgradePerks { perks = new List<Perk> { new Perk(PerkType.DamagePerk, 5), new Perk(PerkType.SettlerSlotPerk, 1) } };
         }
-        Faller faller = tower.GetComponent<Faller>();
-        faller.fallAtInstantiation = true;
-        faller.gravityMultiplier = 4f;
-        faller.bounceCoefficient = 0.2f;
-        faller.maxBounces = 2;
-        faller.fallSmokeScale = Vector3.one;
+        Drop(tower.GetComponent<Faller>());
 
         switch (effect)
         {
@@ -526,12 +542,7 @@ public static class GameWorld
         }
 
         prefabs.towers[number] = building;
-        TowerShop shop = MenuController.controller.towerBuilder;
-        TowerShopEntry entry = shop.entries[number];
-        entry.building = building;
-        // The entry's button, wired in the scene's inspector, picks the entry.
-        Button pick = entry.GetComponent<Button>() ?? entry.gameObject.AddComponent<Button>();
-        pick.onClick.AddListener(() => shop.PopulateWithTowerShopEntry(entry));
+        MenuController.controller.towerBuilder.entries[number].building = building;
 
         TowerScene();
         return effect;
@@ -626,15 +637,28 @@ public static class GameWorld
     }
 
     /// <summary>
+    /// In the open shop, the main menu's image of the tower menu that holds the entry, then the entry.
+    /// </summary>
+    public static void PickEntry(int number)
+    {
+        TowerShop shop = MenuController.controller.towerBuilder;
+        TowerShopEntry entry = shop.entries[number];
+        int menu = Array.IndexOf(shop.towerMenues, entry.transform.parent.parent.GetComponent<CircularPopulater>());
+        Press(shop.mainMenu.subImages[menu].GetComponent<Button>());
+        Engine.Run(0.6f);
+        Press(entry.GetComponent<Button>());
+        Engine.Run(0.6f);
+    }
+
+    /// <summary>
     /// Taps the build spot, picks the shop's entry, presses buy and waits for the tower to land.
     /// </summary>
     public static Building BuyTower(BuildSpot spot, int number)
     {
         Tap(spot.gameObject);
         Engine.Run(0.6f);
+        PickEntry(number);
         TowerShop shop = MenuController.controller.towerBuilder;
-        Press(shop.entries[number].GetComponent<Button>());
-        Engine.Run(0.6f);
         Press(shop.buyButton);
         Engine.Run(2.5f);
         return spot.tower;

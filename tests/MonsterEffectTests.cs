@@ -150,7 +150,7 @@ public class MonsterEffectTests : EngineTest
     [Fact]
     public void ATowerDestroyerWrecksABuildingInRangeAfterItsCooldown()
     {
-        GameWorld.Build();
+        GameWorld.Build(false, () => GameWorld.Tower<ResourceGainBuffer>(0, 20));
         TowerDestroyer destroyer = GameWorld.EffectMonster<TowerDestroyer>(1, "TowerDestroyer", 10f, 1f);
         destroyer.destructionCooldown = 1f;
         destroyer.range = 3f;
@@ -159,6 +159,8 @@ public class MonsterEffectTests : EngineTest
         GameWorld.StartRunWithWave(new MonsterAmount(0f, 1, 1, 0));
         Building near = GameWorld.Tower(At(6, -5));
         Building far = GameWorld.Tower(At(10, -5));
+        // A tower from the shop, at (2, 2) beside the end of the first path.
+        Building bought = GameWorld.BuyTower(GameWorld.Spot(1, 1), 0);
         GameWorld.StartDay();
         GameWorld.NextMonster("TowerDestroyer");
 
@@ -166,6 +168,9 @@ public class MonsterEffectTests : EngineTest
         Assert.False(near == null);
         Engine.Run(0.6f);
         Assert.True(near == null);
+        Assert.False(bought == null);
+        GameWorld.RunUntil(() => bought == null, 8f);
+        Assert.True(bought == null);
         Assert.False(far == null);
     }
 

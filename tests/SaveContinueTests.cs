@@ -257,7 +257,7 @@ public class SaveContinueTests : EngineTest
         Assert.True(GameWorld.Press(panel.levelUpButton));
         Engine.Run(0.6f);
         Assert.True(GameWorld.Press(GameWorld.Open(GameWorld.Base(1)).levelUpButton));
-        Engine.Run(0.6f);
+        Engine.Run(2.5f);
         int[] resources = (int[])ResourceController.controller.GetResourceCount().Clone();
         int[] caps = (int[])ResourceController.controller.GetResourceMax().Clone();
         MenuController.controller.inGameMenuPanel.saveButton.onClick.Invoke();
