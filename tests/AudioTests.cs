@@ -12,11 +12,8 @@ public class AudioTests : EngineTest
     {
         GameWorld.Build();
         AudioHandler audio = AudioHandler.handler;
-        // The forest lies 30 past the point that the camera looks at; it is heard up to 60 away.
-        audio.forestClip.volume = 1f;
-        audio.forestClip.distance = 60f;
-        audio.forestClip.referencePoint = SceneryWorld.Camera.transform.position.z + AudioHandler.locationOffset + 30f;
 
+        // The forest lies 30 past the point that the camera looks at; it is heard up to 60 away.
         audio.ChangeForestClipBasedOnTime(false);
         Engine.Step();
         Assert.Same(audio.forestClip.clip2, audio.forestSoundPlayer.clip);
@@ -32,6 +29,23 @@ public class AudioTests : EngineTest
         Engine.Step();
         Assert.Same(audio.forestClip.clip, audio.forestSoundPlayer.clip);
         Assert.Equal(0.5f, audio.forestSoundPlayer.volume, 3);
+    }
+
+    [Fact]
+    public void TheSeasideAndMountainsLoopAtTheirDistanceAndTheObservatoryRingsAtDawn()
+    {
+        GameWorld.StartRun();
+        AudioHandler audio = AudioHandler.handler;
+
+        // Long past their clips; the camera looks 30 past the seaside and 50 short of the mountains.
+        Assert.True(audio.seasideSoundPlayer.isPlaying);
+        Assert.True(audio.mountainSoundPlayer.isPlaying);
+        Assert.Equal(0.5f, audio.seasideSoundPlayer.volume, 3);
+        Assert.Equal(1f / 6f, audio.mountainSoundPlayer.volume, 3);
+
+        GameWorld.StartDay();
+        Engine.Run(1f);
+        Assert.Contains(audio.audioSourcePool.instances, source => source.isPlaying && source.clip == audio.churchBellClip.clip);
     }
 
     [Fact]

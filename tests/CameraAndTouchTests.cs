@@ -123,6 +123,8 @@ public class CameraAndTouchTests : EngineTest
         SceneryWorld.Touch();
         Engine.Run(1f);
         Assert.False(MenuController.controller.IsPanelVisible());
+        // The ring has faded out.
+        Assert.False(range.gameObject.activeSelf);
     }
 
     [Fact]

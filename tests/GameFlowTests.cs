@@ -131,11 +131,18 @@ public class GameFlowTests : EngineTest
         Assert.True(panel.gameObject.activeInHierarchy);
         Assert.Equal(1f, MenuController.controller.panelNode.alpha);
         string days = "";
+        int waitBadges = 0;
         foreach (Transform entry in panel.contentNode.transform)
         {
             days += entry.gameObject.activeSelf ? entry.GetComponent<BattleplanDayEntry>().dayTitle.text + ";" : "";
+            foreach (Transform group in entry.GetComponent<BattleplanDayEntry>().contentNode.transform)
+            {
+                waitBadges += group.GetComponent<BattleplanEntry>().waitTimeNode.activeSelf ? 1 : 0;
+            }
         }
         Assert.Equal("Day 1;Day 2;Day 3;", days);
+        // No group of these days waits.
+        Assert.Equal(0, waitBadges);
     }
 
     [Fact]
@@ -209,8 +216,17 @@ public class GameFlowTests : EngineTest
         }
 
         Assert.True(completion.completed);
+        // The wall took no damage.
+        Assert.True(Array.Find(StatisticsController.controller.achievements, a => a.type == AchievementType.LastDefence).completed);
         Engine.Run(3f);
         Assert.Equal("Game Completed", MenuController.controller.statistcsPanel.title.text);
-        Assert.True(MenuController.controller.statistcsPanel.acceptButton.gameObject.activeInHierarchy);
+        string farmHouse = PrefabController.controller.farmHouseBuildingPrefab.name + "(Clone)";
+        Assert.NotNull(GameObject.Find(farmHouse));
+
+        // Accepting ends the run: the buildings shown at its end go with it.
+        Assert.True(GameWorld.Press(MenuController.controller.statistcsPanel.acceptButton));
+        Engine.Run(1f);
+        Assert.Null(GameObject.Find(farmHouse));
+        Assert.Null(GameObject.Find(PrefabController.controller.foodStorageBuildingPrefab.name + "(Clone)"));
     }
 }

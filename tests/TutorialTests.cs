@@ -41,6 +41,11 @@ public class TutorialTests : EngineTest
 
         Assert.Null(MenuWorld.Bubble());
         Assert.Equal(1f, MenuController.controller.resourceNode.alpha);
+        GameWorld.LayRoad();
+        GameWorld.Tap(GameWorld.Spot(1, 3).gameObject);
+        Engine.Run(1f);
+        TutorialTextHandler bubble = MenuWorld.Bubble();
+        Assert.True(bubble == null || !bubble.gameObject.activeSelf);
     }
 
     [Fact]
