@@ -407,6 +407,7 @@ public class GameController : MonoBehaviour
         }
 
         ResourceController.controller.AddExtraStartResourceAmount();
+        ResourceController.controller.ResetAndFetchDailyDiff();
         ResourceController.controller.ShowFoodResourceCircle(true);
 
         monsterSpawn.SetPath(monsterSpawnPath);

@@ -96,13 +96,14 @@ public class GameFlowTests : EngineTest
         GameWorld.MuteTutorial();
         GameWorld.NewGame(Difficulty.Normal);
         GameWorld.LayRoad();
-        int[] dayStart = (int[])ResourceController.controller.GetPreviousResourceCount().Clone();
+        // Day 1 starts with the stock of night 1.
+        int[] dayStart = (int[])ResourceController.controller.GetResourceCount().Clone();
 
         GameWorld.SurviveDay();
         EndOfDayNote note = GameWorld.AwaitDayNote();
 
         Assert.Equal("Day 1 Survived!", note.titleText.text);
-        for (int i = 0; i < dayStart.Length; i++)
+        for (int i = 0; i < 5; i++)
         {
             int diff = ResourceController.controller.GetResourceCount()[i] - dayStart[i];
             Assert.Equal(diff > 0 ? "+" + diff : diff.ToString(), note.resourcePapers[i].text.text);
