@@ -966,7 +966,7 @@ public class GameController : MonoBehaviour
             ResourceController.controller.Load(data.resources, false);
 
             landscape.Load(data.path, data.buildspots);
-            monsterSpawn.Load(data.monsterSpawn.GetPath(), data.monsterSpawn.pathDistance, data.monsterSpawn.monsterPool);
+            monsterSpawn.Load(data.monsterSpawn.GetPath(), data.monsterSpawn.pathDistance, data.monsterSpawn.monsterPool, data.monsterSpawn.passedTime);
 
             // Monsters are instantiated after the monsterspawn is loaded as it handles which objects should be toggled on and which should not be active
             monstersLeftForActiveDay = monsterSpawn.GetNotYetSpawnedMonsterCount();

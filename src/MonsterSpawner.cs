@@ -133,10 +133,11 @@ public class MonsterSpawner : MonoBehaviour {
     /*
         Class Functions
     */
-    public void Load(Path[] path, float pathDistance, AttackSpecification monsterPool){
+    public void Load(Path[] path, float pathDistance, AttackSpecification monsterPool, float passedSpawnTime){
         this.path = path;
         this.pathDistance = pathDistance;
         this.monsterPool = monsterPool;
+        this.passedSpawnTime = passedSpawnTime;
     }
 
     /// <summary>
@@ -218,7 +219,7 @@ public class MonsterSpawner : MonoBehaviour {
                     // passedTime shortens only the first monster after a resume; it stays below
                     // spawnTime, as passedSpawnTime is cleared after each spawn.
                     for(float t = 0;t < 1;t += Time.deltaTime/(monsterObject.spawnTime - passedTime)){
-                        this.passedSpawnTime = t * (monsterObject.spawnTime - passedTime);
+                        this.passedSpawnTime = passedTime + t * (monsterObject.spawnTime - passedTime);
                         UpdateVisualTimer(t);
                         yield return null;
                     }

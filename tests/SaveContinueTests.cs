@@ -228,6 +228,34 @@ public class SaveContinueTests : EngineTest
         Assert.Equal(cooldown, SavedRun().monsters[0].effectCooldown);
     }
 
+    // The walker takes four seconds to come out of the portal.
+    private static void SlowWalker()
+    {
+        PrefabController.controller.monsters[GameWorld.WalkerNumber].spawnTime = 4f;
+    }
+
+    [Fact]
+    public void AMonstersHeadStartInThePortalOutlastsAPauseOnTheLoadNoteAndASecondSave()
+    {
+        GameWorld.StartRun(SlowWalker);
+        GameWorld.StartDay(true);
+        Engine.Run(2f);
+        MenuController.controller.inGameMenuPanel.saveButton.onClick.Invoke();
+
+        Continue(() => GameWorld.Build(false, SlowWalker));
+        Engine.SendApplicationPause(true);
+        GameController.controller.loadNote.closeButton.onClick.Invoke();
+        Engine.Run(1f);
+        Assert.Null(GameWorld.Living("Walker"));
+        MenuController.controller.inGameMenuPanel.saveButton.onClick.Invoke();
+        Continue(() => GameWorld.Build(false, SlowWalker));
+        GameController.controller.loadNote.closeButton.onClick.Invoke();
+
+        // Of its 4 s the walker had waited 2.2 s before the first save and 1 s before the second.
+        Engine.Run(1.2f);
+        Assert.NotNull(GameWorld.Living("Walker"));
+    }
+
     // Nature on every spot off the road, a tower to buy, a wood store open to upgrade and food for
     // settlers in place of the gold store (gold keeps its own cap).
     private static void TowerWorld()
