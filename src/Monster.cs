@@ -144,8 +144,9 @@ public class Monster : MonoBehaviour
 
     public void Save()
     {
-        // The effect cooldown is saved as the representator's timer scale, a 0 to 1 fraction.
-        MonsterData mData = new MonsterData(monsterNumber, resourceHandler.GetMonsterResources(), walker.GetCurrentPathPoint(),
+        // The effect cooldown is saved as the representator's timer scale, a 0 to 1 fraction. The
+        // resources are saved unbuffed, as the buffers in range buff them again after a continue.
+        MonsterData mData = new MonsterData(monsterNumber, resourceHandler.GetMonsterResources() * (1 / (1 + resourceHandler.GetBuffAmount())), walker.GetCurrentPathPoint(),
             walker.GetPathPercentageCompleted(), GetEffectCooldown(), transform.position, transform.eulerAngles);
         GameController.controller.AddMonsterData(mData);
     }

@@ -137,6 +137,10 @@ public class ResourceHandler : MonoBehaviour {
         return this.maxResources;
     }
 
+    public float GetBuffAmount(){
+        return this.buffAmount;
+    }
+
     public MonsterResourceRepresentation GetRepresentator(){
         return this.resourceRepresentator;
     }

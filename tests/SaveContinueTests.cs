@@ -256,6 +256,44 @@ public class SaveContinueTests : EngineTest
         Assert.NotNull(GameWorld.Living("Walker"));
     }
 
+    // Day 1 brings a buffer that strengthens itself and a walker in its range by half.
+    private static void BuildBufferWorld()
+    {
+        GameWorld.Build();
+        MonsterBuffer buffer = GameWorld.EffectMonster<MonsterBuffer>(1, "Buffer", 10f, 1f, 10f);
+        buffer.buffType = MonsterBufferType.MonsterResourceBuff;
+        buffer.effect = 0.5f;
+        GameWorld.FillPrefabs();
+        GameController.controller.attackWaves[1] = new AttackSpecification("Day 1", new[] { new MonsterAmount(0f, 1, 1, 0), new MonsterAmount(0f, GameWorld.WalkerNumber, 1, 0) }, 0, false);
+    }
+
+    [Fact]
+    public void BuffedMonstersContinueWithTheLifeTheyWereSavedWith()
+    {
+        BuildBufferWorld();
+        GameWorld.NewGame(Difficulty.Normal);
+        GameWorld.LayRoad();
+        GameWorld.StartDay();
+        Monster buffer = GameWorld.NextMonster("Buffer");
+        Monster walker = GameWorld.NextMonster("Walker");
+        Engine.Step();
+        buffer.TakeDamage(new DamageStats { damage = 6f });
+        walker.TakeDamage(new DamageStats { damage = 3f });
+        Assert.Equal(12f / 15f, walker.GetCurrentLifePercentage(), 3);
+        MenuController.controller.inGameMenuPanel.saveButton.onClick.Invoke();
+
+        Continue(BuildBufferWorld);
+        GameController.controller.loadNote.closeButton.onClick.Invoke();
+        Engine.Run(0.5f);
+
+        foreach (Monster monster in new[] { GameWorld.Living("Buffer"), GameWorld.Living("Walker") })
+        {
+            Assert.Equal(15f, monster.GetMaxLife(), 3);
+        }
+        Assert.Equal(9f, GameWorld.Living("Buffer").GetLife(), 3);
+        Assert.Equal(12f, GameWorld.Living("Walker").GetLife(), 3);
+    }
+
     // Nature on every spot off the road, a tower to buy, a wood store open to upgrade and food for
     // settlers in place of the gold store (gold keeps its own cap).
     private static void TowerWorld()
