@@ -228,6 +228,72 @@ public class SaveContinueTests : EngineTest
         Assert.Equal(cooldown, SavedRun().monsters[0].effectCooldown);
     }
 
+    // The walker takes four seconds to come out of the portal.
+    private static void SlowWalker()
+    {
+        PrefabController.controller.monsters[GameWorld.WalkerNumber].spawnTime = 4f;
+    }
+
+    [Fact]
+    public void AMonstersHeadStartInThePortalOutlastsAPauseOnTheLoadNoteAndASecondSave()
+    {
+        GameWorld.StartRun(SlowWalker);
+        GameWorld.StartDay(true);
+        Engine.Run(2f);
+        MenuController.controller.inGameMenuPanel.saveButton.onClick.Invoke();
+
+        Continue(() => GameWorld.Build(false, SlowWalker));
+        Engine.SendApplicationPause(true);
+        GameController.controller.loadNote.closeButton.onClick.Invoke();
+        Engine.Run(1f);
+        Assert.Null(GameWorld.Living("Walker"));
+        MenuController.controller.inGameMenuPanel.saveButton.onClick.Invoke();
+        Continue(() => GameWorld.Build(false, SlowWalker));
+        GameController.controller.loadNote.closeButton.onClick.Invoke();
+
+        // Of its 4 s the walker had waited 2.2 s before the first save and 1 s before the second.
+        Engine.Run(1.2f);
+        Assert.NotNull(GameWorld.Living("Walker"));
+    }
+
+    // Day 1 brings a buffer that strengthens itself and a walker in its range by half.
+    private static void BuildBufferWorld()
+    {
+        GameWorld.Build();
+        MonsterBuffer buffer = GameWorld.EffectMonster<MonsterBuffer>(1, "Buffer", 10f, 1f, 10f);
+        buffer.buffType = MonsterBufferType.MonsterResourceBuff;
+        buffer.effect = 0.5f;
+        GameWorld.FillPrefabs();
+        GameController.controller.attackWaves[1] = new AttackSpecification("Day 1", new[] { new MonsterAmount(0f, 1, 1, 0), new MonsterAmount(0f, GameWorld.WalkerNumber, 1, 0) }, 0, false);
+    }
+
+    [Fact]
+    public void BuffedMonstersContinueWithTheLifeTheyWereSavedWith()
+    {
+        BuildBufferWorld();
+        GameWorld.NewGame(Difficulty.Normal);
+        GameWorld.LayRoad();
+        GameWorld.StartDay();
+        Monster buffer = GameWorld.NextMonster("Buffer");
+        Monster walker = GameWorld.NextMonster("Walker");
+        Engine.Step();
+        buffer.TakeDamage(new DamageStats { damage = 6f });
+        walker.TakeDamage(new DamageStats { damage = 3f });
+        Assert.Equal(12f / 15f, walker.GetCurrentLifePercentage(), 3);
+        MenuController.controller.inGameMenuPanel.saveButton.onClick.Invoke();
+
+        Continue(BuildBufferWorld);
+        GameController.controller.loadNote.closeButton.onClick.Invoke();
+        Engine.Run(0.5f);
+
+        foreach (Monster monster in new[] { GameWorld.Living("Buffer"), GameWorld.Living("Walker") })
+        {
+            Assert.Equal(15f, monster.GetMaxLife(), 3);
+        }
+        Assert.Equal(9f, GameWorld.Living("Buffer").GetLife(), 3);
+        Assert.Equal(12f, GameWorld.Living("Walker").GetLife(), 3);
+    }
+
     // Nature on every spot off the road, a tower to buy, a wood store open to upgrade and food for
     // settlers in place of the gold store (gold keeps its own cap).
     private static void TowerWorld()
