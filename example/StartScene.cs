@@ -263,7 +263,10 @@ public static class StartScene
         game.dailyNote.seperationTime = 0.1f;
         game.dailyNote.starWaitTime = 0.1f;
         game.dailyNote.maxNumberOfVisibleNewBuildings = 5;
+        // The load note lists up to eight monsters on the land, then a "+N" badge, hidden until needed.
         game.loadNote.maxNumberOfShownSpawnedMonsters = 8;
+        game.loadNote.listOverloadInfo.transform.SetParent(game.loadNote.monsterContentNode.transform, false);
+        game.loadNote.listOverloadInfo.gameObject.SetActive(false);
         // The unlocked towers' slots are shown only when a level-up fills them.
         foreach (PaperWithImageAndAnimation slot in game.dailyNote.unlockedBuildingsElements)
         {

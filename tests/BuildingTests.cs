@@ -333,6 +333,10 @@ public class BuildingTests : EngineTest
         Assert.Equal(40f, wall.GetCurrentLife());
         Assert.Null(GameWorld.Living("Walker"));
         Assert.Equal(0, GameController.controller.GetCurrentXP());
+        // The day's one monster reached the wall: one star.
+        EndOfDayNote note = GameWorld.AwaitDayNote();
+        Assert.True(note.successRateImages[0].GetBool("Show"));
+        Assert.False(note.successRateImages[1].GetBool("Show"));
         GameWorld.CloseDayNote();
         GameWorld.Tap(wall.gameObject);
         Engine.Run(0.6f);

@@ -108,6 +108,11 @@ public class GameFlowTests : EngineTest
             int diff = ResourceController.controller.GetResourceCount()[i] - dayStart[i];
             Assert.Equal(diff > 0 ? "+" + diff : diff.ToString(), note.resourcePapers[i].text.text);
         }
+        // The wood store's nightly 5.
+        Assert.Equal("+5", note.resourcePapers[(int)Resource.Wood].text.text);
+        // No monster reached the wall: every star, and the gold star jingle.
+        Assert.All(note.successRateImages, star => Assert.True(star.GetBool("Show")));
+        Assert.Same(AudioHandler.handler.goldStarJingle.clip, AudioHandler.handler.uiJinglePlayer.clip);
         Assert.Equal("2", note.currentLevelText.text);
         Assert.Equal(50f / 200f, note.xpBar.fillAmount, 3);
         Assert.True(note.unlockedBuildingsElements[0].gameObject.activeSelf);

@@ -283,7 +283,11 @@ public class SaveContinueTests : EngineTest
         MenuController.controller.inGameMenuPanel.saveButton.onClick.Invoke();
 
         Continue(BuildBufferWorld);
-        GameController.controller.loadNote.closeButton.onClick.Invoke();
+        // The load note lists both monsters on the land, before its hidden badge.
+        LoadNote note = GameController.controller.loadNote;
+        Assert.Equal(3, note.monsterContentNode.transform.childCount);
+        Assert.False(note.listOverloadInfo.gameObject.activeSelf);
+        note.closeButton.onClick.Invoke();
         Engine.Run(0.5f);
 
         foreach (Monster monster in new[] { GameWorld.Living("Buffer"), GameWorld.Living("Walker") })
