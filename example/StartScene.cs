@@ -44,7 +44,8 @@ public static class StartScene
         Singleton<SaveDataHandler>(root);
         StatisticsController statistics = Singleton<StatisticsController>(root);
         statistics.numberOfDays = 3;
-        // The rating is the last threshold at or above the share of monsters that reached the wall.
+        // The rating is the highest index whose threshold is at or above the share of monsters that
+        // reached the wall.
         statistics.successRateThresholds = new[] { 1f, 0.8f, 0.5f };
         System.Array types = System.Enum.GetValues(typeof(AchievementType));
         statistics.achievements = new Achievement[types.Length];

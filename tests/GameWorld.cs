@@ -658,8 +658,7 @@ public static class GameWorld
         Tap(spot.gameObject);
         Engine.Run(0.6f);
         PickEntry(number);
-        TowerShop shop = MenuController.controller.towerBuilder;
-        Press(shop.buyButton);
+        Press(MenuController.controller.towerBuilder.buyButton);
         Engine.Run(2.5f);
         return spot.tower;
     }
