@@ -15,6 +15,8 @@ public static class Placeholders
 {
     private const int MaxDepth = 5;
     private const int ArrayLength = 6;
+    // A located sound's reach: past the widest gap between the point the camera looks at and the land.
+    public const float SoundReach = 100f;
 
     public static T Fill<T>(T component) where T : Component
     {
@@ -49,6 +51,11 @@ public static class Placeholders
                 else if (field.FieldType == typeof(float) && (float)value == 0f && field.Name.ToLower().Contains("duration"))
                 {
                     field.SetValue(target, 0.25f);
+                }
+                else if (field.FieldType == typeof(float) && (float)value == 0f && (field.Name == "volume" || field.Name == "distance"))
+                {
+                    // Sounds play at full volume, and located ones are heard over the whole land.
+                    field.SetValue(target, field.Name == "volume" ? 1f : SoundReach);
                 }
                 else if (value.GetType().IsClass && value.GetType().Assembly == typeof(GameController).Assembly && !(value is UnityEngine.Object) && depth < MaxDepth)
                 {

@@ -291,7 +291,7 @@ public static class StartScene
         audio.monsterClips = new RepeatAudioClip[System.Enum.GetValues(typeof(MonsterSound)).Length];
         for (int i = 0; i < audio.monsterClips.Length; i++)
         {
-            audio.monsterClips[i] = new RepeatAudioClip { clipSetup = new LocationBasedAudioClipSetup { clip = new AudioClip("Monster sound " + i, 1f), volume = 1f } };
+            audio.monsterClips[i] = new RepeatAudioClip { clipSetup = new LocationBasedAudioClipSetup { clip = new AudioClip("Monster sound " + i, 1f), volume = 1f, distance = Placeholders.SoundReach } };
         }
     }
 

@@ -43,9 +43,13 @@ public class AudioTests : EngineTest
         Assert.Equal(0.5f, audio.seasideSoundPlayer.volume, 3);
         Assert.Equal(1f / 6f, audio.mountainSoundPlayer.volume, 3);
 
+        // The observatory's panel flicks in, and at dawn its bell rings, both heard with the scene's values.
         GameWorld.StartDay();
+        Assert.Same(audio.paperFlickClip.clip, audio.uiSoundPlayer.clip);
+        Assert.True(audio.uiSoundPlayer.volume > 0f && audio.uiSoundPlayer.volume <= 1f);
         Engine.Run(1f);
-        Assert.Contains(audio.audioSourcePool.instances, source => source.isPlaying && source.clip == audio.churchBellClip.clip);
+        AudioSource bell = System.Array.Find(audio.audioSourcePool.instances, source => source.isPlaying && source.clip == audio.churchBellClip.clip);
+        Assert.True(bell.volume > 0f && bell.volume <= 1f);
     }
 
     [Fact]
