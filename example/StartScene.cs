@@ -332,6 +332,7 @@ public static class StartScene
         };
         audio.thunderClip.clips = new[] { new AudioClipSetup { clip = new AudioClip("Thunder", 2f), volume = 1f } };
         audio.lastDefenceSoundPlayer.loop = true;
+        audio.monsterPortalSoundPlayer.loop = true;
         // The ambience loops; the camera looks at z 30, the seaside lies at 0, the forest at 60 and
         // the mountains at 80. The seaside and the mountains play from the start, the forest's clip
         // follows the time of day.

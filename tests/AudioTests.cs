@@ -34,7 +34,8 @@ public class AudioTests : EngineTest
     [Fact]
     public void TheSeasideAndMountainsLoopAtTheirDistanceAndTheObservatoryRingsAtDawn()
     {
-        GameWorld.StartRun();
+        GameWorld.Build();
+        GameWorld.StartRunWithWave(new MonsterAmount(0f, GameWorld.WalkerNumber, 4, 0));
         AudioHandler audio = AudioHandler.handler;
 
         // Long past their clips; the camera looks 30 past the seaside and 50 short of the mountains.
@@ -50,6 +51,12 @@ public class AudioTests : EngineTest
         Engine.Run(1f);
         AudioSource bell = System.Array.Find(audio.audioSourcePool.instances, source => source.isPlaying && source.clip == audio.churchBellClip.clip);
         Assert.True(bell.volume > 0f && bell.volume <= 1f);
+
+        // The portal opens with the wave and hums past its clip until the last monster is out.
+        Engine.Run(1.2f);
+        Assert.True(audio.monsterPortalSoundPlayer.isPlaying);
+        Engine.Run(1.2f);
+        Assert.False(audio.monsterPortalSoundPlayer.isPlaying);
     }
 
     [Fact]
