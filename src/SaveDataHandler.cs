@@ -107,10 +107,19 @@ public class SaveDataHandler : MonoBehaviour
 
         if (File.Exists(filePath))
         {
-            FileStream stream = File.Open(filePath, FileMode.Open);
-            // A corrupt file or a disallowed type throws here.
-            saveData = (SaveData)formatter.Deserialize(stream);
-            stream.Close();
+            using (FileStream stream = File.Open(filePath, FileMode.Open))
+            {
+                try
+                {
+                    saveData = (SaveData)formatter.Deserialize(stream);
+                }
+                catch (SerializationException)
+                {
+                    // A corrupt file or a disallowed type starts a new save, which the next save
+                    // writes over it.
+                    saveData = new SaveData(version);
+                }
+            }
         }
         else
         {

@@ -1,3 +1,4 @@
+using System.IO;
 using UnityEngine;
 using UnityStub;
 using Xunit;
@@ -18,6 +19,22 @@ public class StartUpTests : EngineTest
         Assert.False(menu.continuePanel.activeInHierarchy);
         Assert.False(GameController.controller.IsDataActive());
         Assert.Contains("newGameButtonText: New Game", Program.Screen());
+    }
+
+    [Fact]
+    public void ACorruptSaveFileStartsLikeNoSaveAndIsWrittenAnew()
+    {
+        File.WriteAllText(saveFolder + "/settlers.dat", "not a save");
+        StartScene.Build();
+        Engine.Run(3f);
+
+        Assert.True(GameController.controller.mainMenu.newGameButton.gameObject.activeInHierarchy);
+        Assert.False(GameController.controller.IsDataActive());
+        SettingsController.controller.soundMuteButtonMainMenu.onClick.Invoke();
+        Engine.SendApplicationPause(true);
+        Engine.Clear();
+        StartScene.Build();
+        Assert.True(SaveDataHandler.handler.GetSettingsData().soundMuted);
     }
 
     [Fact]
