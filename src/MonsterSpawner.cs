@@ -30,6 +30,7 @@ public class MonsterSpawner : MonoBehaviour {
 
     private AttackSpecification monsterPool;
     private Coroutine spawnRoutine;
+    private Coroutine portalRoutine;
     private float passedSpawnTime;
 
     private float waitTimeMultiplier = 1f;
@@ -43,8 +44,8 @@ public class MonsterSpawner : MonoBehaviour {
     }
 
     /// <summary>
-    /// Subscribes to the reset trigger here and unsubscribes in OnDestroy only when the timer
-    /// exists, so the pair stays matched.
+    /// Subscribes to the reset trigger here and unsubscribes in OnDestroy, even when the timer is
+    /// gone already.
     /// </summary>
     private void Start(){
         GameController.controller.resetTrigger += Reset;
@@ -61,8 +62,8 @@ public class MonsterSpawner : MonoBehaviour {
     }
 
     private void OnDestroy(){
+        GameController.controller.resetTrigger -= Reset;
         if(timerObject != null){
-            GameController.controller.resetTrigger -= Reset;
             Destroy(timerObject);
         }
     }
@@ -150,11 +151,15 @@ public class MonsterSpawner : MonoBehaviour {
     }
 
     public void StartSpawningMonsters(float initialSpeedUp = 0){
-        StartCoroutine(TogglePortalAnimation(true));
+        portalRoutine = StartCoroutine(TogglePortalAnimation(true));
         spawnRoutine = StartCoroutine(SpawnMonsters(initialSpeedUp));
     }
 
     public void QuitSpawningMonsters(){
+        // A portal still opening would otherwise show itself after it was closed.
+        if(portalRoutine != null){
+            StopCoroutine(portalRoutine);
+        }
         if(spawnRoutine != null){
             StopCoroutine(spawnRoutine);
 
@@ -165,10 +170,12 @@ public class MonsterSpawner : MonoBehaviour {
     }
 
     /// <summary>
-    /// Clears pathDistance so the next SetPath adds onto zero.
+    /// Clears pathDistance so the next SetPath adds onto zero, and the head start of a monster
+    /// left in the portal.
     /// </summary>
     private void Reset(){
         pathDistance = 0;
+        passedSpawnTime = 0;
 
         QuitSpawningMonsters();
     }
@@ -217,7 +224,7 @@ public class MonsterSpawner : MonoBehaviour {
                 // Wait before spawning each monster
                 if(monsterObject.spawnTime > 0){
                     // passedTime shortens only the first monster after a resume; it stays below
-                    // spawnTime, as passedSpawnTime is cleared after each spawn.
+                    // spawnTime, as passedSpawnTime is cleared after each spawn and on reset.
                     for(float t = 0;t < 1;t += Time.deltaTime/(monsterObject.spawnTime - passedTime)){
                         this.passedSpawnTime = passedTime + t * (monsterObject.spawnTime - passedTime);
                         UpdateVisualTimer(t);

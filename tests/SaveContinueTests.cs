@@ -256,6 +256,35 @@ public class SaveContinueTests : EngineTest
         Assert.NotNull(GameWorld.Living("Walker"));
     }
 
+    // Day 1's walker waits a second in the portal before its four seconds.
+    private static void WaitingSlowWalker()
+    {
+        SlowWalker();
+        GameController.controller.attackWaves[1].monsters = new[] { new MonsterAmount(1f, GameWorld.WalkerNumber, 1, 0) };
+    }
+
+    [Fact]
+    public void AHeadStartInThePortalOfAQuitRunIsNotSavedWithTheNextRun()
+    {
+        GameWorld.StartRun(WaitingSlowWalker);
+        GameWorld.StartDay(true);
+        Engine.Run(3f);
+        GameWorld.Quit();
+        GameWorld.NewGame(Difficulty.Normal);
+        GameWorld.LayRoad();
+        GameWorld.StartDay(true);
+        MenuController.controller.inGameMenuPanel.saveButton.onClick.Invoke();
+
+        Continue(() => GameWorld.Build(false, WaitingSlowWalker));
+        GameController.controller.loadNote.closeButton.onClick.Invoke();
+
+        // 0.8 s of the wait are left, then the walker's full four seconds.
+        Engine.Run(3.5f);
+        Assert.Null(GameWorld.Living("Walker"));
+        Engine.Run(1.5f);
+        Assert.NotNull(GameWorld.Living("Walker"));
+    }
+
     // Day 1 brings a buffer that strengthens itself and a walker in its range by half.
     private static void BuildBufferWorld()
     {
