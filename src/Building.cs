@@ -110,7 +110,10 @@ public class Building : MonoBehaviour
         // when it was first built.
         StatisticsController.controller.ChangeTowerBuiltStat(buildingNumber, -1);
         levelHandler.SetUpgradeLevel(this, level, dayOfPurchase, upgradedToday);
-        settlerHandler.SetSettlerCount(settlerCount, false);
+        if (IsSettlerBuilding())
+        {
+            settlerHandler.SetSettlerCount(settlerCount, false);
+        }
     }
     /// <summary>
     /// Overload for non-tower buildings, which carry no level to restore.
@@ -382,10 +385,10 @@ public class Building : MonoBehaviour
             information = buildingInformation;
 
             settlerHandler.InstantiateInformation(buildingInformation);
-            // Midpoint between the building and its information anchor; used as the implosion
-            // target and as the sink depth when disappearing.
-            centerPoint = 0.5f * transform.position + 0.5f * visualPosition;
         }
+        // Midpoint between the building and its information anchor; used as the implosion target
+        // and as the sink depth when disappearing.
+        centerPoint = 0.5f * transform.position + 0.5f * visualPosition;
 
         // The effect is initialised before SetActive so buildingEffect is assumed non-null here.
         buildingEffect.InitialActivate();
@@ -435,8 +438,7 @@ public class Building : MonoBehaviour
     {
         AudioHandler.handler.PlayLastBossDestructionSound(transform.position);
         Vector3 startPosition = transform.position;
-        // Sinks by the height of centerPoint, which is only set for settler buildings and stays
-        // zero otherwise.
+        // Sinks by the height of centerPoint.
         Vector3 endPosition = new Vector3(transform.position.x, transform.position.y - centerPoint.y, transform.position.z);
 
         yield return new WaitForSeconds(1f);

@@ -373,4 +373,25 @@ public class SaveContinueTests : EngineTest
         Assert.Equal(resources, ResourceController.controller.GetResourceCount());
         Assert.Equal(caps, ResourceController.controller.GetResourceMax());
     }
+
+    // A tower whose prefab has no settler handler.
+    private static void SettlerlessTowerWorld()
+    {
+        GameWorld.Build(false, () => GameWorld.Tower<ProjectileLauncher>(0, 20));
+        PrefabController.controller.towers[0].settlerHandler = null;
+    }
+
+    [Fact]
+    public void AContinuedRunRebuildsATowerWithoutSettlers()
+    {
+        SettlerlessTowerWorld();
+        GameWorld.NewGame(Difficulty.Normal);
+        GameWorld.LayRoad();
+        GameWorld.BuyTower(GameWorld.Spot(1, 3), 0);
+        MenuController.controller.inGameMenuPanel.saveButton.onClick.Invoke();
+
+        Continue(SettlerlessTowerWorld);
+
+        Assert.Equal(1, GameWorld.Spot(1, 3).tower.GetLevel());
+    }
 }
