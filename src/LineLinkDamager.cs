@@ -16,6 +16,8 @@ public class LineLinkDamager : Damager
     public float widthMultiplier;
     private LineRenderer lineProjectile;
     private Monster currentTarget;
+    private Coroutine damageRoutine;
+    private Coroutine shapeRoutine;
 
     protected override void Awake()
     {
@@ -40,14 +42,16 @@ public class LineLinkDamager : Damager
 
     private void ReactToMonsterDetection(Monster monster, bool entered)
     {
-        // A second coroutine pair starts only when there was no target, so a new arrival never
-        // stacks damage.
+        // A new coroutine pair starts only when there was no target, and it replaces a pair that
+        // has not yet seen its target leave, so a new arrival never stacks damage.
         if (entered && currentTarget == null)
         {
             currentTarget = monster;
             SlowCurrentTarget(true);
-            StartCoroutine(CauseDamage());
-            StartCoroutine(UpdateLightningShape());
+            if (damageRoutine != null) StopCoroutine(damageRoutine);
+            if (shapeRoutine != null) StopCoroutine(shapeRoutine);
+            damageRoutine = StartCoroutine(CauseDamage());
+            shapeRoutine = StartCoroutine(UpdateLightningShape());
         }
         else if (!entered && monster == currentTarget)
         {

@@ -62,6 +62,44 @@ public class BuildingTests : EngineTest
     }
 
     [Fact]
+    public void ALightningTowerHitsTheNextMonsterAtItsFireRateAfterItsTargetDied()
+    {
+        GameWorld.StartRun(() =>
+        {
+            GameWorld.Tower<LineLinkDamager>(0, 20);
+            // Two slow monsters 2.5 s apart, both in range at once.
+            Monster walker = PrefabController.controller.monsters[GameWorld.WalkerNumber];
+            walker.walker.speed = 1f;
+            walker.resourceHandler.maxResources = new MonsterResourceAmount(100f, 0, 0);
+            GameWorld.FirstWave(GameWorld.Walker("Runner", 100f, 1f), 1, 1);
+            GameController.controller.attackWaves[1].monsters = new[] { new MonsterAmount(0f, GameWorld.WalkerNumber, 1, 0), new MonsterAmount(2f, 1, 1, 0) };
+        });
+        LineLinkDamager tower = (LineLinkDamager)GameWorld.BuyTower(GameWorld.Spot(1, 3), 0).buildingEffect;
+        GameWorld.StartDay(true);
+        Monster walker = GameWorld.AwaitMonster("Walker");
+        Monster runner = GameWorld.AwaitMonster("Runner");
+
+        // The walker dies the frame before the runner comes into range (the triggers see where the
+        // monsters stood after the last frame).
+        Bounds range = tower.detector.GetComponent<SphereCollider>().bounds;
+        float reach = range.extents.x + runner.GetComponent<SphereCollider>().bounds.extents.x;
+        Vector3 last = runner.transform.position;
+        Engine.Step();
+        while (Vector3.Distance(2 * runner.transform.position - last, range.center) > reach)
+        {
+            last = runner.transform.position;
+            Engine.Step();
+        }
+        Assert.True(walker.GetLife() < 100f);
+        GameWorld.Kill(walker);
+        Engine.Step();
+        Assert.Equal(96f, runner.GetLife());
+        Engine.Run(1.5f);
+
+        Assert.Equal(92f, runner.GetLife());
+    }
+
+    [Fact]
     public void ASplashHitsEveryMonsterAroundItsTarget()
     {
         GameWorld.StartRun(() =>

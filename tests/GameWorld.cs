@@ -495,6 +495,9 @@ public static class GameWorld
             case StaticDamager damager:
                 damager.detector = Range<MonsterDetector>(tower);
                 break;
+            case LineLinkDamager lightning:
+                lightning.detector = Range<MonsterDetector>(tower);
+                break;
             case ProjectileLauncher launcher:
                 launcher.detector = Range<MonsterDetector>(tower);
                 launcher.projectileType = ProjectileType.Arrow;
