@@ -41,6 +41,6 @@ public class AttackSpecification
     public AttackSpecification HardCopy()
     {
         // The constructor does the deep copy of the monster entries.
-        return new AttackSpecification(title, monsters, activeIndex, dontSpawnFromPortal);
+        return new AttackSpecification(title, monsters, activeIndex, dontSpawnFromPortal) { hideInBattleplan = hideInBattleplan };
     }
 }

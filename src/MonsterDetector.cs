@@ -129,8 +129,8 @@ public class MonsterDetector : MonoBehaviour
 
     public void ResetRange()
     {
-        // The collider radius is not reset here, only the range value.
         range = baseRange;
+        sphereCollider.radius = range;
     }
 
     public void ShowRange(bool show, TowerRangeType rangeType, bool hasExplosiveRange = false, float explosiveRange = 0.0f)

@@ -154,9 +154,10 @@ public class MonsterDetectorRotator : MonsterDetector
             // Rotates by the remaining angle each frame, so the part snaps onto the monster
             // instead of turning at fullRotationTime speed.
             rotatingTowerPart.transform.Rotate(0, 0, CalculateHorizontalAngle(currentMonster));
-            // This dereferences verticalRotatingTowerPart unguarded, so a tower with
-            // lockOntoMonster needs that part assigned.
-            verticalRotatingTowerPart.transform.localEulerAngles = new Vector3(CalculateVerticalAngle(currentMonster), 0, 0);
+            if (verticalRotatingTowerPart != null)
+            {
+                verticalRotatingTowerPart.transform.localEulerAngles = new Vector3(CalculateVerticalAngle(currentMonster), 0, 0);
+            }
 
             yield return null;
         }
