@@ -38,6 +38,7 @@ public class Mover : MonoBehaviour{
 				transform.localPosition = parameters[i].endPosition;
 			}
 		}
-		while(loop);
+		// An empty parameters array never yields, so it runs once and does not loop.
+		while(loop && parameters.Length > 0);
 	}	
 }
