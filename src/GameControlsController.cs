@@ -212,6 +212,8 @@ public class GameControlsController : MonoBehaviour
             float difference = prevMagnitude - currentMagnitude;
 
             HandleZoom(CanvasController.controller.orthographicNormalizeMultiplier * mobileZoomMultiplier * difference);
+            // The finger that stays down after the pinch drags on from where it is.
+            originalTouchPosition = touchZero.phase == TouchPhase.Ended ? touchOne.position : touchZero.position;
         }
         else if (Input.touchCount > 0)
         {

@@ -44,6 +44,15 @@ public class CameraAndTouchTests : EngineTest
         Assert.Equal(3f * normalize, camera.orthographicSize, 3);
         Pinch(-30f, 12);
         Assert.Equal(20f * normalize, camera.orthographicSize, 3);
+
+        // One finger lifts and the other drags on a little: the view moves only that little.
+        Vector3 before = camera.transform.position;
+        Vector2 left = new Vector2(760, 540);
+        Vector2 right = new Vector2(1160, 540);
+        SceneryWorld.Touch(SceneryWorld.Finger(left, TouchPhase.Began), SceneryWorld.Finger(right, TouchPhase.Began, default(Vector2), 1));
+        SceneryWorld.Touch(SceneryWorld.Finger(left, TouchPhase.Ended), SceneryWorld.Finger(right, TouchPhase.Stationary, default(Vector2), 1));
+        SceneryWorld.Touch(SceneryWorld.Finger(right + new Vector2(0, 10), TouchPhase.Moved, new Vector2(0, 10), 1));
+        Assert.True(Vector3.Distance(before, camera.transform.position) < 0.5f);
     }
 
     [Theory]
