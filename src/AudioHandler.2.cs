@@ -82,6 +82,7 @@ public class AudioHandler : MonoBehaviour
     [Header("Constrain Variables")] // Those variables are used to say unchangeble or considerably limited variable.
     public float fadeOutAudioDuration;
     Coroutine fadeOutRoutine;
+    Coroutine jingleFadeRoutine;
     Camera mainCamera;
     float rainMultiplier = 1f; // This is used for handling  oversounding event that is forestClip.
 
@@ -292,14 +293,14 @@ public class AudioHandler : MonoBehaviour
 
     public void StopBuildingSound()
     {
-        // The routine is stored so PlayBuildingSound can cancel the fade. StopUiJingle does not
-        // store its routine, so a jingle fade cannot be interrupted.
+        // The routine is stored so PlayBuildingSound can cancel the fade, as PlaySound cancels a
+        // jingle's fade.
         if (buildingSoundPlayer.isPlaying) fadeOutRoutine = StartCoroutine(StopSound(buildingSoundPlayer));
     }
 
     public void StopUiJingle()
     {
-        if (uiJinglePlayer.isPlaying) StartCoroutine(StopSound(uiJinglePlayer));
+        if (uiJinglePlayer.isPlaying) jingleFadeRoutine = StartCoroutine(StopSound(uiJinglePlayer));
     }
 
     public void PlayGroundImpactSound(Vector3 position)
@@ -438,6 +439,8 @@ public class AudioHandler : MonoBehaviour
 
     void PlaySound(AudioSource audioSource, AudioClipSetup clip)
     {
+        // A new jingle stops the last one's fade, which would otherwise stop it too.
+        if (audioSource == uiJinglePlayer && jingleFadeRoutine != null) StopCoroutine(jingleFadeRoutine);
         audioSource.clip = clip.clip;
         audioSource.volume = clip.volume;
         audioSource.pitch = 1f;

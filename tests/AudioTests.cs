@@ -156,4 +156,25 @@ public class AudioTests : EngineTest
         GameWorld.StartDay();
         Assert.True(audio.lastDefenceSoundPlayer.isPlaying);
     }
+
+    [Fact]
+    public void AJingleThatStartsWhileTheLastOneFadesOutKeepsPlaying()
+    {
+        GameWorld.StartRun();
+        AudioHandler audio = AudioHandler.handler;
+        audio.fadeOutAudioDuration = 0.5f;
+        audio.gameOverLossJingle.clip = new AudioClip("loss", 30f);
+        GameController.controller.TriggerGameOver();
+        StatisticsPanel statistics = MenuController.controller.statistcsPanel;
+        GameWorld.RunUntil(() => statistics.acceptButton.gameObject.activeInHierarchy, 15f);
+
+        // Accepting fades the game-over jingle out; an achievement's jingle follows at once.
+        Assert.True(GameWorld.Press(statistics.acceptButton));
+        Engine.Run(0.1f);
+        StatisticsController.controller.TriggerAchievement(AchievementType.LastDefence, 0);
+        Engine.Run(0.6f);
+
+        Assert.True(audio.uiJinglePlayer.isPlaying);
+        Assert.Same(audio.achievementJingle.clip, audio.uiJinglePlayer.clip);
+    }
 }
