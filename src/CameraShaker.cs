@@ -17,6 +17,8 @@ public class CameraShaker : MonoBehaviour
 
     private float originalOrthographicSize;
     private bool shaking;
+    private Coroutine zoomRoutine;
+    private float startZoom;
 
     public static CameraShaker controller;
 
@@ -62,10 +64,17 @@ public class CameraShaker : MonoBehaviour
     /// </summary>
     public float InstantiateZoom()
     {
+        // A running zoom is stopped and its start size put back, so the new zoom starts and ends
+        // there.
+        if (zoomRoutine != null)
+        {
+            StopCoroutine(zoomRoutine);
+            mainCamera.orthographicSize = startZoom;
+        }
         float zoomAmount = uiScaleConstant * (originalOrthographicSize / (CanvasController.controller.orthographicNormalizeMultiplier * mainCamera.orthographicSize));
         CanvasController.controller.ScaleWorldCenterAnimated(zoomAmount, zoomDuration, zoomRewindDuration);
 
-        StartCoroutine(Zoom());
+        zoomRoutine = StartCoroutine(Zoom());
         return zoomAmount;
     }
 
@@ -103,7 +112,7 @@ public class CameraShaker : MonoBehaviour
 
     IEnumerator Zoom()
     {
-        float startZoom = mainCamera.orthographicSize;
+        startZoom = mainCamera.orthographicSize;
 
         // Zooms in by the normalised constant, then rewinds; zoomDuration and zoomRewindDuration
         // must be non-zero or the loops never advance.
@@ -121,5 +130,6 @@ public class CameraShaker : MonoBehaviour
 
         // Snaps back to the start size since the rewind loop may end just short of t = 1.
         mainCamera.orthographicSize = startZoom;
+        zoomRoutine = null;
     }
 }

@@ -31,6 +31,8 @@ public class CanvasController : MonoBehaviour
 
     #region PrivateVariables
     private Coroutine showInformationNodeRoutine;
+    private Coroutine scaleWorldCenterRoutine;
+    private Vector3 worldCenterOriginalScale;
     private Vector3 worldCenter;
     private Vector3 worldRightBorder;
     private Vector3 worldLeftBorder;
@@ -203,7 +205,14 @@ public class CanvasController : MonoBehaviour
 
     public void ScaleWorldCenterAnimated(float scale, float scaleDuration, float scaleWarpbackDuration)
     {
-        StartCoroutine(ScaleWorldCenterCoroutine(scale, scaleDuration, scaleWarpbackDuration));
+        // A running animation is stopped and the node's original scale put back, so the new one
+        // starts and ends there.
+        if (scaleWorldCenterRoutine != null)
+        {
+            StopCoroutine(scaleWorldCenterRoutine);
+            canvasWorldCenter.transform.localScale = worldCenterOriginalScale;
+        }
+        scaleWorldCenterRoutine = StartCoroutine(ScaleWorldCenterCoroutine(scale, scaleDuration, scaleWarpbackDuration));
     }
 
     /// <summary>
@@ -264,6 +273,7 @@ public class CanvasController : MonoBehaviour
     private IEnumerator ScaleWorldCenterCoroutine(float scale, float scaleDuration, float scaleWarpbackDuration)
     {
         Vector3 originalScale = canvasWorldCenter.transform.localScale;
+        worldCenterOriginalScale = originalScale;
         Vector3 newScale = new Vector3(originalScale.x + scale, originalScale.y + scale, originalScale.z + scale);
 
         // A zero duration divides to infinity, so the loop body runs once at t = 0 and then ends.
@@ -280,6 +290,7 @@ public class CanvasController : MonoBehaviour
         }
 
         canvasWorldCenter.transform.localScale = originalScale;
+        scaleWorldCenterRoutine = null;
     }
 
     private IEnumerator ChangeInformationNodeAlphaAnimation(float endAlpha)

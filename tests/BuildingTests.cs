@@ -272,6 +272,24 @@ public class BuildingTests : EngineTest
         Assert.Equal(wood + 30, Count(Resource.Wood));
         Assert.False(spot.IsOccupiedByNature());
         Assert.NotNull(GameWorld.BuyTower(spot, 0));
+
+        // A second removal while the first one's zoom runs: the view and the world's labels zoom
+        // back to their own size.
+        CameraShaker zoom = CameraShaker.controller;
+        zoom.zoomConstant = 1f;
+        zoom.uiScaleConstant = 0.5f;
+        zoom.zoomDuration = zoom.zoomRewindDuration = 1f;
+        float size = Camera.main.orthographicSize;
+        Vector3 labels = CanvasController.controller.canvasWorldCenter.transform.localScale;
+        foreach (BuildSpot other in new[] { GameWorld.Spot(1, 2), GameWorld.Spot(0, 3) })
+        {
+            GameWorld.Tap(other.gameObject);
+            Engine.Run(0.6f);
+            Assert.True(GameWorld.Press(MenuController.controller.natureRemovalPanel.removeNatureButton));
+        }
+        Engine.Run(3f);
+        Assert.Equal(size, Camera.main.orthographicSize, 3);
+        Assert.Equal(labels, CanvasController.controller.canvasWorldCenter.transform.localScale);
     }
 
     [Fact]
