@@ -50,10 +50,15 @@ public class LightController : MonoBehaviour
 
     /// <summary>
     /// Snaps to a state with no animation: middle when shown, end when hidden, and the object is
-    /// disabled when hidden.
+    /// disabled when hidden. A running transition is stopped first.
     /// </summary>
     public void Set(bool show)
     {
+        if (routine != null)
+        {
+            StopCoroutine(routine);
+            routine = null;
+        }
         gameObject.SetActive(show);
         LightState state = show ? middle : end;
         transform.eulerAngles = state.angle;
@@ -90,8 +95,11 @@ public class LightController : MonoBehaviour
         // duration.
         LightState start = new LightState(transform.eulerAngles, lightComponent.color, 0f, lightComponent.intensity);
         LightState end = new LightState(newState, targetRotation);
-        // A running transition is not stopped here, so two Change coroutines could write the light
-        // at the same time.
+        // A running transition is stopped, so only this one writes the light.
+        if (routine != null)
+        {
+            StopCoroutine(routine);
+        }
         routine = StartCoroutine(Change(start, end, false));
     }
 

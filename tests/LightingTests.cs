@@ -31,6 +31,30 @@ public class LightingTests : EngineTest
         Engine.Run(1.1f);
         Assert.Equal(0.4f, moon.intensity, 3);
         Assert.False(cycle.sun.gameObject.activeSelf);
+
+        // Set to night at once while the dawn hides the moon: the moon stays.
+        cycle.SetTimeOfDay(TimeOfDay.Day);
+        Engine.Run(0.5f);
+        cycle.SetTimeOfDayInstantly(TimeOfDay.Night);
+        Engine.Run(1f);
+        Assert.True(cycle.moon.gameObject.activeSelf);
+        Assert.Equal(0.4f, moon.intensity, 3);
+    }
+
+    [Fact]
+    public void AGameOverAtDawnEndsInTheGameOverLight()
+    {
+        GameWorld.StartRun();
+        DayNightCycle cycle = GameController.controller.dayNightCycler;
+        GameEndingController ending = GameController.controller.gameControls.GetComponent<GameEndingController>();
+        ending.gameOverState = new LightState(Vector3.zero, new Color(1f, 0.2f, 0.1f, 1f), 0.25f, 0.3f);
+
+        cycle.SetTimeOfDay(TimeOfDay.Day);
+        Engine.Run(0.25f);
+        GameController.controller.TriggerGameOver();
+        Engine.Run(3f);
+
+        Assert.Equal(0.3f, cycle.sun.lightComponent.intensity, 3);
     }
 
     [Fact]
