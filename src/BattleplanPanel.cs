@@ -88,6 +88,12 @@ public class BattleplanPanel : Panel
     {
         gameObject.SetActive(true);
 
+        // A slot hidden by a removal or left empty by a short first fill is shown and counted.
+        if (!battleplanDayEntries[index].gameObject.activeSelf)
+        {
+            activeDayEntries++;
+            battleplanDayEntries[index].gameObject.SetActive(true);
+        }
         battleplanDayEntries[index].Clear();
         battleplanDayEntries[index].Populate(information, dayNumber);
         battleplanDayEntries[index].transform.SetAsLastSibling();
