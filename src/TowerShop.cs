@@ -259,6 +259,13 @@ public class TowerShop : Panel
 
                     effectText.SetTextAndImage(buildingEffect.GetEffectAsText(), buildingEffect.GetEffectImage());
                     rangeText.SetText(buildingEffect.GetRangeAsText());
+
+                    // A support tower has none of the damagers' specifications.
+                    armorPiercingIcon.SetActive(false);
+                    shieldPiercingIcon.SetActive(false);
+                    flyingIcon.SetActive(false);
+                    overTimeIcon.SetActive(false);
+                    aoeIcon.SetActive(false);
                 }
 
                 SetUpPrice(newEntry);

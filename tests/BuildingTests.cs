@@ -297,7 +297,7 @@ public class BuildingTests : EngineTest
     {
         GameWorld.StartRun(() =>
         {
-            GameWorld.Tower<ProjectileLauncher>(0, 20);
+            GameWorld.Tower<ProjectileLauncher>(0, 20).damageStats.armorPiercing = true;
             GameWorld.Tower<TowerFireModuleBuffer>(1, 20).baseEffect = 0.5f;
             TowerFireModuleBuffer range = GameWorld.Tower<TowerFireModuleBuffer>(2, 20);
             range.buffType = TowerBuffType.Range;
@@ -307,6 +307,8 @@ public class BuildingTests : EngineTest
         Building tower = GameWorld.BuyTower(GameWorld.Spot(1, 3), 0);
         Damager damager = (Damager)tower.buildingEffect;
         Building damageBuffer = GameWorld.BuyTower(GameWorld.Spot(1, 2), 1);
+        // The shop showed the buffer without the armour-piercing icon of the tower picked before it.
+        Assert.False(MenuController.controller.towerBuilder.armorPiercingIcon.activeSelf);
         GameWorld.BuyTower(GameWorld.Spot(0, 3), 2);
         GameWorld.BuyTower(GameWorld.Spot(0, 2), 3);
 
