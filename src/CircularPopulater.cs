@@ -25,6 +25,7 @@ public class CircularPopulater : MonoBehaviour
 	private float currentRadius;
 	private bool full;
 	private CanvasGroup canvasGroup;
+	private Coroutine rotateRoutine;
 
     private void Awake()
     {
@@ -49,7 +50,12 @@ public class CircularPopulater : MonoBehaviour
 		{
 			selectedImage = temp;
 
-			StartCoroutine(Rotate(temp));
+			// A running rotation is stopped, so the new one turns from where the ring stands.
+			if(rotateRoutine != null)
+			{
+				StopCoroutine(rotateRoutine);
+			}
+			rotateRoutine = StartCoroutine(Rotate(temp));
 		}
 	}
 

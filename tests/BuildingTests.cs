@@ -43,6 +43,13 @@ public class BuildingTests : EngineTest
         Assert.True(tower.IsSelectable());
         Assert.Null(GameWorld.BuyTower(GameWorld.Spot(1, 2), 0));
         Assert.Equal(gold - 60, Count(Resource.Gold));
+
+        // An entry picked while the ring still turns to another ends at the top.
+        Assert.True(GameWorld.Press(shop.entries[1].GetComponent<Button>()));
+        Engine.Step();
+        Assert.True(GameWorld.Press(shop.entries[0].GetComponent<Button>()));
+        Engine.Run(0.6f);
+        Assert.True(Vector3.Distance(new Vector3(0f, 100f, 0f), shop.entries[0].transform.parent.localPosition) < 1e-3f);
     }
 
     [Fact]
