@@ -38,9 +38,9 @@ public class ObservatoryPanel : Panel
         {
             nightTimeOfDayImage.gameObject.SetActive(true);
             dayTimeOfDayImage.fillAmount = 0;
-            // At night the day image fills up to idleFillPercent as a teaser. This coroutine is
-            // not stored, so Hide does not stop it.
-            StartCoroutine(ChangeImage(idleFillPercent, imageIdleChangeDuration, false));
+            // At night the day image fills up to idleFillPercent as a teaser; Hide and the change
+            // button stop it.
+            imageFillAnimation = StartCoroutine(ChangeImage(idleFillPercent, imageIdleChangeDuration, false));
 
             changeButton.interactable = true;
         }
@@ -68,6 +68,10 @@ public class ObservatoryPanel : Panel
         // The time changes straight away; the animation that follows is only visual and closes the
         // panels at the end.
         GameController.controller.ChangeTime(true);
+        if (imageFillAnimation != null)
+        {
+            StopCoroutine(imageFillAnimation);
+        }
         imageFillAnimation = StartCoroutine(ChangeImage(1, imageChangeDuration, true));
     }
 
