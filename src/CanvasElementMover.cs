@@ -13,7 +13,8 @@ public class CanvasElementMover : MonoBehaviour{
 	private Coroutine moveRoutine;
 
 	public void Show(){
-		// Calling Show again starts a second routine and only the newest one can be stopped.
+		// A move still running is stopped first, so only one routine moves the element.
+		Stop();
 		moveRoutine = StartCoroutine(Move());
 	}
 
@@ -38,11 +39,11 @@ public class CanvasElementMover : MonoBehaviour{
         float yEndValue = startPosition.y + verticalMovePercentage * CanvasController.controller.canvasRect.height;
 
 		Vector3 endPosition = new Vector3(xEndValue, yEndValue, startPosition.z);
-		// The loop ends just short of t = 1, so the final position is the last lerp step, not
-		// exactly endPosition.
+		// The loop ends just short of t = 1, so endPosition is set after it.
 		for(float t = 0; t < 1f; t += Time.deltaTime/time){
 			transform.localPosition = Vector3.Lerp(startPosition, endPosition, t);
 			yield return null;
 		}
+		transform.localPosition = endPosition;
 	}
 }
