@@ -227,10 +227,9 @@ public class CircularValueRepresentator : MonoBehaviour
             var currentValueFloat = (float)currentValue;
             var newValueFloat = (float)newValue;
 
-            // Starts the pulse so that it is centered in the fill animation; this is compared with
-            // t, which runs 0 to 1, so it acts as a fraction only when durations are near one
-            // second.
-            var scaleRoutineStart = (secondAnimationDuration - resizeDuration) * 0.5f;
+            // Starts the pulse so that it is centered in the fill animation, as a fraction of it
+            // to compare with t, which runs 0 to 1.
+            var scaleRoutineStart = (secondAnimationDuration - resizeDuration) * 0.5f / secondAnimationDuration;
             for (float t = 0; t < 1; t += Time.deltaTime / secondAnimationDuration)
             {
                 var progressValue = Mathf.Lerp(currentValueFloat, newValueFloat, t);
@@ -254,7 +253,7 @@ public class CircularValueRepresentator : MonoBehaviour
         if (!representMaxAsText)
         {
             RepresentWithColor(currentValue, currentMax);
-            StartCoroutine(ScaleRoutine());
+            scaleRoutine = StartCoroutine(ScaleRoutine());
         }
 
         var currentMaxFloat = (float)currentMax;
