@@ -337,8 +337,10 @@ public class StatisticsPanel : Panel {
                     dayReportEntries.Add(dayReportEntry);
                 }
                 dayReportEntries[definitionValue - 1].SetInformation((Difficulty)second, third);
-                // This subtitle is rewritten whatever tab is open.
-                subTitle.text = dayReportsPreSubTitleText + " " + StatisticsController.controller.GetMostDaysSurvived() + " " + dayReportsPostSubTitleText;
+                // The day-reports subtitle is rewritten only while the Day reports tab is visible.
+                if (shown && !dayReportsTab.interactable) {
+                    subTitle.text = dayReportsPreSubTitleText + " " + StatisticsController.controller.GetMostDaysSurvived() + " " + dayReportsPostSubTitleText;
+                }
                 break;
             case StatisticNotificationType.MonsterKillUpdate:
                 if (shown) {
