@@ -58,6 +58,12 @@ public abstract class Panel : MonoBehaviour
         // Waits until layout has finished so that the rect widths reflect any newly shown content.
         yield return new WaitForEndOfFrame();
 
+        // Horizontally centred panels keep the centring that Show gave them.
+        if (horizontalCenter)
+        {
+            CanvasController.controller.UpdateChildCanvasWorldCenterPositionIgnoreHorizontal(gameObject, worldPosition);
+            yield break;
+        }
         CanvasController.controller.UpdateChildCanvasWorldCenterPosition(gameObject, worldPosition);
         CanvasController.controller.SetElementInsideCanvas(gameObject, contentRectTransform.rect.width, -((mainRectTransform.rect.width - contentRectTransform.rect.width) / 5.5f));
     }
