@@ -63,12 +63,13 @@ public class TextRevealer : MonoBehaviour{
                     text.UpdateVertexData();
                     yield return null;
                 }
-                // The positions are put back but not pushed to the mesh, so the final drop shows
-                // on the next character's update.
+                // The positions are put back and pushed to the mesh, so the last character lands
+                // too.
                 vertices[vertexIndex + 0] = originalVerticesPositions[0];
                 vertices[vertexIndex + 1] = originalVerticesPositions[1];
                 vertices[vertexIndex + 2] = originalVerticesPositions[2];
                 vertices[vertexIndex + 3] = originalVerticesPositions[3];
+                text.UpdateVertexData();
             }
         }
     }
