@@ -43,6 +43,13 @@ public class BuildingTests : EngineTest
         Assert.True(tower.IsSelectable());
         Assert.Null(GameWorld.BuyTower(GameWorld.Spot(1, 2), 0));
         Assert.Equal(gold - 60, Count(Resource.Gold));
+
+        // An entry picked while the ring still turns to another ends at the top.
+        Assert.True(GameWorld.Press(shop.entries[1].GetComponent<Button>()));
+        Engine.Step();
+        Assert.True(GameWorld.Press(shop.entries[0].GetComponent<Button>()));
+        Engine.Run(0.6f);
+        Assert.True(Vector3.Distance(new Vector3(0f, 100f, 0f), shop.entries[0].transform.parent.localPosition) < 1e-3f);
     }
 
     [Fact]
@@ -310,6 +317,24 @@ public class BuildingTests : EngineTest
         Assert.Equal(wood + 30, Count(Resource.Wood));
         Assert.False(spot.IsOccupiedByNature());
         Assert.NotNull(GameWorld.BuyTower(spot, 0));
+
+        // A second removal while the first one's zoom runs: the view and the world's labels zoom
+        // back to their own size.
+        CameraShaker zoom = CameraShaker.controller;
+        zoom.zoomConstant = 1f;
+        zoom.uiScaleConstant = 0.5f;
+        zoom.zoomDuration = zoom.zoomRewindDuration = 1f;
+        float size = Camera.main.orthographicSize;
+        Vector3 labels = CanvasController.controller.canvasWorldCenter.transform.localScale;
+        foreach (BuildSpot other in new[] { GameWorld.Spot(1, 2), GameWorld.Spot(0, 3) })
+        {
+            GameWorld.Tap(other.gameObject);
+            Engine.Run(0.6f);
+            Assert.True(GameWorld.Press(MenuController.controller.natureRemovalPanel.removeNatureButton));
+        }
+        Engine.Run(3f);
+        Assert.Equal(size, Camera.main.orthographicSize, 3);
+        Assert.Equal(labels, CanvasController.controller.canvasWorldCenter.transform.localScale);
     }
 
     [Fact]
@@ -317,7 +342,7 @@ public class BuildingTests : EngineTest
     {
         GameWorld.StartRun(() =>
         {
-            GameWorld.Tower<ProjectileLauncher>(0, 20);
+            GameWorld.Tower<ProjectileLauncher>(0, 20).damageStats.armorPiercing = true;
             GameWorld.Tower<TowerFireModuleBuffer>(1, 20).baseEffect = 0.5f;
             TowerFireModuleBuffer range = GameWorld.Tower<TowerFireModuleBuffer>(2, 20);
             range.buffType = TowerBuffType.Range;
@@ -327,6 +352,8 @@ public class BuildingTests : EngineTest
         Building tower = GameWorld.BuyTower(GameWorld.Spot(1, 3), 0);
         Damager damager = (Damager)tower.buildingEffect;
         Building damageBuffer = GameWorld.BuyTower(GameWorld.Spot(1, 2), 1);
+        // The shop showed the buffer without the armour-piercing icon of the tower picked before it.
+        Assert.False(MenuController.controller.towerBuilder.armorPiercingIcon.activeSelf);
         GameWorld.BuyTower(GameWorld.Spot(0, 3), 2);
         GameWorld.BuyTower(GameWorld.Spot(0, 2), 3);
 
