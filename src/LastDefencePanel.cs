@@ -51,10 +51,10 @@ public class LastDefencePanel : Panel
         // entries, and so must extendMaxLifePrices.
         for (int i = 0; i < restoreLifePrices.Length; i++)
         {
-            restoreLifePrices[i].SetText((float)hpPrice[i].amount);
+            restoreLifePrices[i].SetText(hpPrice[i].amount);
             restoreLifePrices[i].SetTextColor(restoreHigh[i]);
 
-            extendMaxLifePrices[i].SetText((float)hpMaxPrice[i].amount);
+            extendMaxLifePrices[i].SetText(hpMaxPrice[i].amount);
             extendMaxLifePrices[i].SetTextColor(maxHigh[i]);
 
             buttonRestoreHigh = buttonRestoreHigh && restoreHigh[i];

@@ -498,7 +498,7 @@ public class StatisticsPanel : Panel {
                 xpNode.gameObject.SetActive(showXP);
                 xpCurrentText.text = currentXP.ToString();
                 xpForNextLevelText.text = xpForNextLevel.ToString();
-                xpProgressBar.fillAmount = (float)currentXP / (float)xpForNextLevel;
+                xpProgressBar.fillAmount = (float)currentXP / xpForNextLevel;
             }
             else {
                 xpNode.gameObject.SetActive(false);

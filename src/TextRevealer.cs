@@ -49,7 +49,7 @@ public class TextRevealer : MonoBehaviour{
                     // Height follows a half sine, zero at the start and end and peaking at
                     // characterJumpMultiplier halfway.
                     float offset = characterJumpMultiplier * Mathf.Sin(tJump * Mathf.PI);
-                    Vector3 verticesOffset = (Vector3)new Vector2(0, offset);
+                    Vector3 verticesOffset = new Vector2(0, offset);
                     newVertexColors[vertexIndex + 0].a = alpha;
                     newVertexColors[vertexIndex + 1].a = alpha;
                     newVertexColors[vertexIndex + 2].a = alpha;
