@@ -41,29 +41,29 @@ public class LastDefencePanel : Panel
 
     public void SetPrices(ResourceAmount[] hpPrice, ResourceAmount[] hpMaxPrice, bool hpRestoreAvailability)
     {
-        bool[] restoreHigh = ResourceController.controller.CheckResourceAvailability(hpPrice);
-        bool[] maxHigh = ResourceController.controller.CheckResourceAvailability(hpMaxPrice);
+        bool[] restoreAvailability = ResourceController.controller.CheckResourceAvailability(hpPrice);
+        bool[] extendAvailability = ResourceController.controller.CheckResourceAvailability(hpMaxPrice);
 
-        bool buttonRestoreHigh = true;
-        bool buttonMaxHigh = true;
+        bool restoreAffordable = true;
+        bool extendAffordable = true;
 
         // Loops over the restore-price slots. Both price arrays must have at least that many
         // entries, and so must extendMaxLifePrices.
         for (int i = 0; i < restoreLifePrices.Length; i++)
         {
             restoreLifePrices[i].SetText(hpPrice[i].amount);
-            restoreLifePrices[i].SetTextColor(restoreHigh[i]);
+            restoreLifePrices[i].SetTextColor(restoreAvailability[i]);
 
             extendMaxLifePrices[i].SetText(hpMaxPrice[i].amount);
-            extendMaxLifePrices[i].SetTextColor(maxHigh[i]);
+            extendMaxLifePrices[i].SetTextColor(extendAvailability[i]);
 
-            buttonRestoreHigh = buttonRestoreHigh && restoreHigh[i];
-            buttonMaxHigh = buttonMaxHigh && maxHigh[i];
+            restoreAffordable = restoreAffordable && restoreAvailability[i];
+            extendAffordable = extendAffordable && extendAvailability[i];
         }
 
         // Restoring also needs hpRestoreAvailability. Extending depends on cost alone.
-        restoreHpButton.interactable = buttonRestoreHigh && hpRestoreAvailability;
-        extendHpButton.interactable = buttonMaxHigh;
+        restoreHpButton.interactable = restoreAffordable && hpRestoreAvailability;
+        extendHpButton.interactable = extendAffordable;
     }
 
     public void ShowSubPanel(bool show)
