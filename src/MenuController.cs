@@ -98,8 +98,8 @@ public class MenuController : MonoBehaviour
     {
         if (currentVisiblePanel != null)
         {
-            var pN = currentVisiblePanel.transform.parent.GetComponent<CanvasGroup>();
-            pN.alpha = 0.0f;
+            var currentPanelNode = currentVisiblePanel.transform.parent.GetComponent<CanvasGroup>();
+            currentPanelNode.alpha = 0.0f;
 
             currentVisiblePanel.transform.SetParent(hiddenNode.gameObject.transform, false);
             currentVisiblePanel.Hide();
@@ -169,15 +169,15 @@ public class MenuController : MonoBehaviour
     {
         if (building != null)
         {
-            var temp = building;
+            var selectedBuilding = building;
             building = null;
-            ShowBuildingPanelForBuilding(temp);
+            ShowBuildingPanelForBuilding(selectedBuilding);
         }
         else if (buildSpot != null)
         {
-            var temp = buildSpot;
+            var selectedBuildSpot = buildSpot;
             buildSpot = null;
-            ShowTowerBuilderForBuildSpot(temp);
+            ShowTowerBuilderForBuildSpot(selectedBuildSpot);
         }
     }
 
@@ -322,8 +322,8 @@ public class MenuController : MonoBehaviour
 
     private void ResetPanelVisibility()
     {
-        var pN = currentVisiblePanel.transform.parent.GetComponent<CanvasGroup>();
-        pN.alpha = 0.0f;
+        var currentPanelNode = currentVisiblePanel.transform.parent.GetComponent<CanvasGroup>();
+        currentPanelNode.alpha = 0.0f;
 
         currentVisiblePanel.transform.SetParent(hiddenNode.gameObject.transform, false);
         currentVisiblePanel.Hide();
