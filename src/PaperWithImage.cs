@@ -39,21 +39,21 @@ public class PaperWithImage : MonoBehaviour
     /// Positive numbers get a plus sign and the positive color, negative ones keep their minus sign
     /// and the negative color, zero is white; this path assumes text is assigned.
     /// </summary>
-    public void SetTextAsDiff(int text)
+    public void SetTextAsDiff(int diff)
     {
-        if (text < 0)
+        if (diff < 0)
         {
-            this.text.text = text.ToString();
+            this.text.text = diff.ToString();
             this.text.color = PrefabController.controller.negativeValueColor;
         }
-        else if (text > 0)
+        else if (diff > 0)
         {
-            this.text.text = "+" + text.ToString();
+            this.text.text = "+" + diff.ToString();
             this.text.color = PrefabController.controller.positiveValueColor;
         }
         else
         {
-            this.text.text = text.ToString();
+            this.text.text = diff.ToString();
             this.text.color = Color.white;
         }
     }
