@@ -64,8 +64,8 @@ public class LoadNote : Note
                 if (monsterLeft > 0)
                 {
                     monstersExist = true;
-                    PaperWithImage p = Instantiate<PaperWithImage>(PrefabController.controller.paperWithImageAndText, portalMonsterContentNode.transform);
-                    p.SetImageAndText(PrefabController.controller.monsters[monsterWave.monsters[i].monsterType].monsterCircleIcon, monsterLeft);
+                    PaperWithImage monsterIcon = Instantiate<PaperWithImage>(PrefabController.controller.paperWithImageAndText, portalMonsterContentNode.transform);
+                    monsterIcon.SetImageAndText(PrefabController.controller.monsters[monsterWave.monsters[i].monsterType].monsterCircleIcon, monsterLeft);
                 }
             }
         }
@@ -82,8 +82,8 @@ public class LoadNote : Note
         if(monsterContentNode.transform.childCount <= maxNumberOfShownSpawnedMonsters)
         {
             monsterNode.SetActive(true);
-            PaperWithImage p = Instantiate<PaperWithImage>(PrefabController.controller.paperWithImage, monsterContentNode.transform);
-            p.SetImage(PrefabController.controller.monsters[monsterNumber].monsterCircleIcon);
+            PaperWithImage monsterIcon = Instantiate<PaperWithImage>(PrefabController.controller.paperWithImage, monsterContentNode.transform);
+            monsterIcon.SetImage(PrefabController.controller.monsters[monsterNumber].monsterCircleIcon);
         }
         else
         {
