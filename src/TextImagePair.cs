@@ -85,14 +85,12 @@ public class TextImagePair : MonoBehaviour
     {
         // Only values above zero get a plus sign; zero shows as "0" and negatives keep their own
         // minus sign.
-        string textTmp = text > 0 ? "+" + text.ToString() : text.ToString();
-        SetText(textTmp);
+        SetText(text > 0 ? "+" + text.ToString() : text.ToString());
     }
 
     public void SetTextWithPlusSign(float text)
     {
-        string textTmp = text > 0 ? "+" + text.ToString(floatFormation) : text.ToString(floatFormation);
-        SetText(textTmp);
+        SetText(text > 0 ? "+" + text.ToString(floatFormation) : text.ToString(floatFormation));
     }
 
     public void SetTextAndImageWithPlusSign(int text, Sprite image)

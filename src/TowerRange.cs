@@ -44,8 +44,7 @@ public class TowerRange : MonoBehaviour
         alphaOverTime.Show(true);
 
         // The 0.01 lift keeps the indicator just above the ground surface.
-        Vector3 position = new Vector3(worldPosition.x, 0.01f + worldPosition.y, worldPosition.z);
-        transform.position = position;
+        transform.position = new Vector3(worldPosition.x, 0.01f + worldPosition.y, worldPosition.z);
 
         SetRange(range);
     }
