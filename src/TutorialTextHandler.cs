@@ -103,32 +103,32 @@ public class TutorialTextHandler : MonoBehaviour, IPointerDownHandler, IPointerU
     /// </summary>
     void Align(TutorialLocation location)
     {
-        float yanchor = 0.5f;
+        float yAnchor = 0.5f;
         float yOffset = 0;
 
         switch(location)
         {
             case (TutorialLocation.Bottom):
-                yanchor = 0;
+                yAnchor = 0;
                 yOffset = 25;
                 break;
             case (TutorialLocation.Below):
-                yanchor = 1;
+                yAnchor = 1;
                 break;
             case (TutorialLocation.Top):
-                yanchor = 1;
+                yAnchor = 1;
                 yOffset = -25;
                 break;
             case (TutorialLocation.Above):
-                yanchor = 0;
+                yAnchor = 0;
                 break;
             default:
                 break;
         }
 
-        rectTransform.anchorMin = new Vector2(rectTransform.anchorMin.x, yanchor);
-        rectTransform.anchorMax = new Vector2(rectTransform.anchorMax.x, yanchor);
-        rectTransform.pivot = new Vector2(rectTransform.pivot.x, yanchor);
+        rectTransform.anchorMin = new Vector2(rectTransform.anchorMin.x, yAnchor);
+        rectTransform.anchorMax = new Vector2(rectTransform.anchorMax.x, yAnchor);
+        rectTransform.pivot = new Vector2(rectTransform.pivot.x, yAnchor);
 
         if (location != TutorialLocation.Above && location != TutorialLocation.Below)
         {
