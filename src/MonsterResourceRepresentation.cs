@@ -33,7 +33,7 @@ public class MonsterResourceRepresentation : MonoBehaviour {
 
     public void InitialSetup(bool armor, bool shield, Vector3 position)
     {
-        SetVisability(armor, shield);
+        SetVisibility(armor, shield);
         CanvasController.controller.AddChildToCanvasWorldCenter(gameObject, position, false);
     }
 
@@ -151,7 +151,7 @@ public class MonsterResourceRepresentation : MonoBehaviour {
     }
 
 
-    private void SetVisability(bool armor, bool shield)
+    private void SetVisibility(bool armor, bool shield)
     {
         armorImage.gameObject.transform.parent.gameObject.SetActive(armor);
         shieldImage.gameObject.transform.parent.gameObject.SetActive(shield);

@@ -35,7 +35,7 @@ public class Tutorial : MonoBehaviour
         if (SettingsController.controller.TutorialEnabled() && index < tutorial.Length && tutorial[index].triggerValue == triggerValue)
         {
             /* Check if first time initilize tutorial bubble, for performance */
-            InitilizeTutorialBubbleIfNotInitilized();
+            InitializeTutorialBubbleIfNotInitialized();
 
             if (tutorial[index].focusSetup.enabled)
             {
@@ -67,7 +67,7 @@ public class Tutorial : MonoBehaviour
 
     public bool ShowNonLinearTutorialMessage(NonLinearTutorialType type, int triggerValue = 0)
     {
-        InitilizeTutorialBubbleIfNotInitilized();
+        InitializeTutorialBubbleIfNotInitialized();
         if (SettingsController.controller.TutorialEnabled())
         {
             TutorialMessage currentTutorialMessage = null;
@@ -106,7 +106,7 @@ public class Tutorial : MonoBehaviour
 
     public void TutorialMessageRead()
     {
-        InitilizeTutorialBubbleIfNotInitilized();
+        InitializeTutorialBubbleIfNotInitialized();
         tutorialBubble.objectMarker.gameObject.SetActive(false);
         // This branch runs only for a linear message that has been shown. Any other read belongs
         // to a non-linear message.
@@ -218,7 +218,7 @@ public class Tutorial : MonoBehaviour
     /* *** PRIVATE METHODS *** */
     private void HideTutorialBubble()
     {
-        InitilizeTutorialBubbleIfNotInitilized();
+        InitializeTutorialBubbleIfNotInitialized();
         tutorialBubble.Show(false);
         GameController.controller.EnableInput(true);
         CanvasController.controller.ShowInformationNode(true);
@@ -226,7 +226,7 @@ public class Tutorial : MonoBehaviour
 
     private void ShowTutorialBubble(TutorialMessage tutorialMessage)
     {
-        InitilizeTutorialBubbleIfNotInitilized();
+        InitializeTutorialBubbleIfNotInitialized();
         GameController.controller.EnableInput(false);
         tutorialBubble.ShowTutorialMessage(tutorialMessage.message, tutorialMessage.location);
         // Marked here so the save records it as soon as the bubble appears.
@@ -235,7 +235,7 @@ public class Tutorial : MonoBehaviour
 
     private IEnumerator ShowTutorialBubbleWithDelay(TutorialMessage tutorialMessage)
     {
-        InitilizeTutorialBubbleIfNotInitilized();
+        InitializeTutorialBubbleIfNotInitialized();
         tutorialBubble.Show(false);
         // WaitForSeconds uses scaled time, so a time scale of 0 holds the message back.
         yield return new WaitForSeconds(tutorialMessage.delay);
@@ -244,7 +244,7 @@ public class Tutorial : MonoBehaviour
 
     private void HandleFocusSetup(FocusSetup focusSetup)
     {
-        InitilizeTutorialBubbleIfNotInitilized();
+        InitializeTutorialBubbleIfNotInitialized();
 
         // Without an object name, focusPosition is an absolute camera position. With one, it is an
         // offset from the object.
@@ -286,7 +286,7 @@ public class Tutorial : MonoBehaviour
         }
     }
 
-    private void InitilizeTutorialBubbleIfNotInitilized()
+    private void InitializeTutorialBubbleIfNotInitialized()
     {
         if (tutorialBubble == null)
         {
