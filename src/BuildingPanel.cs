@@ -139,7 +139,7 @@ public class BuildingPanel : Panel
         levelUpButton.gameObject.SetActive(true);
         levelUpButton.interactable = !locked;
 
-        upgradeRequirementTextImagePair.SetText((float)levelRequirement);
+        upgradeRequirementTextImagePair.SetText(levelRequirement);
     }
 
     /// <summary>

@@ -257,7 +257,7 @@ public class EndOfDayNote : Note
                     float progress = (float)j / numberOfIncrements;
                     // The cast truncates toward zero, so intermediate values of negative diffs
                     // round up in size; the last step (progress 1) always lands on the exact diff.
-                    int value = (int)Mathf.Lerp(0f, (float)resourceDiff[i], progress);
+                    int value = (int)Mathf.Lerp(0f, resourceDiff[i], progress);
                     resourcePapers[i].SetTextAsDiff(value);
                     resourcePapers[i].SetTextScale(Vector3.Lerp(Vector3.one, textScaleMax, progress));
 
