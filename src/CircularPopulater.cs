@@ -131,7 +131,7 @@ public class CircularPopulater : MonoBehaviour
 		for(int i = 0; i < subImages.Length; i++)
 		{
 			// Evenly spaced with no repeat at 2PI, e.g. 4 images sit at 0, PI/2, PI and 3PI/2.
-			float angle = ( (float) i / (float) subImages.Length ) * ( 2 * Mathf.PI );
+			float angle = ( (float) i / subImages.Length ) * ( 2 * Mathf.PI );
 
 			subImageAngles[i] = angle;
 
@@ -158,7 +158,7 @@ public class CircularPopulater : MonoBehaviour
 
 		for(int i = 0; i < subImages.Length; i++)
 		{
-			float angle = currentMinAngle + ( (float) i / (float) denominator ) * delta;
+			float angle = currentMinAngle + ( (float) i / denominator ) * delta;
 
 			subImageAngles[i] = angle;
 

@@ -91,7 +91,7 @@ public class CircularValueRepresentator : MonoBehaviour
     public void UpdateValueBar(int value, int max)
     {
         // A max of zero gives an infinite or NaN fill in float math, not an exception.
-        valueBar.fillAmount = (float)value/(float)max;
+        valueBar.fillAmount = (float)value/max;
     }
 
     public void UpdateValueBar(float value, float max)
