@@ -39,23 +39,23 @@ public class CircularPopulater : MonoBehaviour
     public void SelectImage(Image image)
 	{
 		// get the parent
-		GameObject temp = image.transform.parent.gameObject;
+		GameObject subImage = image.transform.parent.gameObject;
 
 		// Clicking the selected image again only clears the selection; it does not rotate back.
-		if(selectedImage == temp)
+		if(selectedImage == subImage)
 		{
 			selectedImage = null;
 		}
 		else
 		{
-			selectedImage = temp;
+			selectedImage = subImage;
 
 			// A running rotation is stopped, so the new one turns from where the ring stands.
 			if(rotateRoutine != null)
 			{
 				StopCoroutine(rotateRoutine);
 			}
-			rotateRoutine = StartCoroutine(Rotate(temp));
+			rotateRoutine = StartCoroutine(Rotate(subImage));
 		}
 	}
 
