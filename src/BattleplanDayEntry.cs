@@ -63,23 +63,23 @@ public class BattleplanDayEntry : MonoBehaviour
             for (int i = 0; i < information.monsters.Length; i++)
             {
                 Monster m = PrefabController.controller.monsters[information.monsters[i].monsterType];
-                BattleplanEntry go = Instantiate<BattleplanEntry>(battleplanEntry, contentNode.transform);
-                go.SetInformation(information.monsters[i].quantity, m, information.monsters[i].waitTime);
-                go.transform.localScale = new Vector3(1f, 1f, 1f);
-                entries[i] = go.gameObject;
+                BattleplanEntry entry = Instantiate<BattleplanEntry>(battleplanEntry, contentNode.transform);
+                entry.SetInformation(information.monsters[i].quantity, m, information.monsters[i].waitTime);
+                entry.transform.localScale = new Vector3(1f, 1f, 1f);
+                entries[i] = entry.gameObject;
 
                 if (m.monsterEffect is SubSpawner)
                 {
-                    SubSpawner encapsulator = m.monsterEffect as SubSpawner;
+                    SubSpawner subSpawner = m.monsterEffect as SubSpawner;
 
                     // The loadout depends on the day; null means this day has no sub-spawn row.
-                    SubSpawnerLoadOut loadOut = encapsulator.GetSubSpawnLoadOut(dayNumber);
+                    SubSpawnerLoadOut loadOut = subSpawner.GetSubSpawnLoadOut(dayNumber);
 
                     if (loadOut != null)
                     {
-                        BattleplanSubSpawnEntry subSpawnGo = Instantiate<BattleplanSubSpawnEntry>(battleplanSubSpawnEntry, contentNode.transform);
-                        subSpawnGo.PopulateWithSubSpawner(loadOut);
-                        subSpawnEntries.Add(subSpawnGo.gameObject);
+                        BattleplanSubSpawnEntry subSpawnEntry = Instantiate<BattleplanSubSpawnEntry>(battleplanSubSpawnEntry, contentNode.transform);
+                        subSpawnEntry.PopulateWithSubSpawner(loadOut);
+                        subSpawnEntries.Add(subSpawnEntry.gameObject);
                     }
                 }
             }
