@@ -104,11 +104,11 @@ public class CreditsDisplayer : MonoBehaviour
 
         // Author credits are listed before sample collections, and notes and website always end
         // the text.
-        foreach (var soundAuthors in soundAuthorCredits)
+        foreach (var soundAuthor in soundAuthorCredits)
         {
-            creditsString += $"\n<u><size=130%>Sounds by <color=#AAAAAA><b><link='{soundAuthors.authorLink}'>{soundAuthors.authorName}</link></b></color>:</size></u>\n\n";
+            creditsString += $"\n<u><size=130%>Sounds by <color=#AAAAAA><b><link='{soundAuthor.authorLink}'>{soundAuthor.authorName}</link></b></color>:</size></u>\n\n";
 
-            foreach (var sound in soundAuthors.soundNames)
+            foreach (var sound in soundAuthor.soundNames)
             {
                 creditsString += $"<b>{sound}</b>\n";
             }
