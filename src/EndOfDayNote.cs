@@ -37,7 +37,7 @@ public class EndOfDayNote : Note
     public GameObject newBuildingNode;
     public GameObject newBuildingContentNode;
 
-    int currentShownBuiltBuildings;
+    int builtBuildingsCount;
 
     [Header("Rating Information Variables")]
     public Image[] successRateImageBackgrounds;
@@ -97,9 +97,9 @@ public class EndOfDayNote : Note
     public void AddNewBuilding(Sprite sprite, Sprite levelSprite)
     {
         // Counts every built building, shown or not; ResetNewBuildings sets it back to 0.
-        currentShownBuiltBuildings++;
+        builtBuildingsCount++;
         
-        if (currentShownBuiltBuildings <= maxNumberOfVisibleNewBuildings)
+        if (builtBuildingsCount <= maxNumberOfVisibleNewBuildings)
         {
             newBuildingNode.SetActive(true);
 
@@ -111,7 +111,7 @@ public class EndOfDayNote : Note
         else
         {
             //Already overflowing
-            if (currentShownBuiltBuildings == maxNumberOfVisibleNewBuildings + 1)
+            if (builtBuildingsCount == maxNumberOfVisibleNewBuildings + 1)
             {
                 //Show overflow object
                 //Destroy latest one
@@ -128,11 +128,11 @@ public class EndOfDayNote : Note
                 overflowObject.gameObject.SetActive(true);
                 // The count is one higher than the overflow amount because the removed paper is
                 // now counted in the badge.
-                overflowObject.SetText("+" + (currentShownBuiltBuildings - maxNumberOfVisibleNewBuildings + 1));
+                overflowObject.SetText("+" + (builtBuildingsCount - maxNumberOfVisibleNewBuildings + 1));
             }
             else
             {
-                overflowObject.SetText("+" + (currentShownBuiltBuildings - maxNumberOfVisibleNewBuildings + 1));
+                overflowObject.SetText("+" + (builtBuildingsCount - maxNumberOfVisibleNewBuildings + 1));
             }
         }
     }
@@ -163,7 +163,7 @@ public class EndOfDayNote : Note
 
     private void ResetNewBuildings()
     {
-        currentShownBuiltBuildings = 0;
+        builtBuildingsCount = 0;
         // The badge is also hidden by alpha; the coroutine fades it back in only when there was an
         // overflow.
         overflowCanvasGroup.alpha = 0f;
@@ -387,7 +387,7 @@ public class EndOfDayNote : Note
             yield return new WaitForSeconds(seperationTime);
         }
 
-        if(currentShownBuiltBuildings > maxNumberOfVisibleNewBuildings)
+        if(builtBuildingsCount > maxNumberOfVisibleNewBuildings)
         {
             // This runs only after an overflow, when AddNewBuilding has activated the badge.
             for (float progress = 0f; progress < 1f; progress += Time.deltaTime / (seperationTime))
