@@ -673,9 +673,9 @@ public class GameControlsController : MonoBehaviour
 
         // Here duration acts as seconds per unit distance, e.g. 0.1 over 30 units gives 3 seconds;
         // a zero distance makes the division by duration infinite and skips the loop.
-        float speed = initialPan.duration;
+        float secondsPerUnit = initialPan.duration;
         float distance = (initialPan.moveToPosition - startPosition).magnitude;
-        float duration = speed * distance;
+        float duration = secondsPerUnit * distance;
 
         yield return new WaitForSeconds(initialPan.startDelay);
 
