@@ -113,9 +113,7 @@ public class CanvasController : MonoBehaviour
     /// </summary>
     public Vector2 WorldToCanvasPoint(Vector3 worldPoint)
     {
-        Vector2 canvasPoint = mainCamera.WorldToScreenPoint(worldPoint);
-
-        return canvasPoint;
+        return mainCamera.WorldToScreenPoint(worldPoint);
     }
 
     public Vector2 WorldToCanvasPointRelativeToScreenCenter(Vector3 worldPoint)
