@@ -32,10 +32,10 @@ public class ProjectileSplash : Projectile
         positionWithoutHeight = Vector3.MoveTowards(positionWithoutHeight, targetPosition, Time.deltaTime * speed);
         // Progress runs from 0 at launch to 1 on arrival; for example 30 of 40 units left gives
         // 0.25, which is the input to heightCurve.
-        float distanceToTargetTranslated = 1 - Vector3.Distance(positionWithoutHeight, targetPosition) / totalDistanceToTravel;
+        float travelProgress = 1 - Vector3.Distance(positionWithoutHeight, targetPosition) / totalDistanceToTravel;
 
         // Update position
-        transform.position = new Vector3(positionWithoutHeight.x, positionWithoutHeight.y + heightMultiplier * heightCurve.Evaluate(distanceToTargetTranslated), positionWithoutHeight.z);
+        transform.position = new Vector3(positionWithoutHeight.x, positionWithoutHeight.y + heightMultiplier * heightCurve.Evaluate(travelProgress), positionWithoutHeight.z);
 
         // Check if hit
         if (positionWithoutHeight == targetPosition) TriggerHit();
@@ -65,10 +65,10 @@ public class ProjectileSplash : Projectile
         // is damaged once per collider.
         foreach (Collider collider in colliders)
         {
-            Monster monstaa = collider.gameObject.GetComponent<Monster>();
-            if (monstaa != null)
+            Monster monster = collider.gameObject.GetComponent<Monster>();
+            if (monster != null)
             {
-                monstaa.TakeDamage(damageStats);
+                monster.TakeDamage(damageStats);
             }
         }
 
