@@ -367,12 +367,12 @@ public class StatisticsController : MonoBehaviour
             int goldStarRate = successRateThresholds.Length - 1;
             if (successRate == goldStarRate)
             {
-                int[] yo = stats.successRatePerDay[dayNumber].successRate;
+                int[] daySuccessRates = stats.successRatePerDay[dayNumber].successRate;
                 // True only while none of the three difficulties has a gold star on this day yet.
                 // The count therefore rises at most once per day.
-                bool anyDifficultyAtGoldStar = yo[0] < goldStarRate && yo[1] < goldStarRate && yo[2] < goldStarRate;
+                bool noDifficultyAtGoldStar = daySuccessRates[0] < goldStarRate && daySuccessRates[1] < goldStarRate && daySuccessRates[2] < goldStarRate;
                 /* Gold star achievements */
-                if (anyDifficultyAtGoldStar)
+                if (noDifficultyAtGoldStar)
                 {
                     stats.goldStarAnyCount++;
                     /* Query for Continous Serial Killer */
