@@ -220,7 +220,7 @@ public class StatisticsController : MonoBehaviour
         int successRate = 0;
         // When initialMonsterCount is 0 the rate is NaN or infinity. No threshold comparison
         // passes, and the rate stays 0.
-        float blockedMonstersRate = (float)blockedMonsters / (float)initialMonsterCount;
+        float blockedMonstersRate = (float)blockedMonsters / initialMonsterCount;
         // Picks the highest index whose threshold is at or above the rate, or 0 if none is.
         for (int i = (successRateThresholds.Length - 1); i >= 0; i--)
         {

@@ -50,7 +50,7 @@ public class SubSpawner : MonsterEffect
                     {
                         // Spreads the children evenly along the route from +offset toward -offset.
                         // With 4 children and offset 0.1, they land at +0.1, +0.05, 0, -0.05.
-                        float actualOffset = Mathf.Lerp(offset, -offset, (float)subSpawnCountIndex / (float)subSpawnCount);
+                        float actualOffset = Mathf.Lerp(offset, -offset, (float)subSpawnCountIndex / subSpawnCount);
                         Monster monster = Instantiate(
                         PrefabController.controller.monsters[currentSubSpawn.monsters[s].monsterType], currentPathPosition,
                         transform.rotation);
