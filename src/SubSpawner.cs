@@ -32,14 +32,14 @@ public class SubSpawner : MonsterEffect
         //Spawn monster at same end point as this monster once it is destroyed.
         if (!GameController.controller.IsQuittingOrResetting() && !IsSilenced())
         {
-            Walker w = GetComponent<Walker>();
-            if (w != null && currentSubSpawn != null)
+            Walker walker = GetComponent<Walker>();
+            if (walker != null && currentSubSpawn != null)
             {
-                Path[] allPaths = w.GetPath();
-                float pathDistance = w.GetPathDistance();
-                float currentDistanceCompleted = w.GetPathPercentageCompleted();
-                int currentPathPoint = w.GetCurrentPathPoint();
-                Vector3 currentPathPosition = w.GetCurrentPathPosition();
+                Path[] allPaths = walker.GetPath();
+                float pathDistance = walker.GetPathDistance();
+                float pathPercentageCompleted = walker.GetPathPercentageCompleted();
+                int currentPathPoint = walker.GetCurrentPathPoint();
+                Vector3 currentPathPosition = walker.GetCurrentPathPosition();
 
                 int subSpawnCount = GetCurrentSubSpawnCount();
                 int subSpawnCountIndex = 0;
@@ -59,7 +59,7 @@ public class SubSpawner : MonsterEffect
                         // shifted by their offset.
                         monster.walker.SetVariables(allPaths,
                             pathDistance,
-                            currentDistanceCompleted + actualOffset,
+                            pathPercentageCompleted + actualOffset,
                             currentPathPoint);
                         monster.walker.StartWalking();
 
