@@ -37,7 +37,7 @@ public class ResourceController : MonoBehaviour
             resourcesMax = new int[6];
             // Only gold gets its cap here; the other caps start at 0 until SetResourceCount or
             // SetResoureMax sets them, which clamps any increment to 0.
-            resourcesMax[0] = maxGold;
+            resourcesMax[(int)Resource.Gold] = maxGold;
             previousResources = new int[5];
         }
         else if (controller != null) //if there is an instance already... 
@@ -53,7 +53,7 @@ public class ResourceController : MonoBehaviour
             // resourceTexts must have at least six entries in Resource order.
             resourceTexts[n].RepresentWithColor(resources[n], resourcesMax[n]);
         }
-        resourceTexts[5].RepresentInversed(resources[5], resourcesMax[5]);
+        resourceTexts[(int)Resource.Food].RepresentInversed(resources[(int)Resource.Food], resourcesMax[(int)Resource.Food]);
 
         GameController.controller.timeChange += ResetFood;
     }
@@ -96,7 +96,7 @@ public class ResourceController : MonoBehaviour
 
     public void ShowFoodResourceCircle(bool show)
     {
-        resourceTexts[5].gameObject.SetActive(show);
+        resourceTexts[(int)Resource.Food].gameObject.SetActive(show);
     }
 
     /// <summary>
@@ -270,7 +270,7 @@ public class ResourceController : MonoBehaviour
     {
         // Food counts up toward its cap, so food is "available" while below the cap, not while
         // above zero.
-        return resources[5] < resourcesMax[5];
+        return resources[(int)Resource.Food] < resourcesMax[(int)Resource.Food];
     }
 
     /// <summary>
@@ -313,7 +313,7 @@ public class ResourceController : MonoBehaviour
         // Food is reset only at nightfall, and not on the last day.
         if (!day && !lastDay)
         {
-            resources[5] = 0;
+            resources[(int)Resource.Food] = 0;
             UpdateRepresentation(Resource.Food);
         }
     }
