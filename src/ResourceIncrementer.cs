@@ -98,7 +98,6 @@ public class ResourceIncrementer : BuildingEffect
     private void UpdateMaxAmount()
     {
         // Registers maxAmount as the cap for this resource.
-        var _maxAmount = new ResourceAmount(resourceType, maxAmount);
-        ResourceController.controller.SetResoureMax(_maxAmount);
+        ResourceController.controller.SetResoureMax(new ResourceAmount(resourceType, maxAmount));
     }
 }
