@@ -102,9 +102,9 @@ public class MonsterDetector : MonoBehaviour
     /// A temporary range is always measured from baseRange, so temporary boosts never stack. A
     /// permanent boost also raises the base.
     /// </summary>
-    public void IncreaseRange(bool temporarly, float extraRange)
+    public void IncreaseRange(bool temporarily, float extraRange)
     {
-        if (temporarly)
+        if (temporarily)
         {
             range = baseRange + extraRange;
         }

@@ -17,7 +17,7 @@ public class MonsterDetectorRotator : MonsterDetector
     private Monster currentMonster;
     private float rotationTime;
     private bool ready;
-    private Coroutine continuesRotationRoutine;
+    private Coroutine continuousRotationRoutine;
 
     private void Start()
     {
@@ -52,10 +52,10 @@ public class MonsterDetectorRotator : MonsterDetector
         ready = false;
 
         // A new target ends any tracking of the previous one before the next turn starts.
-        if (continuesRotationRoutine != null)
+        if (continuousRotationRoutine != null)
         {
-            StopCoroutine(continuesRotationRoutine);
-            continuesRotationRoutine = null;
+            StopCoroutine(continuousRotationRoutine);
+            continuousRotationRoutine = null;
         }
 
         if (monster != null)
@@ -143,7 +143,7 @@ public class MonsterDetectorRotator : MonsterDetector
         if (lockOntoMonster)
         {
             currentMonster = monster;
-            continuesRotationRoutine = StartCoroutine(ContinuousRotation());
+            continuousRotationRoutine = StartCoroutine(ContinuousRotation());
         }
     }
 
@@ -162,6 +162,6 @@ public class MonsterDetectorRotator : MonsterDetector
             yield return null;
         }
 
-        continuesRotationRoutine = null;
+        continuousRotationRoutine = null;
     }
 }

@@ -27,7 +27,7 @@ public class ResourceHandler : MonoBehaviour {
 
     private float accumulatedDamage;
     private bool takingDamageOverTime;
-    private int numberOfAccumelations;
+    private int numberOfAccumulations;
 
     private MonsterResourceAmount originalMaxResources;
     private float buffAmount;
@@ -87,7 +87,7 @@ public class ResourceHandler : MonoBehaviour {
             accumulatedDamage += receivedDamage.life;
             resources.armor -= receivedDamage.armor;
             resources.shield -= receivedDamage.shield;
-            numberOfAccumelations++;
+            numberOfAccumulations++;
 
             // One ticking coroutine drains the damage from all stacked over-time hits.
             if(!takingDamageOverTime){
@@ -255,7 +255,7 @@ public class ResourceHandler : MonoBehaviour {
     }
     
     /// <summary>
-    /// Each tick removes numberOfAccumelations × max life × overTimeDamageTimeInterval, capped by
+    /// Each tick removes numberOfAccumulations × max life × overTimeDamageTimeInterval, capped by
     /// what is left. The stack count resets only when the queue is empty.
     /// </summary>
     private IEnumerator TakeDamageOverTime(){
@@ -263,15 +263,15 @@ public class ResourceHandler : MonoBehaviour {
         while(accumulatedDamage > 0){
             yield return new WaitForSeconds(overTimeDamageTimeInterval);
             
-            float tickDamage = numberOfAccumelations * maxResources.life * overTimeDamageTimeInterval;
-            float lifeDecrase = Mathf.Min(accumulatedDamage, tickDamage);
-            resources.life -= lifeDecrase;
-            accumulatedDamage -= lifeDecrase;
+            float tickDamage = numberOfAccumulations * maxResources.life * overTimeDamageTimeInterval;
+            float lifeDecrease = Mathf.Min(accumulatedDamage, tickDamage);
+            resources.life -= lifeDecrease;
+            accumulatedDamage -= lifeDecrease;
             
             UpdateStatus();
         }
         takingDamageOverTime = false;
-        numberOfAccumelations = 0;
+        numberOfAccumulations = 0;
     }
 
     private Vector3 CalculateResourceRepresentatorPosition(){
