@@ -204,11 +204,11 @@ public class StaticLevelHandler : LevelHandler
         List<ResourceAmount> returnResources = new List<ResourceAmount>();
 
         // At night the day counts as already over, so the value drops one extra step.
-        int initialDayNumber = GameController.controller.GetTime() == TimeOfDay.Night ? 1 : 0;
+        int extraDayAtNight = GameController.controller.GetTime() == TimeOfDay.Night ? 1 : 0;
 
         // The refund fraction is dropOff^days owned. For example, 0.9 over 2 days gives 0.81 of
         // the investment, rounded down.
-        float currentSalePercentage = Mathf.Pow(GameController.controller.buildingSellDailyValueDropOff, GameController.controller.GetDayNumber() + initialDayNumber - (dayOfPurchase));
+        float currentSalePercentage = Mathf.Pow(GameController.controller.buildingSellDailyValueDropOff, GameController.controller.GetDayNumber() + extraDayAtNight - (dayOfPurchase));
 
         foreach (ResourceAmount resource in investment)
         {
