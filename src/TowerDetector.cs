@@ -30,7 +30,7 @@ public class TowerDetector : MonoBehaviour
 
     private void OnTriggerEnter(Collider other)
     {
-        Building tower = GetBuildingEffectFromCollider(other);
+        Building tower = GetBuildingWithEffect(other);
 
         if (tower != null)
         {
@@ -54,7 +54,7 @@ public class TowerDetector : MonoBehaviour
 
     private void OnTriggerExit(Collider other)
     {
-        Building detectedTower = GetBuildingEffectFromCollider(other);
+        Building detectedTower = GetBuildingWithEffect(other);
 
         if (detectedTower != null)
         {
@@ -134,7 +134,7 @@ public class TowerDetector : MonoBehaviour
         return buffedTowers;
     }
 
-    private Building GetBuildingEffectFromCollider(Collider collider)
+    private Building GetBuildingWithEffect(Collider collider)
     {
         Building tower = collider.GetComponent<Building>();
 
