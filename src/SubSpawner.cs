@@ -32,14 +32,14 @@ public class SubSpawner : MonsterEffect
         //Spawn monster at same end point as this monster once it is destroyed.
         if (!GameController.controller.IsQuittingOrResetting() && !IsSilenced())
         {
-            Walker w = GetComponent<Walker>();
-            if (w != null && currentSubSpawn != null)
+            Walker walker = GetComponent<Walker>();
+            if (walker != null && currentSubSpawn != null)
             {
-                Path[] allPaths = w.GetPath();
-                float pathDistance = w.GetPathDistance();
-                float currentDistanceCompleted = w.GetPathPercentageCompleted();
-                int currentPathPoint = w.GetCurrentPathPoint();
-                Vector3 currentPathPosition = w.GetCurrentPathPosition();
+                Path[] allPaths = walker.GetPath();
+                float pathDistance = walker.GetPathDistance();
+                float pathPercentageCompleted = walker.GetPathPercentageCompleted();
+                int currentPathPoint = walker.GetCurrentPathPoint();
+                Vector3 currentPathPosition = walker.GetCurrentPathPosition();
 
                 int subSpawnCount = GetCurrentSubSpawnCount();
                 int subSpawnCountIndex = 0;
@@ -50,7 +50,7 @@ public class SubSpawner : MonsterEffect
                     {
                         // Spreads the children evenly along the route from +offset toward -offset.
                         // With 4 children and offset 0.1, they land at +0.1, +0.05, 0, -0.05.
-                        float actualOffset = Mathf.Lerp(offset, -offset, (float)subSpawnCountIndex / (float)subSpawnCount);
+                        float actualOffset = Mathf.Lerp(offset, -offset, (float)subSpawnCountIndex / subSpawnCount);
                         Monster monster = Instantiate(
                         PrefabController.controller.monsters[currentSubSpawn.monsters[s].monsterType], currentPathPosition,
                         transform.rotation);
@@ -59,7 +59,7 @@ public class SubSpawner : MonsterEffect
                         // shifted by their offset.
                         monster.walker.SetVariables(allPaths,
                             pathDistance,
-                            currentDistanceCompleted + actualOffset,
+                            pathPercentageCompleted + actualOffset,
                             currentPathPoint);
                         monster.walker.StartWalking();
 
