@@ -33,7 +33,7 @@ public class MonsterResourceAmount
         shield = values.shield;
     }
 
-    public void AlterBasedOnMultipler(MonsterResourceAmount amount, float multiple)
+    public void AlterBasedOnMultiplier(MonsterResourceAmount amount, float multiple)
     {
         life += multiple * amount.life;
         armor += multiple * amount.armor;
@@ -79,7 +79,7 @@ public class MonsterResourceAmount
     /// </summary>
     public void Remove(MonsterResourceAmount amount)
     {
-        AlterBasedOnMultipler(amount, -1f);
+        AlterBasedOnMultiplier(amount, -1f);
     }
 
     public void Add(MonsterResourceAmount amount)

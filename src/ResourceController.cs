@@ -36,7 +36,7 @@ public class ResourceController : MonoBehaviour
             resources = new int[6];
             resourcesMax = new int[6];
             // Only gold gets its cap here; the other caps start at 0 until SetResourceCount or
-            // SetResoureMax sets them, which clamps any increment to 0.
+            // SetResourceMax sets them, which clamps any increment to 0.
             resourcesMax[(int)Resource.Gold] = maxGold;
             previousResources = new int[5];
         }
@@ -197,7 +197,7 @@ public class ResourceController : MonoBehaviour
         UpdateRepresentationAnimated(resource, old);
     }
 
-    public void SetResoureMax(ResourceAmount resourceMax)
+    public void SetResourceMax(ResourceAmount resourceMax)
     {
         int old = resourcesMax[(int)resourceMax.resourceType];
         // Lowering the cap does not clamp the current value down to it.

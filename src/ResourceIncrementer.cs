@@ -98,6 +98,6 @@ public class ResourceIncrementer : BuildingEffect
     private void UpdateMaxAmount()
     {
         // Registers maxAmount as the cap for this resource.
-        ResourceController.controller.SetResoureMax(new ResourceAmount(resourceType, maxAmount));
+        ResourceController.controller.SetResourceMax(new ResourceAmount(resourceType, maxAmount));
     }
 }
