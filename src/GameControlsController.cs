@@ -87,7 +87,7 @@ public class GameControlsController : MonoBehaviour
 
     private Vector2 originalTouchPosition;
 
-    private float yAccumelatedDrag;
+    private float yAccumulatedDrag;
 
     private Coroutine cameraPanRoutine;
 
@@ -163,7 +163,7 @@ public class GameControlsController : MonoBehaviour
     {
         StopCameraPan();
 
-        cameraPanRoutine = StartCoroutine(MoveCamereRelativeToPosition(position, bottomHalfOfScreen, speedMultiplier));
+        cameraPanRoutine = StartCoroutine(MoveCameraRelativeToPosition(position, bottomHalfOfScreen, speedMultiplier));
     }
 
     public void StopCameraPan()
@@ -286,7 +286,7 @@ public class GameControlsController : MonoBehaviour
         {
             // Only vertical drag is accumulated, so a mostly horizontal drag can still count as a
             // click.
-            if (yAccumelatedDrag < yClickThreshold)
+            if (yAccumulatedDrag < yClickThreshold)
             {
                 Ray ray = mainCamera.ScreenPointToRay(position);
 
@@ -308,7 +308,7 @@ public class GameControlsController : MonoBehaviour
         }
 
         clickedObject = null;
-        yAccumelatedDrag = 0;
+        yAccumulatedDrag = 0;
     }
 
     void HandleCurrentTouch(Vector2 position)
@@ -322,7 +322,7 @@ public class GameControlsController : MonoBehaviour
 
         originalTouchPosition = position;
 
-        yAccumelatedDrag += Mathf.Abs(differenceVector.y);
+        yAccumulatedDrag += Mathf.Abs(differenceVector.y);
 
         // Drag speed scales with zoom, so a zoomed-in camera moves less per finger distance.
         float speedAssist = mainCamera.orthographicSize / zoomBoundary.max;
@@ -337,7 +337,7 @@ public class GameControlsController : MonoBehaviour
         // Once a drag passes the threshold, selection and panels close once per touch.
         if(newClick)
         {
-            if (yAccumelatedDrag > yClickThreshold)
+            if (yAccumulatedDrag > yClickThreshold)
             {
                 newClick = false;
                 ClearSelectionsAndPanels();
@@ -596,7 +596,7 @@ public class GameControlsController : MonoBehaviour
         StartCoroutine(CameraMovementRoutine(lastBossRoutineParameters, false, 0, true));
     }
 
-    IEnumerator MoveCamereRelativeToPosition(Vector3 position, bool bottomHalfOfScreen = false, float speedMultiplier = 1.0f)
+    IEnumerator MoveCameraRelativeToPosition(Vector3 position, bool bottomHalfOfScreen = false, float speedMultiplier = 1.0f)
     {
         // Closer zoom gives a smaller offset; the half-screen multiplier shifts it back toward the
         // full offset.
@@ -643,13 +643,13 @@ public class GameControlsController : MonoBehaviour
 
             float duration = parameters[i].duration;
 
-            float accumelatedTime = 0.0f;
+            float accumulatedTime = 0.0f;
 
-            while (accumelatedTime <= parameters[i].duration)
+            while (accumulatedTime <= parameters[i].duration)
             {
-                transform.position = Vector3.Lerp(startPosition, endPosition, curve.Evaluate(accumelatedTime / duration));
+                transform.position = Vector3.Lerp(startPosition, endPosition, curve.Evaluate(accumulatedTime / duration));
 
-                accumelatedTime += Time.deltaTime;
+                accumulatedTime += Time.deltaTime;
 
                 yield return null;
             }
