@@ -26,7 +26,7 @@ public class AttackSpecification
     /// <summary>
     /// Sums the quantity of every entry; spawnedCount is not subtracted.
     /// </summary>
-    public int GetMonserCount()
+    public int GetMonsterCount()
     {
         int monsterCount = 0;
 

@@ -611,7 +611,7 @@ public class GameController : MonoBehaviour
 
         foreach (AttackSpecification attackSpec in attackWaves)
         {
-            int monsterCount = attackSpec.GetMonserCount();
+            int monsterCount = attackSpec.GetMonsterCount();
             if (monsterCount > maxMonsterCount)
             {
                 maxMonsterCount = monsterCount;
@@ -699,7 +699,7 @@ public class GameController : MonoBehaviour
             // definition kept in attackWaves.
             AttackSpecification activeAttackSpec = attackWaves[data.dayNumber].HardCopy();
             monsterSpawn.SetMonsterPool(activeAttackSpec);
-            monstersLeftForActiveDay = activeAttackSpec.GetMonserCount();
+            monstersLeftForActiveDay = activeAttackSpec.GetMonsterCount();
         }
     }
 
