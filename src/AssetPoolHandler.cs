@@ -104,28 +104,28 @@ public class AssetPoolHandler : MonoBehaviour
     {
         // Init particle system assets
         particleSystemAssets = new Dictionary<ParticleSystemAssetType, ParticleSystemAsset>();
-        foreach (ParticleSystemAsset type in particleSystemAssetDefinitions)
+        foreach (ParticleSystemAsset asset in particleSystemAssetDefinitions)
         {
-            type.instances = new ParticleEffect[type.count];
-            for (int i = 0; i < type.count; i++)
+            asset.instances = new ParticleEffect[asset.count];
+            for (int i = 0; i < asset.count; i++)
             {
-                type.instances[i] = Instantiate(type.prefab, transform);
-                type.instances[i].gameObject.SetActive(false);
+                asset.instances[i] = Instantiate(asset.prefab, transform);
+                asset.instances[i].gameObject.SetActive(false);
             }
 
             // Add throws on a duplicate type, so each ParticleSystemAssetType appears in the
             // definitions once.
-            particleSystemAssets.Add(type.type, type);
+            particleSystemAssets.Add(asset.type, asset);
         }
 
         // Init projectile assets
         projectileAssets = new Dictionary<ProjectileType, ProjectileAsset>();
-        foreach (ProjectileAsset type in projectileAssetDefinitions)
+        foreach (ProjectileAsset asset in projectileAssetDefinitions)
         {
             // Projectile pools start empty and are filled only through ChangeProjectilePoolSize.
-            type.instances = new List<Projectile>();
+            asset.instances = new List<Projectile>();
 
-            projectileAssets.Add(type.type, type);
+            projectileAssets.Add(asset.type, asset);
         }
 
         // Init visual resource diff storage
