@@ -49,10 +49,10 @@ public class DayNightCycle : MonoBehaviour
 
     public void SetTimeOfDay(TimeOfDay timeOfDay)
     {
-        bool sunFlg = (timeOfDay == TimeOfDay.Day);
+        bool isDay = (timeOfDay == TimeOfDay.Day);
 
         // Cycles only on a mismatch, so repeated calls with the same time of day do nothing.
-        if((sunFlg && activeLight != sun) || (!sunFlg && activeLight != moon))
+        if((isDay && activeLight != sun) || (!isDay && activeLight != moon))
         {
             Cycle();
         }
@@ -64,12 +64,12 @@ public class DayNightCycle : MonoBehaviour
     /// </summary>
     public void SetTimeOfDayInstantly(TimeOfDay timeOfDay)
     {
-        bool sunFlg = (timeOfDay == TimeOfDay.Day);
+        bool isDay = (timeOfDay == TimeOfDay.Day);
 
-        sun.Set(sunFlg);
-        moon.Set(!sunFlg);
+        sun.Set(isDay);
+        moon.Set(!isDay);
 
-        activeLight = sunFlg ? sun : moon;
+        activeLight = isDay ? sun : moon;
     }
 
     public void ChangeActiveLight(LightState newState)
