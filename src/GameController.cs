@@ -289,9 +289,9 @@ public class GameController : MonoBehaviour
             monsterSpawn.ContinueSpawningMonsters(data.monsterSpawn.passedTime);
 
         //reactivate paused particle effects
-        foreach (GameObject diverEffect in objectsToActivateOnUnpause)
+        foreach (GameObject objectToActivate in objectsToActivateOnUnpause)
         {
-            diverEffect.SetActive(true);
+            objectToActivate.SetActive(true);
         }
         // A new list is created so these monsters are not reactivated on a later unpause.
         objectsToActivateOnUnpause = new List<GameObject>();
