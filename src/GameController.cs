@@ -785,13 +785,13 @@ public class GameController : MonoBehaviour
             int previousLevel = data.levelData.level;
             // Progress is read before SumUpXPPool so the summary can animate from the old fraction
             // to the new one. Max level counts as 1 to avoid dividing by a zero requirement.
-            float previousLevelProgress = IsMaxLevel() ? 1 : (float)data.levelData.xp / (float)GetXPForNextLevel();
+            float previousLevelProgress = IsMaxLevel() ? 1 : (float)data.levelData.xp / GetXPForNextLevel();
 
             // Data containing all new monsters unlocked due to a level up from the day to be shown in the daily summery note
             List<Building> newlyUnlockedBuildings = SumUpXPPool();
 
             int currentLevel = data.levelData.level;
-            float currentLevelProgress = IsMaxLevel() ? 1 : (float)data.levelData.xp / (float)GetXPForNextLevel();
+            float currentLevelProgress = IsMaxLevel() ? 1 : (float)data.levelData.xp / GetXPForNextLevel();
 
             int successRate = StatisticsController.controller.CalculateSuccessRate(data.dayNumber, data.difficulty, data.monstersKilled, numberOfMonstersBlockedByLastDefence, lastDefenceInstantiated); 
             if (data.dayNumber != attackWaves.Count - 1)
