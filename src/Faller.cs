@@ -38,7 +38,7 @@ public class Faller : MonoBehaviour{
 		groundHitEffect = Instantiate(PrefabController.controller.fallingBuildingHittingGround);
 	}
 
-	public void InstantiateFall(float gravityMultiplier, float bounceCoefficient, float maxBounces, Vector3 fallSmokeScale, Vector3 fallPoint, bool playFallSound2 = false){
+	public void InstantiateFall(float gravityMultiplier, float bounceCoefficient, float maxBounces, Vector3 fallSmokeScale, Vector3 fallPoint, bool playNatureThumpSound = false){
 		this.gravityMultiplier = gravityMultiplier;
 		this.bounceCoefficient = bounceCoefficient;
 		this.maxBounces = maxBounces;
@@ -46,14 +46,14 @@ public class Faller : MonoBehaviour{
 		transform.position = new Vector3(fallPoint.x, 40, fallPoint.z);
 		// A random delay of 0 to 1 seconds staggers objects dropped together.
 		fallDelay = Random.Range(0f, 1f);
-        StartCoroutine(Fall(fallPoint, playFallSound2));
+        StartCoroutine(Fall(fallPoint, playNatureThumpSound));
 	}
 
 	public void SetFallDelayToZero(){
 		fallDelay = 0;
 	}
 
-	IEnumerator Fall(Vector3 fallPoint, bool playFallSound2 = false){
+	IEnumerator Fall(Vector3 fallPoint, bool playNatureThumpSound = false){
 		// Waiting for the end of frame lets Start create groundHitEffect before Fall uses it.
 		yield return new WaitForEndOfFrame();
         if (!skipFall) {
@@ -89,7 +89,7 @@ public class Faller : MonoBehaviour{
                         }
 
                         // Play sound
-                        if (playFallSound2) {
+                        if (playNatureThumpSound) {
                             AudioHandler.handler.PlayNatureThumpSound(transform.position);
                         }
 
