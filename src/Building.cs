@@ -273,9 +273,9 @@ public class Building : MonoBehaviour
         }
     }
 
-    public void ReplaceObject(BuildSpot replaceObject)
+    public void ReplaceObject(BuildSpot buildSpot)
     {
-        replaceObject.SetTower(this);
+        buildSpot.SetTower(this);
     }
 
     public int GetLevel()
