@@ -39,19 +39,19 @@ public class BuildingInformation : MonoBehaviour {
         {
             for (int i = difference; i < 0; i++)
             {
-                SettlerIcon destroy = settlerIcons[settlerIcons.Count - 1];
+                SettlerIcon lastIcon = settlerIcons[settlerIcons.Count - 1];
                 settlerIcons.RemoveAt(settlerIcons.Count - 1);
 
-                Destroy(destroy.gameObject);
+                Destroy(lastIcon.gameObject);
             }
         }
         else
         { 
             for (int i = 0; i < difference; i++)
             {
-                SettlerIcon create = Instantiate(settlerIconPrefab, gameObject.transform);
-                create.Fill(false);
-                settlerIcons.Add(create);
+                SettlerIcon newIcon = Instantiate(settlerIconPrefab, gameObject.transform);
+                newIcon.Fill(false);
+                settlerIcons.Add(newIcon);
             }
         } 
 
