@@ -409,9 +409,9 @@ public class Land : MonoBehaviour
 
         // Without resources for a turn, only the tile that carries on in the same direction can be
         // chosen.
-        bool turn = GameController.controller.landscape.turnsAvailable || reference == previousLand.GetReferenceVector();
+        bool directionAllowed = GameController.controller.landscape.turnsAvailable || reference == previousLand.GetReferenceVector();
 
-        return taken == 0 && turn;
+        return taken == 0 && directionAllowed;
     }
 
     // Check if the current neighbour is taken
