@@ -39,9 +39,9 @@ public class LastDefence : MonoBehaviour
         if (GameController.controller.GetTime() != TimeOfDay.Day || !GameController.controller.IsDataActive())
         {
             panel.ShowSubPanel(GameController.controller.IsDataActive());
-            foreach (ParticleSystem particleSystem in lasers)
+            foreach (ParticleSystem laser in lasers)
             {
-                particleSystem.Stop();
+                laser.Stop();
             }
 
             laserSoundActive = false;
