@@ -225,8 +225,7 @@ public class AssetPoolHandler : MonoBehaviour
         projectileAsset.index = (projectileAsset.index + 1) % projectileAsset.instances.Count;
 
         // Return projectile
-        Projectile nextProjectile = projectileAsset.instances[projectileAsset.index];
-        return nextProjectile;
+        return projectileAsset.instances[projectileAsset.index];
     }
 
     public void ChangeProjectilePoolSize(ProjectileType type, bool add)
