@@ -201,7 +201,7 @@ public class EndOfDayNote : Note
     {
         closeButton.interactable = false;
         MenuController.controller.ShowResourceBar(true);
-        GameController.controller.HideDailySummeryNote();
+        GameController.controller.HideDailySummaryNote();
         Hide();
     }
 

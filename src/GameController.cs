@@ -225,7 +225,7 @@ public class GameController : MonoBehaviour
         // The load note must follow InstantiateSavedData, because it reads the loaded monster pool
         // and the last defence values.
         InstantiateSavedData();
-        ShowLoadSummeryNote();
+        ShowLoadSummaryNote();
     }
 
     public void QuitGame(bool fromGameOver = false)
@@ -796,7 +796,7 @@ public class GameController : MonoBehaviour
             int successRate = StatisticsController.controller.CalculateSuccessRate(data.dayNumber, data.difficulty, data.monstersKilled, numberOfMonstersBlockedByLastDefence, lastDefenceInstantiated); 
             if (data.dayNumber != attackWaves.Count - 1)
             {
-                ShowDailySummeryNote(!lastDefenceInstantiated, successRate, resourceDiff, previousLevel, currentLevel, previousLevelProgress, 
+                ShowDailySummaryNote(!lastDefenceInstantiated, successRate, resourceDiff, previousLevel, currentLevel, previousLevelProgress, 
                     currentLevelProgress, newlyUnlockedBuildings, lastDefenceCurrentLife, lastDefenceMaxLife);
 
                 // The kill count is reset only when a summary is shown, so the final day's kills
@@ -806,7 +806,7 @@ public class GameController : MonoBehaviour
         }
     }
 
-    private void ShowLoadSummeryNote()
+    private void ShowLoadSummaryNote()
     {
         loadNote.Show(data.dayNumber, data.currentTime, data.difficulty, data.resources.resources, data.resources.maxResources, monsterSpawn.GetMonsterPool(),
                       data.lastDefenceData.lastDefenceDestroyed, data.lastDefenceData.resources.life, data.lastDefenceData.maxResources.life);
@@ -814,7 +814,7 @@ public class GameController : MonoBehaviour
 
     //This function does not just hide, it also determines if a tutorial should be shown and this has direct conflict with
     //some of the other functionalities. Giving it a more suitable name is far from ideal
-    public void HideDailySummeryNote()
+    public void HideDailySummaryNote()
     {
         Pause(false);      //unpause the entire operation
 
@@ -829,7 +829,7 @@ public class GameController : MonoBehaviour
             // flow is left to resume it.
             if (!StatisticsController.controller.tutorial.ShowNonLinearTutorialMessage(NonLinearTutorialType.EventBased, 0))
             {
-                ResumeMonsterSpawnSpawning();
+                ResumeMonsterSpawning();
             }
 
             dayNightCycler.SimulateThunder(true);
@@ -841,12 +841,12 @@ public class GameController : MonoBehaviour
         }
     }
 
-    public void ResumeMonsterSpawnSpawning()
+    public void ResumeMonsterSpawning()
     {
         monsterSpawn.StartSpawningMonsters(0);
     }
 
-    private void ShowDailySummeryNote(bool lastDefenceDestroyed, int successRate, int[] resourceDiff, int previousLevel, int currentLevel, float previousLevelProgress,
+    private void ShowDailySummaryNote(bool lastDefenceDestroyed, int successRate, int[] resourceDiff, int previousLevel, int currentLevel, float previousLevelProgress,
                                       float currentLevelProgress, List<Building> unlockedBuildings, float lastDefenceCurrentLife, float lastDefenceMaxLife)
     {
 

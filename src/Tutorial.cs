@@ -146,7 +146,7 @@ public class Tutorial : MonoBehaviour
             NonLinearTutorialType latestTutorialType = latestNonLinearTutorialType;
             if (latestTutorialType == NonLinearTutorialType.EventBased)
             {
-                GameController.controller.ResumeMonsterSpawnSpawning();
+                GameController.controller.ResumeMonsterSpawning();
             }
 
             if (!ShowNonLinearTutorialMessage(latestNonLinearTutorialType))
