@@ -29,8 +29,8 @@ public class Building : MonoBehaviour
     [Header("Audio Variables")]
     public AudioClipSetup selectionAudio;
 
-    public static float ipTower = 9.83f;
-    public static float ipBase = 11f;
+    public static float towerInformationHeight = 9.83f;
+    public static float baseInformationHeight = 11f;
 
     private BuildingInformation information;
     private bool active;
@@ -312,11 +312,11 @@ public class Building : MonoBehaviour
                 // Only a refunded destruction lowers the built count; destruction by enemies keeps
                 // it.
                 StatisticsController.controller.ChangeTowerBuiltStat(buildingNumber, -1);
-                StartCoroutine(RunImplossionAnimation());
+                StartCoroutine(RunImplosionAnimation());
             }
             else if (destroyByLastBoss)
             {
-                StartCoroutine(RunDissapearAnimation());
+                StartCoroutine(RunDisappearAnimation());
             }
             else
             {
@@ -369,7 +369,7 @@ public class Building : MonoBehaviour
     {
         // The information anchor sits at a fixed height per building kind plus the per-building
         // offset, e.g. a tower with offset 1 gets y = 9.83 + 1 = 10.83.
-        Vector3 visualPosition = new Vector3(transform.position.x, (type == BuildingType.Tower ? ipTower : ipBase) + informationOffset, transform.position.z);
+        Vector3 visualPosition = new Vector3(transform.position.x, (type == BuildingType.Tower ? towerInformationHeight : baseInformationHeight) + informationOffset, transform.position.z);
         if (levelHandler != null)
         {
             levelHandler.SetVisualResourceDiffPosition(visualPosition);
@@ -401,7 +401,7 @@ public class Building : MonoBehaviour
         buildingEffect.SetActive(active);
     }
 
-    private IEnumerator RunImplossionAnimation()
+    private IEnumerator RunImplosionAnimation()
     {
         AssetPoolHandler.handler.SpawnParticleSystem(ParticleSystemAssetType.Implosion, centerPoint);
 
@@ -434,7 +434,7 @@ public class Building : MonoBehaviour
         Destroy(gameObject);
     }
 
-    private IEnumerator RunDissapearAnimation()
+    private IEnumerator RunDisappearAnimation()
     {
         AudioHandler.handler.PlayLastBossDestructionSound(transform.position);
         Vector3 startPosition = transform.position;
