@@ -242,7 +242,7 @@ public class AudioHandler : MonoBehaviour
         if (play) StartCoroutine(RepeatUiSound(uiSoundPlayer, tutorialTextSound));
     }
 
-    public void PlayPathDissapearSound(Vector3 position, int count)
+    public void PlayPathDisappearSound(Vector3 position, int count)
     {
         // Alternates between pool slots 0 and 1 so consecutive path sounds can overlap. This needs
         // the pool to hold at least two sources.
@@ -255,7 +255,7 @@ public class AudioHandler : MonoBehaviour
 
     public void PlayNatureThumpSound(Vector3 worldPosition)
     {
-        // Slots 0 and 1 are left to PlayPathDissapearSound, so this cycles index over count-2 and
+        // Slots 0 and 1 are left to PlayPathDisappearSound, so this cycles index over count-2 and
         // then shifts by 2. It needs count greater than 2. It also overwrites the shared index
         // that the other pooled sounds use.
         audioSourcePool.index = (audioSourcePool.index + 1) % (audioSourcePool.count-2);

@@ -487,7 +487,7 @@ public class Land : MonoBehaviour
     {
         yield return new WaitForSeconds(delay);
 
-        AudioHandler.handler.PlayPathDissapearSound(transform.position, count);
+        AudioHandler.handler.PlayPathDisappearSound(transform.position, count);
 
         GameObject path = Instantiate(pathObject, transform.position, transform.rotation, transform.parent);
         // The path is pushed slightly forward on local z so it draws in front of the shrinking
