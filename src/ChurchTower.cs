@@ -30,7 +30,7 @@ public class ChurchTower : MonoBehaviour
     public ParticleSystem speedUpEffect;
     public float slowDownSimulationMultiplier;
     private float initialSimulationSpeed;
-    private bool cooldowned;
+    private bool onCooldown;
     private GameObject timerObject;
     private Image timer;
 
@@ -59,11 +59,11 @@ public class ChurchTower : MonoBehaviour
         // Returns true only at night, and false during the day whether or not the toggle ran.
         if (GameController.controller.GetTime() == TimeOfDay.Day)
         {
-            if (!cooldowned)
+            if (!onCooldown)
             {
                 // Each click switches speed-up on or off, and a cooldown blocks the next click.
                 var speedUpActive = !GameController.controller.SpeedUpActive();
-                cooldowned = true;
+                onCooldown = true;
                 GameController.controller.ActivateTimeSpeedUp(speedUpActive);
                 StartCoroutine(AnimateSpeedUp(speedUpActive));
             }
@@ -85,7 +85,7 @@ public class ChurchTower : MonoBehaviour
         StopAllCoroutines();
         churchBell.transform.localEulerAngles = Vector3.zero;
         GameController.controller.ResetTimeSpeedUp();
-        cooldowned = false;
+        onCooldown = false;
         timerObject.SetActive(false);
     }
 
@@ -166,7 +166,7 @@ public class ChurchTower : MonoBehaviour
             yield return null;
         }
 
-        cooldowned = false;
+        onCooldown = false;
         timerObject.SetActive(false);
         speedUpEffect.gameObject.SetActive(false);
     }
