@@ -287,8 +287,7 @@ public class EndOfDayNote : Note
         int currentLevel = previousLevel;
         float currentProgress = previousLevelProgress;
         // Progress is measured in whole levels: going from level 3 at 0.8 to level 5 at 0.2 gives
-        // 2 - 0.8 + 0.2... total travel endProgress - currentProgress = 1.4 + 0.8 - 0.8 = 2.2 -
-        // 0.8 = 1.4.
+        // endProgress 5 - 3 + 0.2 = 2.2, so the travel is 2.2 - 0.8 = 1.4.
         float endProgress = newLevel - previousLevel + newLevelProgress;
         float initialProgressDiff = endProgress - currentProgress;
         float progressDiff = initialProgressDiff;
