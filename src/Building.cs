@@ -93,8 +93,7 @@ public class Building : MonoBehaviour
         // a building replaced by an upgrade is left out of the save.
         if (active && type == BuildingType.BaseBuilding)
         {
-            int settlerCount = IsSettlerBuilding() ? settlerHandler.GetCurrentNumberOfSettlers() : 0;
-            GameController.controller.AddBuildingData(buildingNumber, levelHandler.level, settlerCount, levelHandler.GetDayOfPurchase(), transform.localPosition);
+            GameController.controller.AddBuildingData(buildingNumber, levelHandler.level, GetCurrentNumberOfSettlers(), levelHandler.GetDayOfPurchase(), transform.localPosition);
         }
     }
 
@@ -353,6 +352,14 @@ public class Building : MonoBehaviour
     public bool IsSettlerBuilding()
     {
         return settlerHandler != null;
+    }
+
+    /// <summary>
+    /// A building without a settler handler has no settlers.
+    /// </summary>
+    public int GetCurrentNumberOfSettlers()
+    {
+        return IsSettlerBuilding() ? settlerHandler.GetCurrentNumberOfSettlers() : 0;
     }
 
     public BuildingEffect GetBuildingEffect()

@@ -882,7 +882,7 @@ public class GameController : MonoBehaviour
 
         if (buildspot.IsOccupiedByTower())
         {
-            towerData = new TowerData(buildspot.tower.buildingNumber, buildspot.tower.GetLevel(), buildspot.tower.IsSettlerBuilding() ? buildspot.tower.GetSettlerHandler().currentNumberOfSettlers : 0,
+            towerData = new TowerData(buildspot.tower.buildingNumber, buildspot.tower.GetLevel(), buildspot.tower.GetCurrentNumberOfSettlers(),
                                       buildspot.tower.levelHandler.GetDayOfPurchase(), buildspot.tower.levelHandler.UpgradedToday());
         }
         

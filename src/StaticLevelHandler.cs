@@ -195,7 +195,7 @@ public class StaticLevelHandler : LevelHandler
         else
         {
             building.GetBuildingEffect().LevelUp(perk);
-            building.GetBuildingEffect().SetSettlerCount(building.IsSettlerBuilding() ? building.GetSettlerHandler().currentNumberOfSettlers : 0);
+            building.GetBuildingEffect().SetSettlerCount(building.GetCurrentNumberOfSettlers());
         }
     }
 
